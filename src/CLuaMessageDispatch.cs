@@ -1,0 +1,88 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Moves messages from other threads to the main thread; passToMain queues them and onUpdate drains
+/// them once per frame.
+/// </summary>
+public class CLuaMessageDispatch : IMsgTranslator
+{
+    static CLuaMessageDispatch g_instance = null;
+
+    private struct MsgNode
+    {
+        public object msg;
+        public string id;
+    }
+    List<MsgNode> m_lstMsg = new List<MsgNode>();
+    public static CLuaMessageDispatch getInstance()
+    {
+        if (g_instance == null)
+        {
+            g_instance = new CLuaMessageDispatch();
+        }
+        return g_instance;
+    }
+
+    /// <summary>
+    /// Set under the lock but read without it in onUpdate; the check there is only a cheap pre-test
+    /// before the locked swap.
+    /// </summary>
+    bool isGetMessage = false;
+
+    public void passToMain(string strID, System.Object param)
+    {
+        lock (m_lstMsg)
+        {
+            MsgNode tmp;
+            tmp.id = strID;
+            tmp.msg = param;
+            m_lstMsg.Add(tmp);
+            isGetMessage = true;
+        }
+    }
+    public void passToMainDirect(string strID, System.Object param)
+    {
+        // Dispatches at once on the caller's thread, bypassing the queue.
+        CLuaMain.getInstance().callEvnetDispatch(strID, param);
+    }
+
+    public void passToNet(string strID, System.Object param)
+    {
+        CNetworkMonitor.getInstance().callLuaFunc(strID, param);
+    }
+
+    public void release()
+    {
+        lock (m_lstMsg)
+        {
+            m_lstMsg.Clear();
+        }
+        g_instance = null;
+    }
+
+    public void onUpdate()
+    {
+        // The list is swapped for a new one under the lock, so dispatching runs outside the lock
+        // and handlers may queue new messages without deadlocking.
+        if (isGetMessage && (m_lstMsg.Count > 0))
+        {
+            List<MsgNode> rad;
+            lock (m_lstMsg)
+            {
+                rad = m_lstMsg;
+                m_lstMsg = new List<MsgNode>();
+                isGetMessage = false;
+            }
+        
+            int nNum = rad.Count;
+            for (int i = 0; i < nNum; i++)
+            {
+                MsgNode node = rad[i];
+                CLuaMain.getInstance().callEvnetDispatch(node.id, node.msg);
+            }
+        }
+       
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class Check_SomeThing : MonoBehaviour
+{
+    [ContextMenu("test")]
+    private void test()
+    {
+        // This is a ContextMenu action run from the inspector, and a missing Renderer logs
+        // nothing.
+        Renderer component = base.GetComponent<Renderer>();
+        if (component != null)
+        {
+            // Reading sharedMaterials does not create per-instance material copies the way reading
+            // materials does.
+            foreach (Material material in component.sharedMaterials)
+            {
+                UnityEngine.Debug.Log(material.shader.name);
+            }
+        }
+    }
+}
