@@ -17,7 +17,10 @@ public class AvatarCapsule
         ColliderCapsule = 0,
 
         //走动的胶囊
-        ControllerCapsule
+        ControllerCapsule,
+
+        //触发器胶囊，直接移动transform
+        TransformCapsule
     }
 
     //系统表：胶囊体表格需要记录生物是否动态随之变大/普通小怪的数值胶囊

@@ -31,6 +31,10 @@ public struct AssetInfo
 /// </summary>
 public class GCPriority
 {
+    public static class EM_Level
+    {
+        public const int LV_DELETE_NOW = 0;
+    }
     public int curLevel;
     public int sorLevel;
     public GCPriority(int level)

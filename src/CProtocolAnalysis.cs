@@ -1,5 +1,4 @@
 using UnityEngine;
-using Lua;
 using System.Collections; 
 using System.Net.Sockets;
 	/// <summary>

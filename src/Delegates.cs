@@ -119,12 +119,6 @@ internal struct SERVER_TYPE
 
 
 
-internal struct ClipEventParam
-{
-    public string eventType;
-    public string param;
-    public object entity;
-};
 
 
 

@@ -79,7 +79,7 @@ public class InputMotion
     /// <summary>
     /// 鼠标双击
     /// </summary>
-    public static bool DeviceInputDoubleDown(int _index)
+    public static bool DeviceInputDoubleDown(int _index = 0)
     {
         if (!IsActive)
             return false;

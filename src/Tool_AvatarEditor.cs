@@ -611,7 +611,7 @@ public class Tool_AvatarEditor:MonoBehaviour
                         {
                             end = avatarDoll.getFocusPoint();
                         }
-                        efx.setChain(source, end, arrs[1]);
+                        efx.setChain(source, end, arrs[1], float.Parse(arrs[2]));
                         fx.play(avatar.transform.position,avatar.transform.eulerAngles);
                     }
                 }

@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// Element of BaseViewData.matData. No code reads or writes its members, so it holds none.
+/// </summary>
+[Serializable]
+public class ViewObjectMatData
+{
+}

@@ -1,0 +1,179 @@
+// Stand-in for the Unity engine's input, screen, immediate-mode GUI, gizmos and Android bridge (no device here):
+// a driver sets the input and screen values, clicks GUI buttons by their text and reads what was drawn.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum KeyCode { None = 0, Escape = 27, Space = 32, A = 97, D = 100, S = 115, W = 119, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Menu = 319 }
+
+	public struct Touch
+	{
+		public int fingerId;
+		public Vector2 position, deltaPosition;
+		public float deltaTime;
+		public int tapCount;
+		public TouchPhase phase;
+	}
+
+	public static class Input
+	{
+		/// <summary>Set by a driver: the touches, held keys, keys pressed this frame, mouse buttons held, axes.</summary>
+		public static Touch[] touches = new Touch[0];
+		public static HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
+		public static bool[] mouseButtons = new bool[3];
+		public static Dictionary<string, float> axes = new Dictionary<string, float>();
+		public static Vector3 mousePosition;
+		public static bool multiTouchEnabled = true;
+		public static int touchCount { get { return touches.Length; } }
+		public static Touch GetTouch(int index) { return touches[index]; }
+		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+		public static bool GetKeyUp(KeyCode key) { return false; }
+		public static bool GetMouseButton(int button) { return mouseButtons[button]; }
+		public static bool GetMouseButtonDown(int button) { return mouseButtons[button]; }
+		public static bool GetMouseButtonUp(int button) { return false; }
+		public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0; }
+	}
+
+	public static class Screen
+	{
+		public static int width = 1280, height = 720;
+		public static int sleepTimeout;
+		public static float dpi = 160;
+	}
+
+	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
+
+	public class GUIStyle
+	{
+		public Font font;
+		public int fontSize;
+		public GUIStyle() { }
+		public GUIStyle(GUIStyle other) { font = other.font; fontSize = other.fontSize; }
+	}
+	public class GUISkin : Object
+	{
+		public Font font;
+		public GUIStyle label = new GUIStyle(), button = new GUIStyle(), box = new GUIStyle(), textField = new GUIStyle(), textArea = new GUIStyle();
+	}
+	public sealed class GUILayoutOption { }
+
+	/// <summary>Records the controls drawn each frame (GUI.drawn: "Button:text", "Label:text" ...); a Button whose
+	/// text is in GUI.clicks returns true once; a TextField/TextArea returns GUI.typed[text] when a driver typed.</summary>
+	public static class GUI
+	{
+		public static List<string> drawn = new List<string>();
+		public static List<string> clicks = new List<string>();
+		public static Dictionary<string, string> typed = new Dictionary<string, string>();
+		public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
+		public static bool changed, enabled = true;
+		public static int depth;
+		public static GUISkin skin = new GUISkin();
+		internal static void beginFrame() { drawn.Clear(); }
+		internal static bool button(string text)
+		{
+			drawn.Add("Button:" + text);
+			bool hit = clicks.Remove(text);
+			if (hit) changed = true;
+			return hit;
+		}
+		internal static string field(string kind, string text)
+		{
+			drawn.Add(kind + ":" + text);
+			string t;
+			if (!typed.TryGetValue(text ?? "", out t)) return text;
+			typed.Remove(text ?? "");
+			changed = true;
+			return t;
+		}
+		public static bool Button(Rect position, string text) { return button(text); }
+		public static bool Button(Rect position, string text, GUIStyle style) { return button(text); }
+		public static void Label(Rect position, string text) { drawn.Add("Label:" + text); }
+		public static void Label(Rect position, string text, GUIStyle style) { drawn.Add("Label:" + text); }
+		public static void Box(Rect position, string text) { drawn.Add("Box:" + text); }
+		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
+		{
+			drawn.Add("Slider:" + value);
+			return value;
+		}
+		public static string TextField(Rect position, string text) { return field("TextField", text); }
+		public static void DrawTexture(Rect position, Texture image) { drawn.Add("Texture:" + (image == null ? "" : image.name)); }
+	}
+
+	public static class GUILayout
+	{
+		static GUILayoutOption s_option = new GUILayoutOption();
+		public static GUILayoutOption Width(float w) { return s_option; }
+		public static GUILayoutOption Height(float h) { return s_option; }
+		public static GUILayoutOption MinWidth(float w) { return s_option; }
+		public static GUILayoutOption MinHeight(float h) { return s_option; }
+		public static GUILayoutOption MaxWidth(float w) { return s_option; }
+		public static GUILayoutOption ExpandWidth(bool e) { return s_option; }
+		public static void Space(float pixels) { }
+		public static void FlexibleSpace() { }
+		public static void Label(string text, params GUILayoutOption[] options) { GUI.drawn.Add("Label:" + text); }
+		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.drawn.Add("Label:" + text); }
+		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.button(text); }
+		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.button(text); }
+		public static string TextField(string text, params GUILayoutOption[] options) { return GUI.field("TextField", text); }
+		public static string TextArea(string text, params GUILayoutOption[] options) { return GUI.field("TextArea", text); }
+		public static string TextArea(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.field("TextArea", text); }
+		public static void BeginHorizontal(params GUILayoutOption[] options) { }
+		public static void EndHorizontal() { }
+		public static void BeginVertical(params GUILayoutOption[] options) { }
+		public static void EndVertical() { }
+		public static void BeginArea(Rect screenRect) { }
+		public static void EndArea() { }
+		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
+		public static void EndScrollView() { }
+	}
+
+	/// <summary>Records what OnDrawGizmos draws: "Line", "Sphere", "WireSphere", "Cube", "WireCube" with their points.</summary>
+	public static class Gizmos
+	{
+		public static Color color = Color.white;
+		public static List<string> drawn = new List<string>();
+		public static void DrawLine(Vector3 from, Vector3 to) { drawn.Add("Line " + from + " " + to); }
+		public static void DrawSphere(Vector3 center, float radius) { drawn.Add("Sphere " + center + " " + radius); }
+		public static void DrawWireSphere(Vector3 center, float radius) { drawn.Add("WireSphere " + center + " " + radius); }
+		public static void DrawCube(Vector3 center, Vector3 size) { drawn.Add("Cube " + center + " " + size); }
+		public static void DrawWireCube(Vector3 center, Vector3 size) { drawn.Add("WireCube " + center + " " + size); }
+		/// <summary>Runs OnDrawGizmos (and OnDrawGizmosSelected) of every live behaviour, as the editor's scene view does.</summary>
+		public static void drawAll(bool selected)
+		{
+			drawn.Clear();
+			foreach (Object o in Object.FindObjectsOfType(typeof(MonoBehaviour)))
+			{
+				PlayerLoop.invoke((Component)o, "OnDrawGizmos", null, false);
+				if (selected) PlayerLoop.invoke((Component)o, "OnDrawGizmosSelected", null, false);
+			}
+		}
+	}
+
+	public static class PlayerPrefs
+	{
+		static Dictionary<string, object> s_values = new Dictionary<string, object>();
+		public static string GetString(string key, string def = "") { object v; return s_values.TryGetValue(key, out v) ? (string)v : def; }
+		public static void SetString(string key, string value) { s_values[key] = value; }
+		public static int GetInt(string key, int def = 0) { object v; return s_values.TryGetValue(key, out v) ? (int)v : def; }
+		public static void SetInt(string key, int value) { s_values[key] = value; }
+		public static void Save() { }
+	}
+
+	/// <summary>Off Android there is no Java VM: constructing a Java class throws, as the engine does there.</summary>
+	public class AndroidJavaObject : IDisposable
+	{
+		public AndroidJavaObject(string className, params object[] args) { throw new Exception("JNI: Unable to find " + className + " (no Android here)"); }
+		public void Call(string methodName, params object[] args) { }
+		public T Call<T>(string methodName, params object[] args) { return default(T); }
+		public T GetStatic<T>(string fieldName) { return default(T); }
+		public void CallStatic(string methodName, params object[] args) { }
+		public void Dispose() { }
+	}
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className) : base(className) { }
+	}
+}

@@ -1,0 +1,145 @@
+// Stand-in for the Unity engine's Color, Rect, Bounds, Matrix4x4, Ray, Random, AnimationCurve and Keyframe (no engine here), with real arithmetic.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Color
+	{
+		public float r, g, b, a;
+		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+		public Color(float r, float g, float b) : this(r, g, b, 1f) { }
+		public static Color white { get { return new Color(1, 1, 1); } }
+		public static Color black { get { return new Color(0, 0, 0); } }
+		public static Color red { get { return new Color(1, 0, 0); } }
+		public static Color green { get { return new Color(0, 1, 0); } }
+		public static Color blue { get { return new Color(0, 0, 1); } }
+		public static Color yellow { get { return new Color(1, 0.9215686f, 0.01568628f); } }
+		public static Color cyan { get { return new Color(0, 1, 1); } }
+		public static Color magenta { get { return new Color(1, 0, 1); } }
+		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
+		public static Color grey { get { return gray; } }
+		public static Color clear { get { return new Color(0, 0, 0, 0); } }
+		public static Color operator +(Color x, Color y) { return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a); }
+		public static Color operator -(Color x, Color y) { return new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a); }
+		public static Color operator *(Color x, Color y) { return new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a); }
+		public static Color operator *(Color x, float d) { return new Color(x.r * d, x.g * d, x.b * d, x.a * d); }
+		public static Color operator *(float d, Color x) { return x * d; }
+		public static Color operator /(Color x, float d) { return new Color(x.r / d, x.g / d, x.b / d, x.a / d); }
+		public static bool operator ==(Color x, Color y) { return (Vector4)x == (Vector4)y; }
+		public static bool operator !=(Color x, Color y) { return !(x == y); }
+		public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
+		public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
+		public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return x + (y - x) * t; }
+		public override bool Equals(object o) { return o is Color && this == (Color)o; }
+		public override int GetHashCode() { return ((Vector4)this).GetHashCode(); }
+		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
+	}
+
+	public struct Rect
+	{
+		public float x, y, width, height;
+		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+		public float xMin { get { return x; } set { width += x - value; x = value; } }
+		public float yMin { get { return y; } set { height += y - value; y = value; } }
+		public float xMax { get { return x + width; } set { width = value - x; } }
+		public float yMax { get { return y + height; } set { height = value - y; } }
+		public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
+		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
+		public bool Contains(Vector3 p) { return Contains((Vector2)p); }
+		public static bool operator ==(Rect l, Rect r) { return l.x == r.x && l.y == r.y && l.width == r.width && l.height == r.height; }
+		public static bool operator !=(Rect l, Rect r) { return !(l == r); }
+		public override bool Equals(object o) { return o is Rect && this == (Rect)o; }
+		public override int GetHashCode() { return x.GetHashCode() ^ width.GetHashCode() << 2 ^ y.GetHashCode() >> 2 ^ height.GetHashCode() >> 1; }
+		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
+	}
+
+	public struct Bounds
+	{
+		public Vector3 center, extents;
+		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
+		public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
+		public Vector3 min { get { return center - extents; } }
+		public Vector3 max { get { return center + extents; } }
+		public bool Contains(Vector3 p) { Vector3 a = min, b = max; return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z; }
+		public void Encapsulate(Vector3 p)
+		{
+			Vector3 a = min, b = max;
+			a = new Vector3(Math.Min(a.x, p.x), Math.Min(a.y, p.y), Math.Min(a.z, p.z));
+			b = new Vector3(Math.Max(b.x, p.x), Math.Max(b.y, p.y), Math.Max(b.z, p.z));
+			center = (a + b) * 0.5f; extents = (b - a) * 0.5f;
+		}
+		public override string ToString() { return "Center: " + center + ", Extents: " + extents; }
+	}
+
+	// Only held (Mesh.bindposes); nothing computes with it.
+	public struct Matrix4x4
+	{
+		public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
+		public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 }; } }
+	}
+
+	public struct Ray
+	{
+		Vector3 m_origin, m_direction;
+		public Ray(Vector3 origin, Vector3 direction) { m_origin = origin; m_direction = direction.normalized; }
+		public Vector3 origin { get { return m_origin; } set { m_origin = value; } }
+		public Vector3 direction { get { return m_direction; } set { m_direction = value.normalized; } }
+		public Vector3 GetPoint(float distance) { return m_origin + m_direction * distance; }
+		public override string ToString() { return "Origin: " + m_origin + ", Dir: " + m_direction; }
+	}
+
+	public static class Random
+	{
+		static readonly System.Random rnd = new System.Random();
+		public static float value { get { return (float)rnd.NextDouble(); } }
+		public static float Range(float min, float max) { return min + (max - min) * (float)rnd.NextDouble(); }
+		// max is exclusive for ints, as in Unity
+		public static int Range(int min, int max) { return max > min ? rnd.Next(min, max) : min; }
+	}
+
+	public struct Keyframe
+	{
+		public float time, value, inTangent, outTangent;
+		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
+		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+	}
+
+	public class AnimationCurve
+	{
+		List<Keyframe> m_keys = new List<Keyframe>();
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+		public Keyframe[] keys { get { return m_keys.ToArray(); } set { m_keys = new List<Keyframe>(value); m_keys.Sort((p, q) => p.time.CompareTo(q.time)); } }
+		public int length { get { return m_keys.Count; } }
+		public Keyframe this[int i] { get { return m_keys[i]; } }
+		public int AddKey(Keyframe key)
+		{
+			int i = m_keys.FindIndex(k => k.time >= key.time);
+			if (i >= 0 && m_keys[i].time == key.time) return -1;
+			if (i < 0) i = m_keys.Count;
+			m_keys.Insert(i, key);
+			return i;
+		}
+		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			float t = (valueEnd - valueStart) / (timeEnd - timeStart);
+			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
+		}
+		// Clamped outside the keys; cubic Hermite between two keys with the first's outTangent and the second's inTangent.
+		public float Evaluate(float time)
+		{
+			int n = m_keys.Count;
+			if (n == 0) return 0f;
+			if (time <= m_keys[0].time) return m_keys[0].value;
+			if (time >= m_keys[n - 1].time) return m_keys[n - 1].value;
+			int i = 1;
+			while (m_keys[i].time < time) i++;
+			Keyframe k0 = m_keys[i - 1], k1 = m_keys[i];
+			float dt = k1.time - k0.time, s = (time - k0.time) / dt, s2 = s * s, s3 = s2 * s;
+			if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent)) return k0.value;
+			return (2 * s3 - 3 * s2 + 1) * k0.value + (s3 - 2 * s2 + s) * dt * k0.outTangent + (-2 * s3 + 3 * s2) * k1.value + (s3 - s2) * dt * k1.inTangent;
+		}
+	}
+}

@@ -1,0 +1,418 @@
+// Stand-in for the Unity engine's objects, GameObjects and components (no engine here): only the members that src calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public enum HideFlags { None = 0, DontSave = 52, HideAndDontSave = 61 }
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+	public enum Space { World, Self }
+
+	public class Object
+	{
+		static int s_nextId;
+		internal bool m_destroyed;
+		int m_id = ++s_nextId;
+		public string name { get; set; }
+		public HideFlags hideFlags { get; set; }
+
+		public int GetInstanceID() { return m_id; }
+		public override string ToString() { return name + " (" + GetType().Name + ")"; }
+		public override int GetHashCode() { return m_id; }
+		public override bool Equals(object o) { return o is Object && this == (Object)o; }
+
+		static bool isNull(Object o) { return ReferenceEquals(o, null) || o.m_destroyed; }
+		public static bool operator ==(Object a, Object b)
+		{
+			bool an = isNull(a), bn = isNull(b);
+			return an || bn ? an && bn : ReferenceEquals(a, b);
+		}
+		public static bool operator !=(Object a, Object b) { return !(a == b); }
+		public static implicit operator bool(Object o) { return !isNull(o); }
+
+		/// <summary>Copies the object; a GameObject is copied with its children and its components' fields, references
+		/// inside the copied hierarchy pointing at the copies, as the engine does.</summary>
+		public static Object Instantiate(Object original)
+		{
+			GameObject go = original as GameObject ?? (original as Component)?.gameObject;
+			if (go == null)
+			{
+				Object copy = (Object)original.MemberwiseClone();
+				copy.m_id = ++s_nextId;
+				return copy;
+			}
+			var map = new Dictionary<object, object>();
+			GameObject clone = go.cloneTree(null, map);
+			clone.name = go.name + "(Clone)";
+			foreach (var pair in map)
+				if (pair.Value is Component) remapFields(pair.Value, map);
+			clone.awakeTree();
+			return original is Component ? (Object)map[original] : clone;
+		}
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		{
+			Object o = Instantiate(original);
+			Transform t = o is GameObject ? ((GameObject)o).transform : ((Component)o).transform;
+			t.position = position;
+			t.rotation = rotation;
+			return o;
+		}
+		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
+
+		static void remapFields(object comp, Dictionary<object, object> map)
+		{
+			for (Type t = comp.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					object v = f.GetValue(comp);
+					if (v == null) continue;
+					object n;
+					if (v is Object && map.TryGetValue(v, out n)) f.SetValue(comp, n);
+					else if (v is IList && !(v is Array && !typeof(Object).IsAssignableFrom(v.GetType().GetElementType())) && !f.FieldType.IsValueType)
+					{
+						IList src = (IList)v;
+						IList dst = v is Array ? (IList)((Array)v).Clone() : (IList)Activator.CreateInstance(v.GetType());
+						for (int i = 0; i < src.Count; i++)
+						{
+							object e = src[i];
+							if (e != null && map.TryGetValue(e, out n)) e = n;
+							if (v is Array) dst[i] = e; else dst.Add(e);
+						}
+						f.SetValue(comp, dst);
+					}
+				}
+		}
+
+		public static void Destroy(Object obj, float t)
+		{
+			if (isNull(obj)) return;
+			if (t <= 0) { Destroy(obj); return; }
+			PlayerLoop.delayed(t, () => Destroy(obj));
+		}
+		public static void Destroy(Object obj) { if (!isNull(obj)) PlayerLoop.s_toDestroy.Add(obj); }
+		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+		{
+			if (isNull(obj)) return;
+			if (obj is GameObject) ((GameObject)obj).destroyTree();
+			else if (obj is Component) ((Component)obj).destroyComponent();
+			else obj.m_destroyed = true;
+		}
+		public static void DontDestroyOnLoad(Object target)
+		{
+			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+			if (go != null) go.transform.root.gameObject.m_dontDestroy = true;
+		}
+		public static Object FindObjectOfType(Type type)
+		{
+			Object[] all = FindObjectsOfType(type);
+			return all.Length > 0 ? all[0] : null;
+		}
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			var list = new List<Object>();
+			foreach (GameObject go in GameObject.s_all.ToArray())
+			{
+				if (!go.activeInHierarchy) continue;
+				if (type.IsInstanceOfType(go)) list.Add(go);
+				foreach (Component c in go.m_components) if (type.IsInstanceOfType(c)) list.Add(c);
+			}
+			return list.ToArray();
+		}
+		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+	}
+
+	public class GameObject : Object
+	{
+		internal static List<GameObject> s_all = new List<GameObject>();
+		internal List<Component> m_components = new List<Component>();
+		internal bool m_activeSelf = true, m_dontDestroy, m_prefab;
+		public string tag = "Untagged";
+		public int layer;
+		Transform m_transform;
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name)
+		{
+			this.name = name;
+			m_transform = new Transform();
+			m_transform.attach(this);
+			s_all.Add(this);
+		}
+		public GameObject(string name, params Type[] components) : this(name)
+		{
+			foreach (Type t in components) AddComponent(t);
+		}
+
+		public Transform transform { get { return m_transform; } }
+		public GameObject gameObject { get { return this; } }
+		public bool activeSelf { get { return m_activeSelf; } }
+		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+		public bool activeInHierarchy
+		{
+			get { return !m_destroyed && m_activeSelf && !m_prefab && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy); }
+		}
+		public void SetActive(bool value)
+		{
+			if (m_activeSelf == value) return;
+			bool was = activeInHierarchy;
+			m_activeSelf = value;
+			bool now = activeInHierarchy;
+			if (was != now)
+				foreach (Component c in GetComponentsInChildren<Component>(true)) c.activeChanged(now);
+		}
+		public void SetActiveRecursively(bool state)
+		{
+			foreach (Transform t in m_transform.GetComponentsInChildren<Transform>(true)) t.gameObject.SetActive(state);
+		}
+		public bool CompareTag(string t) { return tag == t; }
+
+		public Component AddComponent(Type type)
+		{
+			if (type == typeof(Transform)) return m_transform;
+			var c = (Component)Activator.CreateInstance(type);
+			c.attach(this);
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
+			if (activeInHierarchy) c.activeChanged(true);
+			return c;
+		}
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(string className) { return AddComponent(PlayerLoop.findType(className)); }
+
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in m_components) if (type.IsInstanceOfType(c)) return c;
+			return null;
+		}
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		public Component GetComponent(string type) { Type t = PlayerLoop.findType(type); return t == null ? null : GetComponent(t); }
+		public Component[] GetComponents(Type type) { return m_transform.GetComponents(type); }
+		public T[] GetComponents<T>() { return m_transform.GetComponents<T>(); }
+		public T GetComponentInChildren<T>() { return m_transform.GetComponentInChildren<T>(); }
+		public Component GetComponentInChildren(Type type) { return m_transform.GetComponentInChildren(type); }
+		public T[] GetComponentsInChildren<T>() { return m_transform.GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_transform.GetComponentsInChildren<T>(includeInactive); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_transform.GetComponentsInChildren(type, includeInactive); }
+		public T GetComponentInParent<T>() { return m_transform.GetComponentInParent<T>(); }
+
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			bool found = false;
+			foreach (Component c in m_components.ToArray())
+				if (c is MonoBehaviour && PlayerLoop.invoke(c, methodName, value, true)) found = true;
+			if (!found && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			foreach (Transform t in m_transform.GetComponentsInChildren<Transform>(false)) t.gameObject.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
+		}
+		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			for (Transform t = m_transform; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+		}
+
+		public static GameObject Find(string name)
+		{
+			string[] path = name.Trim('/').Split('/');
+			foreach (GameObject go in s_all)
+			{
+				if (go.name != path[path.Length - 1] || !go.activeInHierarchy) continue;
+				Transform t = go.transform;
+				int i = path.Length - 2;
+				for (; i >= 0 && t.parent != null && t.parent.name == path[i]; i--) t = t.parent;
+				if (i < 0 && (!name.StartsWith("/") || t.parent == null)) return go;
+			}
+			return null;
+		}
+		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+		public static GameObject FindGameObjectWithTag(string tag)
+		{
+			GameObject[] all = FindGameObjectsWithTag(tag);
+			return all.Length > 0 ? all[0] : null;
+		}
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			return s_all.FindAll(g => g.tag == tag && g.activeInHierarchy).ToArray();
+		}
+
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public Animation animation { get { return GetComponent<Animation>(); } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public Collider collider { get { return GetComponent<Collider>(); } }
+		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+
+		internal GameObject cloneTree(Transform parent, Dictionary<object, object> map)
+		{
+			var go = new GameObject(name);
+			map[this] = go;
+			go.tag = tag; go.layer = layer; go.m_activeSelf = m_activeSelf;
+			Transform t = go.transform;
+			map[m_transform] = t;
+			t.localPosition = m_transform.localPosition;
+			t.localRotation = m_transform.localRotation;
+			t.localScale = m_transform.localScale;
+			if (parent != null) t.setParent(parent);
+			foreach (Component c in m_components)
+			{
+				if (c is Transform) continue;
+				Component copy = c.cloneComponent();
+				copy.attach(go);
+				map[c] = copy;
+			}
+			foreach (Transform child in m_transform.m_children.ToArray()) child.gameObject.cloneTree(t, map);
+			return go;
+		}
+		internal void awakeTree()
+		{
+			if (activeInHierarchy)
+				foreach (Component c in GetComponentsInChildren<Component>(true)) if (c.gameObject.activeInHierarchy) c.activeChanged(true);
+		}
+		internal void destroyTree()
+		{
+			if (m_destroyed) return;
+			foreach (Transform child in m_transform.m_children.ToArray()) child.gameObject.destroyTree();
+			bool wasActive = activeInHierarchy;
+			foreach (Component c in m_components.ToArray())
+			{
+				if (wasActive) c.activeChanged(false);
+				c.destroyMessage();
+			}
+			if (m_transform.parent != null) m_transform.parent.m_children.Remove(m_transform);
+			s_all.Remove(this);
+			foreach (Component c in m_components) c.m_destroyed = true;
+			m_destroyed = true;
+		}
+	}
+
+	public class Component : Object
+	{
+		internal GameObject m_gameObject;
+		public GameObject gameObject { get { return m_gameObject; } }
+		public Transform transform { get { return m_gameObject?.transform; } }
+		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
+		public new string name { get { return m_gameObject?.name; } set { m_gameObject.name = value; } }
+
+		internal virtual void attach(GameObject go)
+		{
+			m_gameObject = go;
+			go.m_components.Add(this);
+		}
+		internal virtual Component cloneComponent()
+		{
+			var c = (Component)MemberwiseClone();
+			c.resetClone();
+			return c;
+		}
+		internal virtual void resetClone() { }
+		internal virtual void activeChanged(bool active) { }
+		internal virtual void destroyMessage() { }
+		internal void destroyComponent()
+		{
+			if (m_gameObject.activeInHierarchy) activeChanged(false);
+			destroyMessage();
+			m_gameObject.m_components.Remove(this);
+			m_destroyed = true;
+		}
+
+		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
+		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
+		public Component GetComponent(string type) { return m_gameObject.GetComponent(type); }
+		public Component[] GetComponents(Type type) { return GetComponentsInChildren(type, true, false); }
+		public T[] GetComponents<T>() { return Array.ConvertAll(GetComponents(typeof(T)), c => (T)(object)c); }
+		public Component GetComponentInChildren(Type type)
+		{
+			Component[] all = GetComponentsInChildren(type, false, true);
+			return all.Length > 0 ? all[0] : null;
+		}
+		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return GetComponentsInChildren(type, includeInactive, true); }
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive, true), c => (T)(object)c);
+		}
+		public T GetComponentInParent<T>()
+		{
+			for (Transform t = transform; t != null; t = t.parent)
+			{
+				Component c = t.gameObject.GetComponent(typeof(T));
+				if (c != null && t.gameObject.activeInHierarchy) return (T)(object)c;
+			}
+			return default(T);
+		}
+		Component[] GetComponentsInChildren(Type type, bool includeInactive, bool recurse)
+		{
+			var list = new List<Component>();
+			collect(m_gameObject, type, includeInactive, recurse, list);
+			return list.ToArray();
+		}
+		static void collect(GameObject go, Type type, bool includeInactive, bool recurse, List<Component> list)
+		{
+			if (!includeInactive && !go.activeInHierarchy) return;
+			foreach (Component c in go.m_components) if (type.IsInstanceOfType(c)) list.Add(c);
+			if (recurse)
+				foreach (Transform child in go.transform.m_children) collect(child.gameObject, type, includeInactive, true, list);
+		}
+
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			m_gameObject.SendMessage(methodName, value, options);
+		}
+		public void SendMessage(string methodName, SendMessageOptions options) { m_gameObject.SendMessage(methodName, null, options); }
+		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			m_gameObject.BroadcastMessage(methodName, parameter, options);
+		}
+		public bool CompareTag(string t) { return m_gameObject.tag == t; }
+
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public Animation animation { get { return GetComponent<Animation>(); } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public Collider collider { get { return GetComponent<Collider>(); } }
+		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+	}
+
+	public class Behaviour : Component
+	{
+		bool m_enabled = true;
+		public bool enabled
+		{
+			get { return m_enabled; }
+			set
+			{
+				if (m_enabled == value) return;
+				m_enabled = value;
+				if (m_gameObject != null && m_gameObject.activeInHierarchy) enabledChanged(value);
+			}
+		}
+		public bool isActiveAndEnabled { get { return m_enabled && m_gameObject.activeInHierarchy; } }
+		internal virtual void enabledChanged(bool value) { }
+	}
+
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public class RequireComponent : Attribute
+	{
+		public Type m_Type0;
+		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+	}
+	public class SerializeField : Attribute { }
+	public class HideInInspector : Attribute { }
+	public class ExecuteInEditMode : Attribute { }
+	public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
+	[AttributeUsage(AttributeTargets.Method)]
+	public class ContextMenu : Attribute
+	{
+		public string menuItem;
+		public ContextMenu(string name) { menuItem = name; }
+	}
+	[AttributeUsage(AttributeTargets.Field)]
+	public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+	public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
+}

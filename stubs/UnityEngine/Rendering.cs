@@ -1,0 +1,294 @@
+// Stand-in for the Unity engine's rendering types (no renderer here): they keep the values set on them so a job's result can be read.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, RGB565, ARGB4444, ARGB1555, Default }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+	public class Shader : Object
+	{
+		static Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
+		public bool isSupported { get { return true; } }
+		public int maximumLOD = -1;
+		/// <summary>Every shader name is known here: the same Shader object for the same name.</summary>
+		public static Shader Find(string name)
+		{
+			Shader s;
+			if (!s_shaders.TryGetValue(name, out s)) s_shaders[name] = s = new Shader { name = name };
+			return s;
+		}
+	}
+
+	public class Material : Object
+	{
+		Dictionary<string, object> m_values = new Dictionary<string, object>();
+		public Shader shader;
+		public int renderQueue = 2000;
+		public Material(Shader shader) { this.shader = shader; name = shader == null ? "" : shader.name; }
+		public Material(Material source)
+		{
+			shader = source.shader; renderQueue = source.renderQueue; name = source.name;
+			m_values = new Dictionary<string, object>(source.m_values);
+		}
+		T get<T>(string key, T def) { object v; return m_values.TryGetValue(key, out v) ? (T)v : def; }
+		public bool HasProperty(string key) { return true; }
+		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
+		public Vector2 mainTextureScale { get { return get("_MainTex@scale", Vector2.one); } set { m_values["_MainTex@scale"] = value; } }
+		public void SetColor(string key, Color c) { m_values[key] = c; }
+		public Color GetColor(string key) { return get(key, Color.white); }
+		public void SetFloat(string key, float f) { m_values[key] = f; }
+		public float GetFloat(string key) { return get(key, 0f); }
+		public void SetVector(string key, Vector4 v) { m_values[key] = v; }
+		public Vector4 GetVector(string key) { return get(key, Vector4.zero); }
+		public void SetTexture(string key, Texture t) { m_values[key] = t; }
+		public Texture GetTexture(string key) { return get<Texture>(key, null); }
+		public void SetTextureOffset(string key, Vector2 v) { m_values[key + "@offset"] = v; }
+		public Vector2 GetTextureOffset(string key) { return get(key + "@offset", Vector2.zero); }
+	}
+
+	public class Texture : Object
+	{
+		public int width, height;
+		public FilterMode filterMode;
+		public TextureWrapMode wrapMode;
+	}
+	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum TextureWrapMode { Repeat, Clamp }
+	public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
+	public class Texture2D : Texture
+	{
+		Color[] m_pixels;
+		public Texture2D(int width, int height) { this.width = width; this.height = height; m_pixels = new Color[width * height]; }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
+		public Color GetPixel(int x, int y) { return m_pixels[y * width + x]; }
+		public void SetPixel(int x, int y, Color c) { m_pixels[y * width + x] = c; }
+		public Color[] GetPixels() { return (Color[])m_pixels.Clone(); }
+		public void SetPixels(Color[] colors) { m_pixels = (Color[])colors.Clone(); }
+		public void Apply() { }
+		/// <summary>Packs the textures side by side in one row: their rects in 0..1 units.</summary>
+		public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize)
+		{
+			int w = 0, h = 0;
+			foreach (Texture2D t in textures) { w += t.width + padding; h = Mathf.Max(h, t.height); }
+			width = Mathf.Max(1, w); height = Mathf.Max(1, h);
+			m_pixels = new Color[width * height];
+			var rects = new Rect[textures.Length];
+			int x = 0;
+			for (int i = 0; i < textures.Length; i++)
+			{
+				Texture2D t = textures[i];
+				for (int yy = 0; yy < t.height; yy++)
+					for (int xx = 0; xx < t.width; xx++) m_pixels[yy * width + x + xx] = t.GetPixel(xx, yy);
+				rects[i] = new Rect((float)x / width, 0, (float)t.width / width, (float)t.height / height);
+				x += t.width + padding;
+			}
+			return rects;
+		}
+	}
+	public class RenderTexture : Texture
+	{
+		public RenderTextureFormat format;
+		public Vector2 texelSize { get { return new Vector2(width == 0 ? 0 : 1f / width, height == 0 ? 0 : 1f / height); } }
+		public int depth;
+		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
+		public static RenderTexture GetTemporary(int width, int height, int depth = 0, RenderTextureFormat format = RenderTextureFormat.Default)
+		{
+			return new RenderTexture(width, height, depth, format);
+		}
+		public static void ReleaseTemporary(RenderTexture temp) { }
+		public bool Create() { return true; }
+		public void Release() { }
+		public bool IsCreated() { return true; }
+		public void DiscardContents() { }
+	}
+
+	public static class Graphics
+	{
+		/// <summary>Nothing is drawn: the last blit is kept (source, destination, material) so its values can be read.</summary>
+		public static Texture lastSource;
+		public static RenderTexture lastDestination;
+		public static Material lastMaterial;
+		public static void Blit(Texture source, RenderTexture dest) { Blit(source, dest, null, -1); }
+		public static void Blit(Texture source, RenderTexture dest, Material mat) { Blit(source, dest, mat, -1); }
+		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass)
+		{
+			lastSource = source; lastDestination = dest; lastMaterial = mat;
+		}
+	}
+
+	public static class SystemInfo
+	{
+		public static bool supportsRenderTextures = true, supportsImageEffects = true;
+		public static bool SupportsRenderTextureFormat(RenderTextureFormat format) { return true; }
+	}
+
+	public static class RenderSettings
+	{
+		public static Material skybox;
+		public static bool fog;
+		public static Color ambientLight = Color.gray;
+	}
+
+	public class Renderer : Component
+	{
+		Material[] m_materials = new Material[0];
+		public bool enabled = true;
+		public bool castShadows, receiveShadows;
+		public int sortingOrder;
+		public Bounds bounds;
+		public Material material
+		{
+			get { if (m_materials.Length == 0 || m_materials[0] == null) m_materials = new[] { new Material((Shader)null) }; return m_materials[0]; }
+			set { if (m_materials.Length == 0) m_materials = new[] { value }; else m_materials[0] = value; }
+		}
+		public Material sharedMaterial { get { return material; } set { material = value; } }
+		public Material[] materials { get { return m_materials; } set { m_materials = value; } }
+		public Material[] sharedMaterials { get { return m_materials; } set { m_materials = value; } }
+		internal override void resetClone()
+		{
+			m_materials = System.Array.ConvertAll(m_materials, m => m == null ? null : new Material(m));
+		}
+	}
+	public class MeshRenderer : Renderer { }
+	public class SkinnedMeshRenderer : Renderer
+	{
+		public Mesh sharedMesh;
+		public Transform[] bones = new Transform[0];
+		public Transform rootBone;
+		/// <summary>The current pose is the shared mesh here (no skinning): copies it.</summary>
+		public void BakeMesh(Mesh mesh)
+		{
+			mesh.vertices = (Vector3[])sharedMesh.vertices.Clone(); mesh.normals = (Vector3[])sharedMesh.normals.Clone();
+			mesh.uv = (Vector2[])sharedMesh.uv.Clone(); mesh.triangles = (int[])sharedMesh.triangles.Clone();
+		}
+	}
+	public class ParticleSystemRenderer : Renderer { }
+	public class LineRenderer : Renderer
+	{
+		public Vector3[] positions = new Vector3[0];
+		public float startWidth, endWidth;
+		public bool useWorldSpace = true;
+		public void SetVertexCount(int count) { System.Array.Resize(ref positions, count); }
+		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+		public void SetColors(Color start, Color end) { }
+	}
+
+	public class Mesh : Object
+	{
+		public Vector3[] vertices = new Vector3[0];
+		public Vector3[] normals = new Vector3[0];
+		public Vector2[] uv = new Vector2[0];
+		public int[] triangles = new int[0];
+		public BoneWeight[] boneWeights = new BoneWeight[0];
+		public Matrix4x4[] bindposes = new Matrix4x4[0];
+		public int vertexCount { get { return vertices.Length; } }
+		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
+		public void RecalculateBounds() { }
+		public void RecalculateNormals() { }
+	}
+	public struct BoneWeight
+	{
+		public int boneIndex0, boneIndex1, boneIndex2, boneIndex3;
+		public float weight0, weight1, weight2, weight3;
+	}
+	public class MeshFilter : Component
+	{
+		public Mesh mesh, sharedMesh;
+	}
+
+	public class ParticleSystem : Component
+	{
+		public float startSize = 1, startSpeed = 5, startLifetime = 5, playbackSpeed = 1, duration = 5, startDelay;
+		public Color startColor = Color.white;
+		public bool enableEmission = true, loop = true, playOnAwake = true;
+		public bool isPlaying { get; private set; }
+		public bool isStopped { get { return !isPlaying; } }
+		public void Play() { Play(true); }
+		public void Play(bool withChildren) { isPlaying = true; if (withChildren) each(p => p.isPlaying = true); }
+		public void Stop() { Stop(true); }
+		public void Stop(bool withChildren) { isPlaying = false; if (withChildren) each(p => p.isPlaying = false); }
+		public void Pause() { isPlaying = false; }
+		public void Clear() { }
+		public void Simulate(float t) { }
+		void each(System.Action<ParticleSystem> a) { foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) if (p != this) a(p); }
+	}
+
+	public class Camera : Behaviour
+	{
+		static List<Camera> s_cameras = new List<Camera>();
+		public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, orthographicSize = 5, depth;
+		public bool orthographic;
+		public Rect rect = new Rect(0, 0, 1, 1);
+		public int cullingMask = -1;
+		public Color backgroundColor = Color.black;
+		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+		public RenderTexture targetTexture;
+		public DepthTextureMode depthTextureMode;
+
+		internal override void attach(GameObject go) { base.attach(go); s_cameras.Add(this); }
+		internal override Component cloneComponent() { var c = base.cloneComponent(); s_cameras.Add((Camera)c); return c; }
+
+		/// <summary>The first enabled camera tagged MainCamera.</summary>
+		public static Camera main
+		{
+			get
+			{
+				s_cameras.RemoveAll(c => c.m_destroyed);
+				return s_cameras.Find(c => c.enabled && c.gameObject.activeInHierarchy && c.CompareTag("MainCamera"));
+			}
+		}
+		public static Camera mainCamera { get { return main; } }
+		public static Camera current { get { return main; } }
+		public static Camera[] allCameras { get { return s_cameras.FindAll(c => !c.m_destroyed && c.enabled && c.gameObject.activeInHierarchy).ToArray(); } }
+		public static int allCamerasCount { get { return allCameras.Length; } }
+
+		public float pixelWidth { get { return rect.width * Screen.width; } }
+		public float pixelHeight { get { return rect.height * Screen.height; } }
+		public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, pixelWidth, pixelHeight); } }
+		public float aspect { get { return pixelHeight == 0 ? 1 : pixelWidth / pixelHeight; } }
+
+		/// <summary>World point to viewport (0..1, z = distance along the view): perspective or orthographic.</summary>
+		public Vector3 WorldToViewportPoint(Vector3 p)
+		{
+			Vector3 v = transform.InverseTransformPoint(p);
+			v = Vector3.Scale(v, transform.lossyScale);
+			float halfH = orthographic ? orthographicSize : v.z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			float halfW = halfH * aspect;
+			return new Vector3(halfW == 0 ? 0.5f : 0.5f + v.x / (2 * halfW), halfH == 0 ? 0.5f : 0.5f + v.y / (2 * halfH), v.z);
+		}
+		public Vector3 ViewportToWorldPoint(Vector3 v)
+		{
+			float halfH = orthographic ? orthographicSize : v.z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			float halfW = halfH * aspect;
+			Vector3 local = new Vector3((v.x - 0.5f) * 2 * halfW, (v.y - 0.5f) * 2 * halfH, v.z);
+			return transform.position + transform.rotation * local;
+		}
+		public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
+		public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
+		public Vector3 ViewportToScreenPoint(Vector3 v) { Rect r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
+		public Vector3 ScreenToViewportPoint(Vector3 p)
+		{
+			Rect r = pixelRect;
+			return new Vector3(r.width == 0 ? 0 : (p.x - r.x) / r.width, r.height == 0 ? 0 : (p.y - r.y) / r.height, p.z);
+		}
+		public Ray ScreenPointToRay(Vector3 p) { return ViewportPointToRay(ScreenToViewportPoint(p)); }
+		public Ray ViewportPointToRay(Vector3 v)
+		{
+			Vector3 far = ViewportToWorldPoint(new Vector3(v.x, v.y, 1));
+			Vector3 origin = orthographic ? ViewportToWorldPoint(new Vector3(v.x, v.y, 0)) : transform.position;
+			return new Ray(origin, orthographic ? transform.forward : (far - origin).normalized);
+		}
+		public void Render() { }
+	}
+	public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2 }
+
+	public static class QualitySettings
+	{
+		public static int antiAliasing, vSyncCount;
+	}
+}

@@ -1,0 +1,131 @@
+// Stand-in for the Unity engine's Transform (no engine here): the local/world hierarchy with real arithmetic.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Transform : Component, IEnumerable
+	{
+		internal List<Transform> m_children = new List<Transform>();
+		Transform m_parent;
+		public Vector3 localPosition = Vector3.zero;
+		public Quaternion localRotation = Quaternion.identity;
+		public Vector3 localScale = Vector3.one;
+
+		internal override void attach(GameObject go) { m_gameObject = go; go.m_components.Add(this); }
+
+		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
+		public void SetParent(Transform p) { SetParent(p, true); }
+		public void SetParent(Transform p, bool worldPositionStays)
+		{
+			Vector3 pos = position, scale = lossyScale;
+			Quaternion rot = rotation;
+			bool was = gameObject.activeInHierarchy;
+			setParent(p);
+			if (worldPositionStays)
+			{
+				position = pos;
+				rotation = rot;
+				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+				localScale = new Vector3(div(scale.x, ps.x), div(scale.y, ps.y), div(scale.z, ps.z));
+			}
+			bool now = gameObject.activeInHierarchy;
+			if (was != now)
+				foreach (Component c in GetComponentsInChildren<Component>(true)) c.activeChanged(now);
+		}
+		static float div(float a, float b) { return b == 0 ? 0 : a / b; }
+		internal void setParent(Transform p)
+		{
+			if (m_parent != null) m_parent.m_children.Remove(this);
+			m_parent = p;
+			if (p != null) p.m_children.Add(this);
+		}
+		public Transform root { get { return m_parent == null ? this : m_parent.root; } }
+		public int childCount { get { return m_children.Count; } }
+		public Transform GetChild(int index) { return m_children[index]; }
+		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
+		public void DetachChildren() { foreach (Transform c in m_children.ToArray()) c.parent = null; }
+		public void SetAsLastSibling() { Transform p = m_parent; setParent(null); setParent(p); }
+		public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
+		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
+
+		/// <summary>Finds a child by name or by a path of names ("a/b").</summary>
+		public Transform Find(string name)
+		{
+			Transform t = this;
+			foreach (string part in name.Split('/'))
+			{
+				Transform found = null;
+				foreach (Transform c in t.m_children) if (c.name == part) { found = c; break; }
+				if (found == null) return null;
+				t = found;
+			}
+			return t;
+		}
+		public Transform FindChild(string name) { return Find(name); }
+
+		public Vector3 position
+		{
+			get { return m_parent == null ? localPosition : m_parent.TransformPoint(localPosition); }
+			set { localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
+		}
+		public Quaternion rotation
+		{
+			get { return m_parent == null ? localRotation : m_parent.rotation * localRotation; }
+			set { localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
+		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+		public Vector3 lossyScale { get { return m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public Vector3 right { get { return rotation * Vector3.right; } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
+
+		public Vector3 TransformPoint(Vector3 p)
+		{
+			Vector3 local = localPosition + localRotation * Vector3.Scale(localScale, p);
+			return m_parent == null ? local : m_parent.TransformPoint(local);
+		}
+		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			if (m_parent != null) p = m_parent.InverseTransformPoint(p);
+			Vector3 v = Quaternion.Inverse(localRotation) * (p - localPosition);
+			return new Vector3(div(v.x, localScale.x), div(v.y, localScale.y), div(v.z, localScale.z));
+		}
+		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+
+		public void Translate(Vector3 t) { Translate(t, Space.Self); }
+		public void Translate(Vector3 t, Space relativeTo) { position += relativeTo == Space.Self ? TransformDirection(t) : t; }
+		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
+		public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
+		public void Rotate(Vector3 euler, Space relativeTo)
+		{
+			Quaternion q = Quaternion.Euler(euler);
+			if (relativeTo == Space.Self) localRotation = localRotation * q;
+			else rotation = q * rotation;
+		}
+		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
+		public void Rotate(Vector3 axis, float angle, Space relativeTo)
+		{
+			Quaternion q = Quaternion.AngleAxis(angle, axis);
+			if (relativeTo == Space.Self) localRotation = localRotation * q;
+			else rotation = q * rotation;
+		}
+		public void RotateAround(Vector3 point, Vector3 axis, float angle)
+		{
+			Quaternion q = Quaternion.AngleAxis(angle, axis);
+			position = point + q * (position - point);
+			rotation = q * rotation;
+		}
+		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
+		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		{
+			Vector3 d = worldPosition - position;
+			if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp);
+		}
+	}
+}
