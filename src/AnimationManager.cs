@@ -636,7 +636,7 @@ public class AvatarAnimation
             int pos = str.LastIndexOf('_');
             if (pos < 0)
             {
-                pos = 0;//geting all name.
+                pos = -1;//geting all name.
             }
             str = str.Substring(pos + 1);
             // Throws if two names produce the same tag, for example "a_run" and "b_run".

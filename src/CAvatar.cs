@@ -252,10 +252,12 @@ public class CAvatar : MonoBehaviour
 
     void initCapsuleController()
     {
-        // The first capsule values are copied once, before any resizing changes avatarCapsule.
+        // The first capsule values are copied once, before any resizing changes avatarCapsule, and
+        // recorded as the base sizes that reSize scales from.
         if (m_sourceCapsule == null)
         {
             m_sourceCapsule = avatarCapsule.Copy();
+            avatarCapsule.init(m_sourceCapsule.radius, m_sourceCapsule.height, m_sourceCapsule.boundRadius, m_sourceCapsule.center);
         }
 
         if (m_capsuleController == null)
@@ -342,6 +344,8 @@ public class CAvatar : MonoBehaviour
         initCapsuleController();
 
         avatarRender.onStart();
+
+        animationMotion.onStart();
     }
 
     void Update()

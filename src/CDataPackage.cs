@@ -15,7 +15,7 @@ public class CDataPackage
     public bool waitingBuffer;
 
     /// <summary>
-    /// Takes the body (size bytes from the front of source) into a new buffer, so a package handed
+    /// Copies the body (size bytes from the front of source) into a new buffer, so a package handed
     /// to another thread keeps its own bytes.
     /// </summary>
     public void createDataBuffer(CBytesBuffer source)

@@ -124,8 +124,8 @@ public class CFaceManager
             {
                 if (lstIndex[k] >= 0 && lstIndex[k] < lstFace.Count)
                 {
-                    nFrameLen = lstFace[lstIndex[k] - 1].Length;
-                    strFrame += Chr(lstFace[lstIndex[k] - 1][i % nFrameLen]);
+                    nFrameLen = lstFace[lstIndex[k]].Length;
+                    strFrame += Chr(lstFace[lstIndex[k]][i % nFrameLen]);
                 }
             }
 
@@ -138,13 +138,14 @@ public class CFaceManager
     }
 
     /// <summary>
-    /// Fills 60 entries of 4 consecutive codes each, starting at 48, e.g. entry 1 is 52 to 55.
+    /// Fills allFace (15) entries of 4 consecutive codes each, starting at 48, e.g. entry 1 is 52
+    /// to 55 and the last, entry 14, is 104 to 107.
     /// </summary>
     public void initFace()
     {
         lstFace = new List<int[]>();
 
-        int lenSum = allFace * oneFaceLen;
+        int lenSum = allFace;
         int[] frame = null;
         int startPos = 0;
         for (int i = 0; i < lenSum; i++)

@@ -77,7 +77,8 @@ public class CGameFileUpdate : MonoBehaviour
 	{
         get 
         {
-            if (downloader != null)
+            // The download's progress while it runs; after it, the unzip and install progress.
+            if (downloader != null && downloader.Progress < 1f)
             {
                 return downloader.Progress;
             }
@@ -89,8 +90,7 @@ public class CGameFileUpdate : MonoBehaviour
 	{
 		get
 		{
-            // Averages three parts that each range from 0 to 1. When an update ends,
-            // zip_progress_total is set to 2, which makes this sum 4 / 3.
+            // Averages three parts that each range from 0 to 1; when an update ends all three are 1.
             return (Download_Progress_ZIP + zip_progress_total + zip_progress_handle) / 3.0f;
 		}
 	}
@@ -167,7 +167,8 @@ public class CGameFileUpdate : MonoBehaviour
                     continue;
                 
 
-                if (array[1] == "d")
+                // Only folders that are not deleted ("D d") are created.
+                if (array[1] == "d" && array[0] != "D")
                 {
                     //字典项插入
                     m_lst_folders.Add(array[2]);
@@ -350,7 +351,7 @@ public class CGameFileUpdate : MonoBehaviour
         }
         //退出时将进度条归置
         zip_progress_download = 1f;
-        zip_progress_total = 2f;
+        zip_progress_total = 1f;
         progress_single = 1f;
         zip_progress_handle = 1f;
         info_updtefile_tag = "正在初始化";

@@ -78,6 +78,7 @@ public class CMainwork : MonoBehaviour
         m_sdkEnter = SDKEnter.getInstance();
         m_uIManager = CMonUIManager.getInstance();
         m_battleManager = CBattleManager.getInstance();
+        m_avatarManager = CAvatarManager.getInstance();
         m_luaMsgTranslator = CLuaMessageDispatch.getInstance();
         m_messageTranslator = CMessageTranslator.getInstance();
         // The Lua dispatcher must exist before the translator is wired to it.

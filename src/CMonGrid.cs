@@ -259,9 +259,10 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 			m_lstItems.Add(null);
 
 
-			// Shifts items at index and after up one cell; num is the old count, so the new slot
+			// Shifts items at index and after up one cell, from the last down so each item moves
+			// before its predecessor overwrites its slot; num is the old count, so the new slot
 			// is only filled by these moves or by the target.
-			for(int i = index; i < num ; ++i)
+			for(int i = num - 1; i >= index ; --i)
 			{
 				if (m_lstItems[i]!=null)
 				{
@@ -269,8 +270,8 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 				}			
 			}
 			
-			// Placing the target writes it into the list slot as well, so an index past the old
-			// count leaves a null gap before it.
+			// Placing the target writes it into the list slot as well; an index past the old
+			// count is out of the list's range and throws.
 			setItemPlace(_target,index);
 			//显示的话进行遍历
 

@@ -399,6 +399,20 @@ public class CMonUIManager : IUIEventTranslator{
 		}
 	}
 	
+	/// <summary>
+	/// Queues a refresh for the view's CRefreshView: onUpdate hands the event and data to the
+	/// components listening for that event, e.g. ("ui_bag", "TITLE", "text", "Bag").
+	/// </summary>
+	public void refreshValue(string strViewTag, string strEvent, params object[] arrData){
+		lock(m_lstRefreshData){
+			TOneRefreshData one = new TOneRefreshData();
+			one.m_sView = strViewTag;
+			one.m_sEvent = strEvent;
+			one.dicData = arrData;
+			m_lstRefreshData.Add(one);
+		}
+	}
+
 	public void setValue(string strViewTag, string strObj, string strCom, string strPro, object objValue){
 		lock(m_lstUpdateData){
 			TOnePropertyData ttt = new TOnePropertyData();
@@ -457,9 +471,15 @@ public class CMonUIManager : IUIEventTranslator{
 	
 	/// <summary>
 	/// Loads at once on the calling thread; an asset name without "ui_" gets that prefix, e.g.
-	/// "bag" loads "ui_bag", and the object is renamed to the root name.
+	/// "bag" loads "ui_bag", and the object is renamed to the root name. A view already found
+	/// under the prefixed name is shown again instead of loaded twice.
 	/// </summary>
 	public GameObject createView(string strAssetName, string strRootName ="", string strParentName ="", bool bViewBase = false){
+		// Any name containing "ui_" anywhere, not only at the start, is left unchanged.
+		if (strAssetName.IndexOf("ui_") == -1){
+			strAssetName = "ui_" + strAssetName;
+		}
+
 		GameObject goTarget = null;
 		goTarget = findGameObject(strAssetName);
 		if (goTarget != null){
@@ -469,11 +489,6 @@ public class CMonUIManager : IUIEventTranslator{
 				viewBase.sendEvent("Created_" + strAssetName, null, string.Empty, 0, UIButtonColor.SEND_TYPE.BOTH.ToString());
 			}
 			return goTarget;
-		}
-		
-		// Any name containing "ui_" anywhere, not only at the start, is left unchanged.
-		if (strAssetName.IndexOf("ui_") == -1){
-			strAssetName = "ui_" + strAssetName;
 		}
 		
 		if (strRootName == string.Empty){

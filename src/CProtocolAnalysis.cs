@@ -586,7 +586,7 @@ using System.Net.Sockets;
                 if (callback != null)
                 {
                     callback(new ConnectState("fail", strIP, nPort, SOCKET_ERRORCODE.CONNECT_FAILED));
-                    callback = null;
+                    _socketstruct.callback = null;
                 }
             }
             DebugConsole.Log("connect to " + strIP + ":" + nPort + " waiting", 1);
@@ -618,12 +618,13 @@ using System.Net.Sockets;
             }
             m_bRunflag = false;
             // The thread is aborted only if it is suspended; otherwise it ends on its own after at
-            // most one 100 ms cycle once m_bRunflag is false.
+            // most one 100 ms cycle once m_bRunflag is false, and is waited for before its Lua goes.
             if (m_Thread.ThreadState == System.Threading.ThreadState.Suspended)
             {
                 m_Thread.Resume();
                 m_Thread.Abort();
             }
+            m_Thread.Join();
 			clearSocketConnect();
             if (LuaNet != null)
             {

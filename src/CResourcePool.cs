@@ -320,7 +320,7 @@ public class CResourcePool : MonoBehaviour
     {
         int iClearCount = 0;
         //销毁缓存对象
-        if (m_dicBufferPool.Count > 0)
+        if (m_dicBufferPool.Count > 0 || m_dicGlobalObject.Count > 0)
         {
             //delete members in pools
             foreach (List<GameObject> lst in m_dicBufferPool.Values)

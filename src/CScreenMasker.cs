@@ -153,8 +153,7 @@ public class CScreenMasker : MonoBehaviour
     private void updateViewMask() {
         if (m_isViewMask && m_matEfxScreen != null) {
             if (m_bufDuration >= m_duration) {
-                // Time is added here and again in the else branch, so the fade-out advances at
-                // twice the frame time.
+                // The fade-out advances by the frame time once per frame.
                 m_bufCrossOut += Time.deltaTime;
                 if (m_bufCrossOut >= m_crossOut) {
                     m_currentViewColor.r = m_sourceColor;
@@ -167,7 +166,6 @@ public class CScreenMasker : MonoBehaviour
                     m_isViewMask = false;
                 }
                 else {
-                    m_bufCrossOut += Time.deltaTime;
                     float passed = m_bufCrossOut / m_crossOut;
                     float curColor = Mathf.Lerp(m_targetColor, m_sourceColor, passed);
 

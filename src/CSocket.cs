@@ -133,6 +133,8 @@ public class CSocket:Socket
         _connecttimeout = TimeOutSecs * 1000;
         //记录当前时间
         _lastexectime = System.DateTime.Now;
+        // Failed until a connect below starts, so every early return reaches the error path.
+        _state = -1;
 
         // Empty host returns false with no error code or message set.
         if (strIP == null || strIP == System.String.Empty)

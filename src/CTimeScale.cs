@@ -111,6 +111,8 @@ public class CTimeScale : MonoBehaviour
 
 		//动画播放已到达缓动值.
 		if( m_bufCross >= m_cross ) {//战术软停留卡帧时间
+			// Holds the slowed value; with a cross of 0 this is the first frame that applies it.
+			Time.timeScale = m_scaleMotionValue;
 			m_bufDuration += Time.unscaledDeltaTime;
 		} else { //战术动画缓动.
 			m_bufCross += Time.unscaledDeltaTime;

@@ -88,6 +88,9 @@ public class CVersionManager : MonoBehaviour
 
     void Update()
     {
+        // CMainwork ticks CTimer only in scene 1; here this flow ticks the timers it and
+        // CAssetUpdateManager add to load scene 1.
+        CTimer.getInstance().onUpdate();
         if (!isStart && InputMotion.DeviceInputDoubleDown())
         {
             isStart = true;

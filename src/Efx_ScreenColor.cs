@@ -50,9 +50,8 @@ public class Efx_ScreenColor : BaseEffect
     {
         if (this.m_matScreen != null) {
             this.m_fCureFactor = this.colorCure.Evaluate(this.DurationRate);
-            // Curve value 0 gives the to colour and 1 gives the from colour, the reverse of
-            // Efx_ScreenUVOffset.
-            this.m_Color = (1.0f - this.m_fCureFactor) * this.to + this.m_fCureFactor * this.from;
+            // Curve value 0 gives the from colour and 1 gives the to colour, as in the other pieces.
+            this.m_Color = (1.0f - this.m_fCureFactor) * this.from + this.m_fCureFactor * this.to;
             this.m_matScreen.SetColor(nameColor, this.m_Color);
         }
         

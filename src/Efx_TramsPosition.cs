@@ -14,7 +14,8 @@ public class Efx_TramsPosition : BaseEffect {
 	public bool spaceWorld = true;
 	public AnimationCurve positionCure = AnimationCurve.Linear( 0 , 0 , 1 , 1 );
 		
-	void Start() {
+	// Awake, not Start: Run activates an inactive piece and plays it in the same call, before its Start.
+	void Awake() {
 		m_transform = gameObject.transform;	
 	}	
 

@@ -13,7 +13,8 @@ public class Efx_TramsScale : BaseEffect {
 	public Vector3 to = Vector3.zero;	
 	public AnimationCurve scaleCure = AnimationCurve.Linear( 0 , 0 , 1 , 1 );
 	
-	void Start() {
+	// Awake, not Start: Run activates an inactive piece and plays it in the same call, before its Start.
+	void Awake() {
 		m_transform = gameObject.transform;
 	}	
 

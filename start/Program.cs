@@ -69,6 +69,12 @@ public static class Program
 		GameObject root = make("UI Root");
 		root.AddComponent<UIPanel>();
 		root.AddComponent<UIRoot>();
+		GameObject cam = make("Camera", root.transform);
+		Camera c = cam.AddComponent<Camera>();
+		c.orthographic = true;
+		c.orthographicSize = 1;
+		cam.AddComponent<UICamera>();
+		cam.SetActive(true);
 		root.SetActive(true);
 		return root;
 	}
@@ -91,17 +97,31 @@ public static class Program
 		enter.AddComponent<CGameFileUpdate>();
 		GameObject view = make("UpdateView", ui);
 		CGameUpdateView update = view.AddComponent<CGameUpdateView>();
-		update.StartView = make("StartView", ui);
+		update.StartView = make("StartView");
 		update.StartView.AddComponent<UIPanel>();
 		update.StartView.SetActive(true);
 		update.slider_progress = widget<UISlider>("slider_progress", ui);
 		update.slider_progress_whole = widget<UISlider>("slider_progress_whole", ui);
 		update.label_version = widget<UILabel>("label_version", ui);
 		update.label_info = widget<UILabel>("label_info", ui);
-		UIDownLoadSlider sliders = view.AddComponent<UIDownLoadSlider>();
-		sliders.slider_uint = update.slider_progress;
-		sliders.slider_whole = update.slider_progress_whole;
 		enter.SetActive(true);
+		view.SetActive(true);
+	}
+
+	/// <summary>Scene 0 as the per-asset update screen: CVersionManager (started by a double tap), CAssetUpdateManager
+	/// and UIDownLoadSlider.</summary>
+	public static void buildAssetUpdateScene()
+	{
+		camera();
+		Transform ui = uiRoot().transform;
+		GameObject view = make("VersionManager", ui);
+		CVersionManager version = view.AddComponent<CVersionManager>();
+		version.label = widget<UILabel>("label", ui);
+		version.label_info = widget<UILabel>("label_info", ui);
+		view.AddComponent<CAssetUpdateManager>();
+		UIDownLoadSlider sliders = view.AddComponent<UIDownLoadSlider>();
+		sliders.slider_uint = widget<UISlider>("slider_uint", ui);
+		sliders.slider_whole = widget<UISlider>("slider_whole", ui);
 		view.SetActive(true);
 	}
 

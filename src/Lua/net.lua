@@ -19,7 +19,7 @@ end
 
 function Execute_eventDispatch(id, param)
 	local text = tostring(id)
-	if type(param) == "userdata" and param.Length ~= nil and type(param.Length) == "number" and param.GetValue ~= nil then
+	if type(param) == "userdata" and type(param.Length) == "number" and param.GetValue then
 		for i = 0, param.Length - 1 do text = text .. ";" .. tostring(param:GetValue(i)) end
 	elseif param ~= nil then
 		text = text .. ";" .. tostring(param)
@@ -28,7 +28,7 @@ function Execute_eventDispatch(id, param)
 end
 
 function Execute_protocol(id, buffer)
-	CMessageTranslator.getInstance():passToMain("NET_PROTOCOL_" .. tostring(id), Encoding.UTF8:GetString(buffer.Buffer))
+	CMessageTranslator.getInstance():passToMain("NET_PROTOCOL_" .. tostring(id), Encoding.UTF8:GetString(buffer.Buffer, 0, buffer.Length))
 end
 
 function Execute_heartbeat(lastexectime)

@@ -11,6 +11,7 @@ namespace LuaInterface
 
 		public LuaState()
 		{
+			lua.State.Encoding = System.Text.Encoding.UTF8;
 			translator = new ObjectTranslator((NLua.ObjectTranslator)typeof(NLua.Lua).GetField("_translator", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lua));
 			// NLua's import_type looks only in assemblies given to load_assembly; on a miss the AppDomain is searched.
 			lua.RegisterFunction("luanet.find_assembly", this, GetType().GetMethod("findAssembly", BindingFlags.NonPublic | BindingFlags.Instance));

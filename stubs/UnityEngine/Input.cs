@@ -71,7 +71,7 @@ namespace UnityEngine
 		public static bool changed, enabled = true;
 		public static int depth;
 		public static GUISkin skin = new GUISkin();
-		internal static void beginFrame() { drawn.Clear(); }
+		internal static void beginFrame() { drawn.Clear(); changed = false; }
 		internal static bool button(string text)
 		{
 			drawn.Add("Button:" + text);

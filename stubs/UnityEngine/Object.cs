@@ -19,7 +19,7 @@ namespace UnityEngine
 		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID() { return m_id; }
-		public override string ToString() { return name + " (" + GetType().Name + ")"; }
+		public override string ToString() { return (this is Component ? ((Component)this).name : name) + " (" + GetType().Name + ")"; }
 		public override int GetHashCode() { return m_id; }
 		public override bool Equals(object o) { return o is Object && this == (Object)o; }
 
@@ -78,11 +78,26 @@ namespace UnityEngine
 						{
 							object e = src[i];
 							if (e != null && map.TryGetValue(e, out n)) e = n;
+							else if (serialized(e)) e = copySerialized(e, map);
 							if (v is Array) dst[i] = e; else dst.Add(e);
 						}
 						f.SetValue(comp, dst);
 					}
+					else if (serialized(v)) f.SetValue(comp, copySerialized(v, map));
 				}
+		}
+		/// <summary>A [Serializable] class of the game's own is copied per instance: a new one (its own defaults) given the
+		/// serialized (public or [SerializeField]) fields of the original.</summary>
+		static bool serialized(object v) { return v != null && !(v is Array) && !(v is Object) && !(v is Delegate) && v.GetType().IsClass && v.GetType().IsSerializable && !v.GetType().FullName.StartsWith("System."); }
+		static object copySerialized(object v, Dictionary<object, object> map)
+		{
+			Type t = v.GetType();
+			object copy = t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(t);
+			for (Type b = t; b != typeof(object); b = b.BaseType)
+				foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized) f.SetValue(copy, f.GetValue(v));
+			remapFields(copy, map);
+			return copy;
 		}
 
 		public static void Destroy(Object obj, float t)

@@ -60,8 +60,8 @@ namespace UnityEngine
 		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 	}
 
-	/// <summary>What the engine does each frame: Start, Update, coroutines, LateUpdate, OnGUI, end of frame, destroys,
-	/// scene loads. Not an engine type: the start program and the tests call it.</summary>
+	/// <summary>What the engine does each frame: Start, FixedUpdate (once), Update, coroutines, LateUpdate, camera renders
+	/// (OnRenderImage), OnGUI, end of frame, destroys, scene loads. Not an engine type: the start program and the tests call it.</summary>
 	public static class PlayerLoop
 	{
 		internal class Invocation { public MonoBehaviour owner; public string method; public float at, rate; }
@@ -103,6 +103,7 @@ namespace UnityEngine
 			Time.timeSinceLevelLoad += Time.deltaTime;
 			foreach (MonoBehaviour b in s_behaviours.ToArray())
 				if (live(b) && !b.m_started) { b.m_started = true; invoke(b, "Start", null, false); }
+			foreach (MonoBehaviour b in s_behaviours.ToArray()) if (live(b) && b.m_started) invoke(b, "FixedUpdate", null, false);
 			foreach (MonoBehaviour b in s_behaviours.ToArray()) if (live(b) && b.m_started) invoke(b, "Update", null, false);
 			foreach (Invocation i in s_invokes.ToArray())
 			{
@@ -116,6 +117,7 @@ namespace UnityEngine
 			Animations.tick();
 			NavAgents.tick();
 			foreach (MonoBehaviour b in s_behaviours.ToArray()) if (live(b) && b.m_started) invoke(b, "LateUpdate", null, false);
+			foreach (Camera c in Camera.allCameras) c.Render();
 			GUI.beginFrame();
 			foreach (MonoBehaviour b in s_behaviours.ToArray())
 				if (live(b) && b.m_started && method(b.GetType(), "OnGUI") != null)

@@ -108,7 +108,8 @@ namespace UnityEngine
 
 	public static class Graphics
 	{
-		/// <summary>Nothing is drawn: the last blit is kept (source, destination, material) so its values can be read.</summary>
+		/// <summary>Nothing is drawn: the last blit's source and destination and the last material blitted with are kept so
+		/// their values can be read.</summary>
 		public static Texture lastSource;
 		public static RenderTexture lastDestination;
 		public static Material lastMaterial;
@@ -116,7 +117,7 @@ namespace UnityEngine
 		public static void Blit(Texture source, RenderTexture dest, Material mat) { Blit(source, dest, mat, -1); }
 		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass)
 		{
-			lastSource = source; lastDestination = dest; lastMaterial = mat;
+			lastSource = source; lastDestination = dest; if (mat != null) lastMaterial = mat;
 		}
 	}
 
@@ -169,7 +170,8 @@ namespace UnityEngine
 	public class ParticleSystemRenderer : Renderer { }
 	public class LineRenderer : Renderer
 	{
-		public Vector3[] positions = new Vector3[0];
+		public Vector3[] positions = { Vector3.zero, Vector3.forward };
+		internal override void resetClone() { base.resetClone(); positions = (Vector3[])positions.Clone(); }
 		public float startWidth, endWidth;
 		public bool useWorldSpace = true;
 		public void SetVertexCount(int count) { System.Array.Resize(ref positions, count); }
@@ -283,7 +285,17 @@ namespace UnityEngine
 			Vector3 origin = orthographic ? ViewportToWorldPoint(new Vector3(v.x, v.y, 0)) : transform.position;
 			return new Ray(origin, orthographic ? transform.forward : (far - origin).normalized);
 		}
-		public void Render() { }
+		/// <summary>Nothing is drawn: a screen-sized source goes through each enabled, started OnRenderImage of this object
+		/// (the player loop renders every camera after LateUpdate).</summary>
+		public void Render()
+		{
+			var source = new RenderTexture(Screen.width, Screen.height, 24);
+			foreach (MonoBehaviour b in GetComponents<MonoBehaviour>())
+			{
+				var m = b.enabled && b.m_started ? b.GetType().GetMethod("OnRenderImage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) : null;
+				if (m != null) m.Invoke(b, new object[] { source, targetTexture });
+			}
+		}
 	}
 	public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2 }
 

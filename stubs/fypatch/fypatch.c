@@ -9,7 +9,7 @@
 #include <sys/stat.h>
 
 typedef void (*progress_func)(int total, int single, const char *name);
-typedef struct { zip_t *za; char *dest; char *buf; int bufsize; zip_int64_t next, count; } fy_unzip;
+typedef struct { zip_t *za; char *dest; char *buf; int bufsize, found; zip_int64_t next, count; } fy_unzip;
 static char unzip_err[512], patch_err[512];
 
 static void mkdirs(char *path) /* creates every parent folder of path */
@@ -56,9 +56,10 @@ int fy_unzip_next(fy_unzip *u, progress_func cb)
 		snprintf(unzip_err, sizeof unzip_err, "stat entry %lld: %s", (long long)i, zip_strerror(u->za));
 		return -1;
 	}
+	const char *slash = strrchr(st.name, '/'), *name = u->found && slash ? slash + 1 : st.name; /* a found entry lands under its file name */
 	size_t dl = strlen(u->dest), nl = strlen(st.name);
 	char *path = malloc(dl + nl + 2);
-	sprintf(path, "%s%s%s", u->dest, dl && u->dest[dl - 1] == '/' ? "" : "/", st.name);
+	sprintf(path, "%s%s%s", u->dest, dl && u->dest[dl - 1] == '/' ? "" : "/", name);
 	mkdirs(path);
 	int total = (int)(i * 10000 / u->count), ret = u->next < u->count ? 1 : 0;
 	if (nl && st.name[nl - 1] == '/') {
@@ -90,7 +91,7 @@ int fy_unzip_next(fy_unzip *u, progress_func cb)
 	return ret;
 }
 
-/* Makes the next call to fy_unzip_next extract only the named entry; 0 if found. */
+/* Makes the next call to fy_unzip_next extract only the named entry, into destDir under its file name; 0 if found. */
 int fy_unzip_find(fy_unzip *u, const char *name, int casesensitive)
 {
 	zip_int64_t i = zip_name_locate(u->za, name, casesensitive ? 0 : ZIP_FL_NOCASE);
@@ -100,6 +101,7 @@ int fy_unzip_find(fy_unzip *u, const char *name, int casesensitive)
 	}
 	u->next = i;
 	u->count = i + 1;
+	u->found = 1;
 	return 0;
 }
 

@@ -1,0 +1,395 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Avatars, animation and motion (issue 7, jobs E1-E7) on avatars made from an ava_knight bundle written here.</summary>
+public class AvatarTests
+{
+	const string NetLua = "local D = luanet.import_type('UnityEngine.Debug') function Execute_init() end "
+		+ "function Execute_eventDispatch(id, p) D.Log('net ' .. id .. ' ' .. (p ~= nil and p.Count ~= nil and tostring(p.Count) or '-')) end";
+
+	static void bundle(string dir, string name, string text)
+	{
+		Directory.CreateDirectory(dir);
+		File.WriteAllText(Path.Combine(dir, name + GlobalPath.Extension), text);
+	}
+
+	/// <summary>Writes the avatar, its texture package and its animation package.</summary>
+	static void bundles()
+	{
+		bundle(GlobalPath.PATH_TEX, "tex_knight", "tex_knight\n  +TexturePackage lstTexture=knight_red:4;knight_alpha:4;knight_blue:8\n");
+		bundle(GlobalPath.PATH_ANIM, "anim_knight", "anim_knight\n  +Animation clips=knight_idle:1;knight_run:0.5;knight_attack:0.5\n");
+		bundle(GlobalPath.PATH_AVATAR, "ava_knight", "ava_knight\n"
+			+ "  +CAvatar avatarCapsule=capsuleType=ControllerCapsule|height=2|radius=0.4|boundRadius=1|center=0,1,0"
+			+ " avatarRender=m_isMultTexture=true|name_texPackage=tex_knight|name_texMap=knight_red"
+			+ " animationMotion=m_isUseAnimaPackage=true|name_animaPackage=anim_knight\n"
+			+ "  avatar\n    +Animation\n    body\n      +SkinnedMeshRenderer sharedMesh=body\n    Bip001\n      Bip001 Pelvis\n");
+	}
+
+	/// <summary>One avatar, loaded as the game does.</summary>
+	static CAvatar knight()
+	{
+		bundles();
+		return ((GameObject)CResourceManager.getInstance().load("ava_knight")).GetComponent<CAvatar>();
+	}
+
+	/// <summary>Nodes as the avatar editor sets them (run loops); Start builds the maps.</summary>
+	static AvatarAnimation nodes(CAvatar a)
+	{
+		foreach (string n in new[] { "knight_idle", "knight_run", "knight_attack" }) a.animationMotion.addAnimationNode(n).clipName = n;
+		a.animationMotion.getAnimation("knight_run").wrapMode = WrapMode.Loop;
+		return a.animationMotion;
+	}
+
+	static void near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual); }
+
+	static void startMainLua()
+	{
+		CMessageTranslator.getInstance().createLuaMsgDispatcher(CLuaMessageDispatch.getInstance());
+		CLuaMain.getInstance().setLua(File.ReadAllText(Path.Combine(Program.Root, "Lua/main.lua")));
+		CLuaMain.getInstance().start();
+	}
+
+	static void startNetLua()
+	{
+		CMessageTranslator.getInstance().createLuaMsgDispatcher(CLuaMessageDispatch.getInstance());
+		CNetworkMonitor.getInstance().start(NetLua);
+	}
+
+	[Fact]
+	public void E1CapsuleResizesFromInspectorSizesAndTransformCapsuleMovesTheTransform()
+	{
+		Engine.reset();
+		CAvatar a = knight();
+		Engine.run(1);
+		var cc = (CharacterController)a.CapsuleController;
+		Assert.Equal(2f, cc.height);
+		a.reSizeAvatar(2);
+		Assert.Equal(4f, cc.height);
+		Assert.Equal(0.8f, cc.radius, 4);
+		Assert.Equal(new Vector3(0, 2, 0), cc.center);
+		Assert.Equal(new Vector3(2, 2, 2), a.avatar.transform.localScale);
+		a.setCapsuleController("TransformCapsule");
+		var col = (CapsuleCollider)a.CapsuleController;
+		Assert.True(col.isTrigger);
+		Assert.Null(a.GetComponent<CharacterController>());
+		a.moveMotion.setDestination(new Vector3(0, 0, 2));
+		Engine.run(40);
+		Assert.Equal(new Vector3(0, 0, 2), a.transform.position);
+	}
+
+	[Fact]
+	public void E1RenderSetsTexturesValuesShowsAndBakes()
+	{
+		Engine.reset();
+		CAvatar a = knight();
+		var body = a.avatar.GetComponentInChildren<SkinnedMeshRenderer>();
+		body.sharedMesh.vertices = new Vector3[3];
+		Engine.run(1);
+		Assert.Equal("knight_red", body.material.GetTexture("_MainTex").name);
+		Assert.Equal("knight_alpha", body.material.GetTexture("_AlphTex").name);
+		a.avatarRender.setTexture("tex_knight", "knight_blue", "body");
+		a.avatarRender.setColor(Color.red);
+		a.avatarRender.setValue("_Alpha", 0.5f);
+		a.avatarRender.setRenderQueue(3000);
+		a.avatarRender.displayAvatar(false);
+		Assert.Equal(8, body.material.GetTexture("_MainTex").width);
+		Assert.Equal(Color.red, body.material.GetColor("_Color"));
+		Assert.Equal(0.5f, body.material.GetFloat("_Alpha"));
+		Assert.Equal(3000, body.material.renderQueue);
+		Assert.False(body.enabled);
+		GameObject baked = a.avatarRender.createAvatarEntity();
+		var mesh = baked.transform.Find("meshObj").GetComponent<MeshFilter>().mesh;
+		Assert.Equal(3, mesh.vertexCount);
+		Assert.Equal("knight_blue", baked.GetComponentInChildren<MeshRenderer>().material.mainTexture.name);
+	}
+
+	[Fact]
+	public void E1MarkPointIsMadeUnderItsBoneAndTakesAnAttachment()
+	{
+		Engine.reset();
+		CAvatar a = knight();
+		a.avatar.transform.Find("Bip001/Bip001 Pelvis").localPosition = new Vector3(0, 1, 0);
+		a.avatarMarkPoint.unserialMarkPoint("Bip001/Bip001 Pelvis/Rune_Mid");
+		var sword = new GameObject("sword");
+		a.avatarMarkPoint.addObjectToMarkPoint(sword, "Rune_Mid");
+		Assert.Equal("Bip001 Pelvis", sword.transform.parent.parent.name);
+		Assert.Equal(new Vector3(0, 1, 0), sword.transform.position);
+		Assert.Equal(new Vector3(0, 1, 0), a.avatarMarkPoint.getMarkPointPosition("Rune_Mid"));
+	}
+
+	[Fact]
+	public void E2MotionRunsSlidesTracksAndTurns()
+	{
+		Engine.reset();
+		CAvatar a = knight();
+		Engine.run(1);
+		int arrived = 0;
+		a.moveMotion.setDestination(new Vector3(3, 0, 0), e => arrived++);
+		Engine.runUntil(() => arrived > 0, 60);
+		Engine.run(30);
+		Assert.Equal(1, arrived);
+		Assert.Equal(new Vector3(3, 0, 0), a.transform.position);
+		Assert.True(a.moveMotion.IsMoveStop);
+		Assert.Equal(90f, a.avatar.transform.eulerAngles.y, 1);
+		a.moveMotion.setMotionSlide(new Vector3(0, 0, 1), 6, 0.5f, AvatarMotion.ESLIDETYPE.ESLIDETYPE_UNIFORM);
+		Engine.run(20);
+		Assert.Equal(20 / 45f * 6, a.transform.position.z, 2);
+		var target = new GameObject("target").transform;
+		target.position = new Vector3(-1, 0, -1);
+		target.eulerAngles = new Vector3(0, 45, 0);
+		a.moveMotion.setTrack(target);
+		Engine.run(1);
+		Assert.Equal(target.position, a.transform.position);
+		a.moveMotion.setStay();
+		a.moveMotion.setTurn(new Vector3(0, 0, -1), 0);
+		Assert.Equal(180f, a.avatar.transform.eulerAngles.y, 1);
+	}
+
+	[Fact]
+	public void E2WaypointRules()
+	{
+		Engine.reset();
+		CAvatar a = knight();
+		Engine.run(1);
+		var got = new List<object>();
+		a.moveMotion.setRunPoint(new Vector3(1, 0, 0), e => got.Add(e), "first");
+		a.moveMotion.setRunPoint(new Vector3(1, 0, 1));
+		a.moveMotion.setRunPoint(new Vector3(2, 0, 1));
+		var seen = new List<Vector3>();
+		for (int i = 0; i < 90 && got.Count == 0; i++) { Engine.run(1); seen.Add(a.transform.position); }
+		Assert.Contains(new Vector3(1, 0, 0), seen);
+		Assert.Contains(new Vector3(1, 0, 1), seen);
+		Assert.Equal(new Vector3(2, 0, 1), a.transform.position);
+		Assert.Equal(new object[] { "first" }, got.ToArray());
+		a.moveMotion.setRunPoint(new Vector3(9, 0, 1), e => got.Add(e), "end");
+		a.moveMotion.setRunPoint(new Vector3(9, 0, 9));
+		a.moveMotion.setRunPointEnd();
+		Assert.Equal(new Vector3(9, 0, 9), a.transform.position);
+		Assert.Single(got);
+		a.moveMotion.setRunPoint(new Vector3(9, 0, 8));
+		a.moveMotion.setRunPointEnd(true);
+		Assert.Equal("end", got[1]);
+	}
+
+	[Fact]
+	public void E3AnimationPlaysPausesStopsCallsBackAndSendsClipEventToMainLua()
+	{
+		Engine.reset();
+		startMainLua();
+		CAvatar a = knight();
+		AvatarAnimation anim = nodes(a);
+		Engine.run(1);
+		anim.getAnimation("attack").addClipEvent("hit", "HIT", 0.5f, "slash");
+		int ended = 0;
+		anim.play("attack", true, e => ended++);
+		Assert.True(a.animation.IsPlaying("knight_attack"));
+		Engine.run(12);
+		Assert.Contains("main Lua Execute_eventDispatch ANIMA_EVENT", Engine.log);
+		anim.pauseAnimation();
+		Assert.False(a.animation.isPlaying);
+		Engine.run(30);
+		Assert.Equal(0, ended);
+		anim.continueAnimation();
+		Engine.run(20);
+		Assert.Equal(1, ended);
+		anim.play("run");
+		Engine.run(60);
+		Assert.True(anim.checkIfPlay("run"));
+		anim.stopAnimation();
+		Engine.run(1);
+		Assert.False(anim.IsPlaying);
+		CLuaMain.getInstance().release();
+	}
+
+	[Fact]
+	public void E3QueuePlaysInOrderAndBreaksALoop()
+	{
+		Engine.reset();
+		CAvatar a = knight();
+		AvatarAnimation anim = nodes(a);
+		Engine.run(1);
+		anim.play("run");
+		anim.playQueueParse("attack;;idle");
+		Engine.run(2);
+		Assert.Equal("knight_attack", anim.CurrentAnimation.name);
+		Assert.True(a.animation.IsPlaying("knight_attack"));
+		Engine.run(30);
+		Assert.Equal("knight_idle", anim.CurrentAnimation.name);
+		Assert.True(a.animation.IsPlaying("knight_idle"));
+		anim.playQueue("run", "attack");
+		Engine.run(20);
+		Assert.Equal("knight_idle", anim.CurrentAnimation.name);
+		Engine.run(30);
+		Assert.Equal("knight_run", anim.CurrentAnimation.name);
+		Engine.run(60);
+		Assert.Equal("knight_run", anim.CurrentAnimation.name);
+	}
+
+	[Fact]
+	public void E3TagLookupTakesTheWholeNameWithoutUnderscore()
+	{
+		var anim = new AvatarAnimation();
+		anim.addAnimationNode("idle");
+		anim.addAnimationNode("knight_run");
+		anim.createMapping();
+		Assert.Equal("idle", anim.getAnimation("idle").name);
+		Assert.Equal("knight_run", anim.getAnimation("run").name);
+		Assert.Null(anim.getAnimation("dle"));
+	}
+
+	/// <summary>Scene 1 with a net Lua that only logs (no server).</summary>
+	[Fact]
+	public void E4ManagerCreatesMovesAndRemovesThePlayerTickedByMainwork()
+	{
+		Engine.reset();
+		bundles();
+		Program.buildGameScene();
+		CMainwork work = CMainwork.getInstance();
+		work.LuaNetTxt = new TextAsset(NetLua);
+		Assert.True(Engine.runUntil(() => Engine.log.Contains("main Lua Execute_init")));
+		CAvatarManager m = CAvatarManager.getInstance();
+		EVENT_ELEMENT create = e =>
+		{
+			var d = (CAvatarManager.dataCreate)e;
+			CAvatar a = ((GameObject)CResourceManager.getInstance().load((string)d.data)).GetComponent<CAvatar>();
+			nodes(a);
+			m.registerAvatar(d.id, a);
+			m.setPlayer(a);
+		};
+		m.EventCall_CreatePlayer += create;
+		m.createPlayer(41, "ava_knight");
+		Assert.True(Engine.runUntil(() => m.getPlayer() != null, 10));
+		CAvatar p = m.getPlayer();
+		m.moveAvatar(41, new Vector3(0, 0, 2));
+		Engine.run(2);
+		Assert.True(p.animation.IsPlaying("knight_run"));
+		Assert.True(Engine.runUntil(() => p.transform.position == new Vector3(0, 0, 2), 60));
+		m.removeAvatar(41);
+		Engine.run(2);
+		Assert.False(p.gameObject.activeSelf);
+		m.EventCall_CreatePlayer -= create;
+		m.setPlayer(null);
+		CMessageTranslator.getInstance().passToNet("DONE", null);
+		Assert.True(Engine.runUntil(() => Engine.log.Contains("net DONE -")));
+		work.release();
+	}
+
+	[Fact]
+	public void E5PlayerStepSendsMoveBatchesAndTheStop()
+	{
+		Engine.reset();
+		startNetLua();
+		CAvatar a = knight();
+		Engine.run(1);
+		CPlayerStep step = CPlayerStep.getInstance();
+		step.setAvatar(a);
+		a.moveMotion.setRunSpeed(2);
+		a.moveMotion.setDestination(new Vector3(0, 0, 2));
+		for (int i = 0; i < 60; i++) { Engine.run(1); step.onUpdate(); }
+		step.release();
+		Assert.True(Engine.runUntil(() => Engine.log.Contains("net GW_PLAYER_MOVE 1")));
+		Assert.Contains("net GW_PLAYER_MOVE 2", Engine.log);
+		Assert.Equal(new Vector3(0, 0, 2), CNavigationPath.getInstance().transform.position);
+		CNetworkMonitor.getInstance().release();
+	}
+
+	[Fact]
+	public void E5NavigationPathReachesItsDestinationAndCallsBackOnce()
+	{
+		Engine.reset();
+		var got = new List<object>();
+		CNavigationPath nav = CNavigationPath.getInstance();
+		nav.setSpeed(10);
+		nav.setDestination(Vector3.zero, new Vector3(4, 0, 3), 0.01f, e => got.Add(e), 7);
+		Engine.run(40);
+		Assert.Equal(new object[] { 7 }, got.ToArray());
+		Assert.Equal(new Vector3(4, 0, 3), nav.transform.position);
+		Assert.False(nav.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void E6MotionTweensPositionWithArcAndScale()
+	{
+		Engine.reset();
+		var t = new GameObject("box").transform;
+		var got = new List<object>();
+		CMotion.getInstance().addPositionMotion(t, new Vector3(4, 0, 0), 1, 2, e => got.Add(e), "moved");
+		CMotion.getInstance().addScaleMotion(t, new Vector3(3, 3, 3), 0.5f, e => got.Add(e), "scaled");
+		Engine.run(22);
+		Assert.Equal(2f, t.position.x, 1);
+		Assert.Equal(2f, t.position.y, 1);
+		Engine.run(30);
+		Assert.Equal(new Vector3(4, 0, 0), t.position);
+		Assert.Equal(new Vector3(3, 3, 3), t.localScale);
+		Assert.Equal(new object[] { "scaled", "moved" }, got.ToArray());
+	}
+
+	[Fact]
+	public void E6ViewMotionDragsToRotateAndRestores()
+	{
+		Engine.reset();
+		var cam = new GameObject("cam").AddComponent<Camera>();
+		cam.transform.position = new Vector3(0, 0, -10);
+		UICamera.currentCamera = cam;
+		var model = new GameObject("model");
+		model.AddComponent<BoxCollider>();
+		var view = model.AddComponent<CAvatarViewMotion>();
+		Engine.run(1);
+		Input.touches = new[] { new Touch { phase = TouchPhase.Began, position = new Vector2(640, 360) } };
+		Engine.run(1);
+		Input.touches = new[] { new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(10, 0) } };
+		Engine.run(2);
+		Assert.Equal(350f, model.transform.eulerAngles.y, 1);
+		Input.touches = new[] { new Touch { phase = TouchPhase.Ended } };
+		Engine.run(1);
+		Input.touches = new Touch[0];
+		UICamera.currentCamera = null;
+		Assert.False(view.isDrag);
+		view.enabled = false;
+		Assert.Equal(0f, model.transform.eulerAngles.y, 1);
+	}
+
+	[Fact]
+	public void E7BattleMeetPositionsAndThrottledRun()
+	{
+		Engine.reset();
+		startNetLua();
+		CAvatar a = knight(), b = knight();
+		Engine.run(1);
+		b.transform.position = new Vector3(10, 0, 0);
+		Vector3 pa = Vector3.zero, pb = Vector3.zero;
+		CBattleManager bm = CBattleManager.getInstance();
+		bm.getMeetPosition(a, b, ref pa, ref pb);
+		Assert.Equal(new Vector3(4, 0, 0), pa);
+		Assert.Equal(new Vector3(6, 0, 0), pb);
+		Assert.Equal(new Vector3(8, 0, 0), bm.getActionPosition(a, b));
+		bm.resetRun();
+		int sent = 0;
+		for (int i = 0; i < 45; i++) { Engine.run(1); if (bm.checkRun()) sent++; }
+		Assert.InRange(sent, 4, 5);
+		Assert.True(Engine.runUntil(() => Engine.log.Contains("net BATTLE_RUN -")));
+		CNetworkMonitor.getInstance().release();
+	}
+
+	[Fact]
+	public void E7GridLaysOutBothFormationsAtTheNearestAnchor()
+	{
+		Engine.reset();
+		var scene = new GameObject("scene");
+		foreach (float x in new[] { 50f, 10f })
+		{
+			Transform g = new GameObject("battleGrid").transform;
+			g.parent = scene.transform;
+			g.position = new Vector3(x, 0, 0);
+		}
+		CBattleGrid grid = CBattleGrid.getInstance();
+		grid.loadGridInScene(scene);
+		grid.moveToLocalGrid(new Vector3(12, 0, 0));
+		near(new Vector3(8.5f, 0, 1.8f), grid.getAPos(0));
+		near(new Vector3(11.3f, 0, 3.3f), grid.getAPos(1, 2));
+		near(new Vector3(11.3f, 0, -3.3f), grid.getBPos(5));
+		Assert.Equal(180f, grid.EularA.y, 1);
+	}
+}
