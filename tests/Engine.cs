@@ -19,6 +19,14 @@ static class Engine
 
 	public static string log { get { return s_log.ToString(); } }
 
+	/// <summary>The settings as the update screen leaves them: StreamingAssets' files in the persistent folder, read.</summary>
+	public static void settings()
+	{
+		foreach (string f in new[] { "settings.ini", "vendor_settings.ini" })
+			File.Copy(Path.Combine(Application.streamingAssetsPath, f), Path.Combine(Persistent, f), true);
+		GlobalPath.init_global_path();
+	}
+
 	public static void run(int frames)
 	{
 		for (int i = 0; i < frames; i++) PlayerLoop.step(1f / 45);

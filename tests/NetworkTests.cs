@@ -53,9 +53,7 @@ public class NetworkTests : IClassFixture<GameServer>
 	static void boot(string ip, int port, int heartbeatRate = 5000)
 	{
 		Engine.reset();
-		foreach (string f in new[] { "settings.ini", "vendor_settings.ini" })
-			File.Copy(Path.Combine(Application.streamingAssetsPath, f), Path.Combine(Engine.Persistent, f), true);
-		GlobalPath.init_global_path();
+		Engine.settings();
 		GlobalPath.Settings.setString(GlobalPath.Network_Selection, "SERVER_IP", ip);
 		GlobalPath.Settings.setString(GlobalPath.Network_Selection, "SERVER_PORT", port.ToString());
 		GlobalPath.Settings.setString("connect_setttings", "HEART_BEAT_SEND_RATE", heartbeatRate.ToString());

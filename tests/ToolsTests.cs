@@ -209,9 +209,7 @@ public class ToolsTests
 	{
 		Engine.reset();
 		clearInput();
-		foreach (string f in new[] { "settings.ini", "vendor_settings.ini" })
-			File.Copy(Path.Combine(Application.streamingAssetsPath, f), Path.Combine(Engine.Persistent, f), true);
-		GlobalPath.init_global_path();
+		Engine.settings();
 		string section = GlobalPath.Network_Selection;
 		openConsole();
 		GUI.typed["27015"] = "27115";

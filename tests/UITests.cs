@@ -27,9 +27,7 @@ public class UITests : IDisposable
 	void boot()
 	{
 		Engine.reset();
-		foreach (string f in new[] { "settings.ini", "vendor_settings.ini" })
-			File.Copy(Path.Combine(Application.streamingAssetsPath, f), Path.Combine(Engine.Persistent, f), true);
-		GlobalPath.init_global_path();
+		Engine.settings();
 		PlayerLoop.loadScene(1);
 		m_work = GameObject.Find("CMainwork").GetComponent<CMainwork>();
 		m_work.LuaMainTxt = new TextAsset("WHO = 'main'\n" + Lua);

@@ -255,13 +255,6 @@ namespace UnityEngine
 			return s_all.FindAll(g => g.tag == tag && g.activeInHierarchy).ToArray();
 		}
 
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-
 		internal GameObject cloneTree(Transform parent, Dictionary<object, object> map)
 		{
 			var go = new GameObject(name);
@@ -386,12 +379,7 @@ namespace UnityEngine
 		}
 		public bool CompareTag(string t) { return m_gameObject.tag == t; }
 
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 	}
 
 	public class Behaviour : Component
