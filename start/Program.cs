@@ -1,7 +1,7 @@
 // The start: does the host's part that Unity does for these scripts and no more. It sets the application's paths,
 // registers scene 0 (the update screen) and scene 1 (the game) with the GameObjects, components and inspector
-// fields that the code looks up, loads scene 0 and runs the player loop at 45 fps until the program quits or the
-// frame count given on the command line is reached.
+// fields that the code looks up, loads scene 0 and runs the player loop at 45 fps until the
+// frame count given on the command line is reached (without one, until the program is stopped).
 //   mono bin/Start.exe [frames] [--persistent DIR] [--scene N]
 using System;
 using System.Diagnostics;
@@ -26,7 +26,7 @@ public static class Program
 		setup(persistent);
 		PlayerLoop.loadScene(scene);
 		var clock = Stopwatch.StartNew();
-		for (int f = 0; f != frames && !PlayerLoop.quit; f++)
+		for (int f = 0; f != frames; f++)
 		{
 			PlayerLoop.step(1f / 45);
 			int wait = (int)((f + 1) * 1000 / 45 - clock.ElapsedMilliseconds);

@@ -92,7 +92,6 @@ public abstract class UITweener : MonoBehaviour
 			return mAmountPerDelta;
 		}
 	}
-	public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); } }
 
 	protected void Update()
 	{
@@ -136,7 +135,6 @@ public abstract class UITweener : MonoBehaviour
 
 	public void Play() { Play(true); }
 	public void PlayForward() { Play(true); }
-	public void PlayReverse() { Play(false); }
 	/// <summary>Runs the tween from its current factor in the given direction, from the next frame.</summary>
 	public void Play(bool forward)
 	{

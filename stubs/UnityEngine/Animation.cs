@@ -13,9 +13,6 @@ namespace UnityEngine
 	{
 		public float time;
 		public string functionName, stringParameter;
-		public int intParameter;
-		public float floatParameter;
-		public Object objectReferenceParameter;
 	}
 
 	public class AnimationClip : Object
@@ -24,7 +21,6 @@ namespace UnityEngine
 		public WrapMode wrapMode;
 		internal List<AnimationEvent> m_events = new List<AnimationEvent>();
 		public AnimationEvent[] events { get { return m_events.ToArray(); } set { m_events = new List<AnimationEvent>(value); } }
-		public void AddEvent(AnimationEvent e) { m_events.Add(e); }
 	}
 
 	public class AnimationState
@@ -37,7 +33,6 @@ namespace UnityEngine
 		public WrapMode wrapMode;
 		public int layer;
 		public float length { get { return clip.length; } }
-		public float normalizedTime { get { return length == 0 ? 0 : time / length; } set { time = value * length; } }
 	}
 
 	/// <summary>Clips by name; the playing states advance with Time.deltaTime (in LateUpdate order of the loop), send
@@ -137,7 +132,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length = 1;
-		public int samples, channels = 1, frequency = 44100;
 	}
 	public class AudioSource : Behaviour
 	{
@@ -153,11 +147,6 @@ namespace UnityEngine
 		public void Stop() { m_endTime = -1; }
 		public void Pause() { m_endTime = -1; }
 	}
-	public class AudioListener : Behaviour
-	{
-		public static float volume = 1;
-		public static bool pause;
-	}
 
 	public struct RaycastHit
 	{
@@ -165,12 +154,6 @@ namespace UnityEngine
 		public float distance;
 		public Collider collider;
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public Rigidbody rigidbody { get { return collider == null ? null : collider.GetComponent<Rigidbody>(); } }
-	}
-	public class Rigidbody : Component
-	{
-		public bool isKinematic, useGravity = true;
-		public Vector3 velocity;
 	}
 	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
@@ -187,12 +170,6 @@ namespace UnityEngine
 		public Vector3 center = Vector3.zero, size = Vector3.one;
 		internal override Bounds worldBounds() { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale)); }
 	}
-	public class SphereCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-		internal override Bounds worldBounds() { float d = radius * 2 * transform.lossyScale.x; return new Bounds(transform.TransformPoint(center), new Vector3(d, d, d)); }
-	}
 	public class CapsuleCollider : Collider
 	{
 		public Vector3 center = Vector3.zero;
@@ -208,10 +185,8 @@ namespace UnityEngine
 	{
 		public Vector3 center = Vector3.zero, velocity;
 		public float radius = 0.5f, height = 2, slopeLimit = 45, stepOffset = 0.3f;
-		public bool isGrounded = true;
 		public CollisionFlags collisionFlags { get; private set; }
 		public CollisionFlags Move(Vector3 motion) { velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero; transform.position += motion; return CollisionFlags.None; }
-		public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return true; }
 		internal override Bounds worldBounds()
 		{
 			Vector3 s = transform.lossyScale;
@@ -246,16 +221,6 @@ namespace UnityEngine
 		{
 			return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask);
 		}
-		public static RaycastHit[] RaycastAll(Ray ray, float distance = Mathf.Infinity)
-		{
-			var hits = new List<RaycastHit>();
-			foreach (Collider c in Object.FindObjectsOfType(typeof(Collider)))
-			{
-				RaycastHit h;
-				if (c.enabled && hitCollider(c, ray, distance, out h)) hits.Add(h);
-			}
-			return hits.ToArray();
-		}
 		/// <summary>Slab test of the ray against the collider's world box.</summary>
 		internal static bool hitCollider(Collider c, Ray ray, float distance, out RaycastHit hit)
 		{
@@ -283,18 +248,13 @@ namespace UnityEngine
 		public float speed = 3.5f, angularSpeed = 120, acceleration = 8, stoppingDistance, radius = 0.5f, height = 2, baseOffset;
 		public bool updateRotation = true, updatePosition = true, autoBraking = true;
 		public bool hasPath { get; private set; }
-		public bool pathPending { get { return false; } }
 		public Vector3 velocity { get; private set; }
 		public Vector3 destination { get { return m_destination; } set { SetDestination(value); } }
-		public float remainingDistance { get { return hasPath ? Vector3.Distance(transform.position, m_destination) : 0; } }
-		public Vector3 nextPosition { get { return transform.position; } }
 		public bool isStopped { get; set; }
 		internal override void attach(GameObject go) { base.attach(go); NavAgents.s_all.Add(this); }
 		public bool SetDestination(Vector3 target) { m_destination = target; hasPath = true; isStopped = false; return true; }
 		public void Stop() { isStopped = true; velocity = Vector3.zero; }
 		public void Resume() { isStopped = false; }
-		public void ResetPath() { hasPath = false; velocity = Vector3.zero; }
-		public bool Warp(Vector3 p) { transform.position = p; return true; }
 		internal void tick(float dt)
 		{
 			if (!hasPath || isStopped) return;

@@ -10,10 +10,8 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position, deltaPosition;
 		public float deltaTime;
-		public int tapCount;
 		public TouchPhase phase;
 	}
 
@@ -25,12 +23,8 @@ namespace UnityEngine
 		public static bool[] mouseButtons = new bool[3];
 		public static Dictionary<string, float> axes = new Dictionary<string, float>();
 		public static Vector3 mousePosition;
-		public static bool multiTouchEnabled = true;
 		public static int touchCount { get { return touches.Length; } }
-		public static Touch GetTouch(int index) { return touches[index]; }
-		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return false; }
 		public static bool GetMouseButton(int button) { return mouseButtons[button]; }
 		public static bool GetMouseButtonDown(int button) { return mouseButtons[button]; }
 		public static bool GetMouseButtonUp(int button) { return false; }
@@ -41,22 +35,12 @@ namespace UnityEngine
 	{
 		public static int width = 1280, height = 720;
 		public static int sleepTimeout;
-		public static float dpi = 160;
 	}
 
-	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
-	public class GUIStyle
-	{
-		public Font font;
-		public int fontSize;
-		public GUIStyle() { }
-		public GUIStyle(GUIStyle other) { font = other.font; fontSize = other.fontSize; }
-	}
 	public class GUISkin : Object
 	{
 		public Font font;
-		public GUIStyle label = new GUIStyle(), button = new GUIStyle(), box = new GUIStyle(), textField = new GUIStyle(), textArea = new GUIStyle();
 	}
 	public sealed class GUILayoutOption { }
 
@@ -67,9 +51,8 @@ namespace UnityEngine
 		public static List<string> drawn = new List<string>();
 		public static List<string> clicks = new List<string>();
 		public static Dictionary<string, string> typed = new Dictionary<string, string>();
-		public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
-		public static bool changed, enabled = true;
-		public static int depth;
+		public static Color color = Color.white;
+		public static bool changed;
 		public static GUISkin skin = new GUISkin();
 		internal static void beginFrame() { drawn.Clear(); changed = false; }
 		internal static bool button(string text)
@@ -89,17 +72,12 @@ namespace UnityEngine
 			return t;
 		}
 		public static bool Button(Rect position, string text) { return button(text); }
-		public static bool Button(Rect position, string text, GUIStyle style) { return button(text); }
 		public static void Label(Rect position, string text) { drawn.Add("Label:" + text); }
-		public static void Label(Rect position, string text, GUIStyle style) { drawn.Add("Label:" + text); }
-		public static void Box(Rect position, string text) { drawn.Add("Box:" + text); }
 		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
 		{
 			drawn.Add("Slider:" + value);
 			return value;
 		}
-		public static string TextField(Rect position, string text) { return field("TextField", text); }
-		public static void DrawTexture(Rect position, Texture image) { drawn.Add("Texture:" + (image == null ? "" : image.name)); }
 	}
 
 	public static class GUILayout
@@ -109,25 +87,15 @@ namespace UnityEngine
 		public static GUILayoutOption Height(float h) { return s_option; }
 		public static GUILayoutOption MinWidth(float w) { return s_option; }
 		public static GUILayoutOption MinHeight(float h) { return s_option; }
-		public static GUILayoutOption MaxWidth(float w) { return s_option; }
-		public static GUILayoutOption ExpandWidth(bool e) { return s_option; }
 		public static void Space(float pixels) { }
-		public static void FlexibleSpace() { }
 		public static void Label(string text, params GUILayoutOption[] options) { GUI.drawn.Add("Label:" + text); }
-		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.drawn.Add("Label:" + text); }
 		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.button(text); }
-		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.button(text); }
 		public static string TextField(string text, params GUILayoutOption[] options) { return GUI.field("TextField", text); }
 		public static string TextArea(string text, params GUILayoutOption[] options) { return GUI.field("TextArea", text); }
-		public static string TextArea(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.field("TextArea", text); }
 		public static void BeginHorizontal(params GUILayoutOption[] options) { }
 		public static void EndHorizontal() { }
-		public static void BeginVertical(params GUILayoutOption[] options) { }
-		public static void EndVertical() { }
 		public static void BeginArea(Rect screenRect) { }
 		public static void EndArea() { }
-		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
-		public static void EndScrollView() { }
 	}
 
 	/// <summary>Records what OnDrawGizmos draws: "Line", "Sphere", "WireSphere", "Cube", "WireCube" with their points.</summary>
@@ -152,24 +120,13 @@ namespace UnityEngine
 		}
 	}
 
-	public static class PlayerPrefs
-	{
-		static Dictionary<string, object> s_values = new Dictionary<string, object>();
-		public static string GetString(string key, string def = "") { object v; return s_values.TryGetValue(key, out v) ? (string)v : def; }
-		public static void SetString(string key, string value) { s_values[key] = value; }
-		public static int GetInt(string key, int def = 0) { object v; return s_values.TryGetValue(key, out v) ? (int)v : def; }
-		public static void SetInt(string key, int value) { s_values[key] = value; }
-		public static void Save() { }
-	}
 
 	/// <summary>Off Android there is no Java VM: constructing a Java class throws, as the engine does there.</summary>
 	public class AndroidJavaObject : IDisposable
 	{
 		public AndroidJavaObject(string className, params object[] args) { throw new Exception("JNI: Unable to find " + className + " (no Android here)"); }
 		public void Call(string methodName, params object[] args) { }
-		public T Call<T>(string methodName, params object[] args) { return default(T); }
 		public T GetStatic<T>(string fieldName) { return default(T); }
-		public void CallStatic(string methodName, params object[] args) { }
 		public void Dispose() { }
 	}
 	public class AndroidJavaClass : AndroidJavaObject

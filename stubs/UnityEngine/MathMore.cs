@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Color, Rect, Bounds, Matrix4x4, Ray, Random, AnimationCurve and Keyframe (no engine here), with real arithmetic.
+// Stand-in for the Unity engine's Color, Rect, Bounds, Ray, Random, AnimationCurve and Keyframe (no engine here), with real arithmetic.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,7 +17,6 @@ namespace UnityEngine
 		public static Color blue { get { return new Color(0, 0, 1); } }
 		public static Color yellow { get { return new Color(1, 0.9215686f, 0.01568628f); } }
 		public static Color cyan { get { return new Color(0, 1, 1); } }
-		public static Color magenta { get { return new Color(1, 0, 1); } }
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
 		public static Color grey { get { return gray; } }
 		public static Color clear { get { return new Color(0, 0, 0, 0); } }
@@ -63,21 +62,7 @@ namespace UnityEngine
 		public Vector3 min { get { return center - extents; } }
 		public Vector3 max { get { return center + extents; } }
 		public bool Contains(Vector3 p) { Vector3 a = min, b = max; return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z; }
-		public void Encapsulate(Vector3 p)
-		{
-			Vector3 a = min, b = max;
-			a = new Vector3(Math.Min(a.x, p.x), Math.Min(a.y, p.y), Math.Min(a.z, p.z));
-			b = new Vector3(Math.Max(b.x, p.x), Math.Max(b.y, p.y), Math.Max(b.z, p.z));
-			center = (a + b) * 0.5f; extents = (b - a) * 0.5f;
-		}
 		public override string ToString() { return "Center: " + center + ", Extents: " + extents; }
-	}
-
-	// Only held (Mesh.bindposes); nothing computes with it.
-	public struct Matrix4x4
-	{
-		public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
-		public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 }; } }
 	}
 
 	public struct Ray

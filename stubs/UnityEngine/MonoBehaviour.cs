@@ -12,7 +12,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
 	}
 	public class WaitForEndOfFrame : YieldInstruction { }
-	public class WaitForFixedUpdate : YieldInstruction { }
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool m_done;
@@ -20,7 +19,6 @@ namespace UnityEngine
 		public bool isDone { get { return m_done || Time.frameCount >= m_doneFrame; } }
 		public float progress { get { return isDone ? 1 : 0; } }
 		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; }
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -73,7 +71,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool m_awoken, m_started;
-		public bool useGUILayout = true;
 
 		internal override void resetClone() { m_awoken = m_started = false; }
 		internal override void activeChanged(bool active)
@@ -120,7 +117,6 @@ namespace UnityEngine
 			if (c.advance()) PlayerLoop.s_coroutines.Add(c);
 			return c;
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 		public void StopCoroutine(string methodName) { stop(c => c.m_method == methodName); }
 		public void StopCoroutine(IEnumerator routine) { stop(c => c.m_routine == routine); }
 		public void StopCoroutine(Coroutine routine) { stop(c => c == routine); }
@@ -138,8 +134,6 @@ namespace UnityEngine
 		}
 		public void CancelInvoke() { PlayerLoop.s_invokes.RemoveAll(i => i.owner == (object)this); }
 		public void CancelInvoke(string methodName) { PlayerLoop.s_invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
-		public bool IsInvoking(string methodName) { return PlayerLoop.s_invokes.Exists(i => i.owner == (object)this && i.method == methodName); }
 
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

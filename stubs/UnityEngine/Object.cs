@@ -178,10 +178,6 @@ namespace UnityEngine
 			if (was != now)
 				foreach (Component c in GetComponentsInChildren<Component>(true)) c.activeChanged(now);
 		}
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (Transform t in m_transform.GetComponentsInChildren<Transform>(true)) t.gameObject.SetActive(state);
-		}
 		public bool CompareTag(string t) { return tag == t; }
 
 		public Component AddComponent(Type type)
@@ -226,10 +222,6 @@ namespace UnityEngine
 		{
 			foreach (Transform t in m_transform.GetComponentsInChildren<Transform>(false)) t.gameObject.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
 		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			for (Transform t = m_transform; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
 
 		public static GameObject Find(string name)
 		{
@@ -243,16 +235,6 @@ namespace UnityEngine
 				if (i < 0 && (!name.StartsWith("/") || t.parent == null)) return go;
 			}
 			return null;
-		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return s_all.FindAll(g => g.tag == tag && g.activeInHierarchy).ToArray();
 		}
 
 		internal GameObject cloneTree(Transform parent, Dictionary<object, object> map)
@@ -395,7 +377,6 @@ namespace UnityEngine
 				if (m_gameObject != null && m_gameObject.activeInHierarchy) enabledChanged(value);
 			}
 		}
-		public bool isActiveAndEnabled { get { return m_enabled && m_gameObject.activeInHierarchy; } }
 		internal virtual void enabledChanged(bool value) { }
 	}
 

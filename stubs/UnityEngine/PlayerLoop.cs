@@ -13,7 +13,6 @@ namespace UnityEngine
 		public static float time, deltaTime, unscaledDeltaTime, realtimeSinceStartup, timeSinceLevelLoad;
 		public static float timeScale = 1f, fixedDeltaTime = 0.02f;
 		public static int frameCount;
-		public static float smoothDeltaTime { get { return deltaTime; } }
 	}
 
 	public static class Debug
@@ -28,7 +27,6 @@ namespace UnityEngine
 		public static void LogError(object message, Object context) { write(message, LogType.Error); }
 		public static void LogException(Exception e) { write(e.GetType().Name + ": " + e.Message, LogType.Exception, e.StackTrace); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 		static void write(object message, LogType type, string stack = "")
 		{
 			string text = message == null ? "Null" : message.ToString();
@@ -49,14 +47,12 @@ namespace UnityEngine
 		public static int targetFrameRate = -1;
 		public static bool runInBackground;
 		public static bool isPlaying = true;
-		public static bool isEditor;
 		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
 		public static int loadedLevel { get; internal set; }
 		public static void RegisterLogCallback(LogCallback handler) { Debug.s_callback = handler; }
 		/// <summary>Loads the scene at the end of the frame: everything but DontDestroyOnLoad objects goes, then the
 		/// scene builder that the start registered for the index runs.</summary>
 		public static void LoadLevel(int index) { PlayerLoop.s_levelToLoad = index; }
-		public static void Quit() { PlayerLoop.quit = true; }
 		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 	}
 
@@ -73,7 +69,6 @@ namespace UnityEngine
 		static List<KeyValuePair<float, Action>> s_delayed = new List<KeyValuePair<float, Action>>();
 		static Dictionary<int, Action> s_scenes = new Dictionary<int, Action>();
 		static Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
-		public static bool quit;
 		/// <summary>Called during OnGUI passes, before each behaviour's OnGUI.</summary>
 		public static event Action beforeGUI;
 
@@ -84,7 +79,6 @@ namespace UnityEngine
 			foreach (GameObject go in GameObject.s_all.ToArray()) if (go.transform.parent == null) go.destroyTree();
 			s_behaviours.Clear(); s_coroutines.Clear(); s_invokes.Clear(); s_toDestroy.Clear(); s_delayed.Clear();
 			s_levelToLoad = -1;
-			quit = false;
 			Time.time = Time.deltaTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = Time.timeSinceLevelLoad = 0;
 			Time.timeScale = 1;
 			Time.frameCount = 0;

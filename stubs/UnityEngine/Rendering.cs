@@ -4,7 +4,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, RGB565, ARGB4444, ARGB1555, Default }
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
 	public class Shader : Object
 	{
@@ -32,7 +31,6 @@ namespace UnityEngine
 			m_values = new Dictionary<string, object>(source.m_values);
 		}
 		T get<T>(string key, T def) { object v; return m_values.TryGetValue(key, out v) ? (T)v : def; }
-		public bool HasProperty(string key) { return true; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
@@ -42,7 +40,6 @@ namespace UnityEngine
 		public void SetFloat(string key, float f) { m_values[key] = f; }
 		public float GetFloat(string key) { return get(key, 0f); }
 		public void SetVector(string key, Vector4 v) { m_values[key] = v; }
-		public Vector4 GetVector(string key) { return get(key, Vector4.zero); }
 		public void SetTexture(string key, Texture t) { m_values[key] = t; }
 		public Texture GetTexture(string key) { return get<Texture>(key, null); }
 		public void SetTextureOffset(string key, Vector2 v) { m_values[key + "@offset"] = v; }
@@ -52,42 +49,10 @@ namespace UnityEngine
 	public class Texture : Object
 	{
 		public int width, height;
-		public FilterMode filterMode;
 		public TextureWrapMode wrapMode;
 	}
-	public enum FilterMode { Point, Bilinear, Trilinear }
 	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
-	public class Texture2D : Texture
-	{
-		Color[] m_pixels;
-		public Texture2D(int width, int height) { this.width = width; this.height = height; m_pixels = new Color[width * height]; }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
-		public Color GetPixel(int x, int y) { return m_pixels[y * width + x]; }
-		public void SetPixel(int x, int y, Color c) { m_pixels[y * width + x] = c; }
-		public Color[] GetPixels() { return (Color[])m_pixels.Clone(); }
-		public void SetPixels(Color[] colors) { m_pixels = (Color[])colors.Clone(); }
-		public void Apply() { }
-		/// <summary>Packs the textures side by side in one row: their rects in 0..1 units.</summary>
-		public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize)
-		{
-			int w = 0, h = 0;
-			foreach (Texture2D t in textures) { w += t.width + padding; h = Mathf.Max(h, t.height); }
-			width = Mathf.Max(1, w); height = Mathf.Max(1, h);
-			m_pixels = new Color[width * height];
-			var rects = new Rect[textures.Length];
-			int x = 0;
-			for (int i = 0; i < textures.Length; i++)
-			{
-				Texture2D t = textures[i];
-				for (int yy = 0; yy < t.height; yy++)
-					for (int xx = 0; xx < t.width; xx++) m_pixels[yy * width + x + xx] = t.GetPixel(xx, yy);
-				rects[i] = new Rect((float)x / width, 0, (float)t.width / width, (float)t.height / height);
-				x += t.width + padding;
-			}
-			return rects;
-		}
-	}
+	public class Texture2D : Texture { }
 	public class RenderTexture : Texture
 	{
 		public RenderTextureFormat format;
@@ -102,8 +67,6 @@ namespace UnityEngine
 		public static void ReleaseTemporary(RenderTexture temp) { }
 		public bool Create() { return true; }
 		public void Release() { }
-		public bool IsCreated() { return true; }
-		public void DiscardContents() { }
 	}
 
 	public static class Graphics
@@ -130,23 +93,18 @@ namespace UnityEngine
 	public static class RenderSettings
 	{
 		public static Material skybox;
-		public static bool fog;
-		public static Color ambientLight = Color.gray;
 	}
 
 	public class Renderer : Component
 	{
 		Material[] m_materials = new Material[0];
 		public bool enabled = true;
-		public bool castShadows, receiveShadows;
-		public int sortingOrder;
 		public Bounds bounds;
 		public Material material
 		{
 			get { if (m_materials.Length == 0 || m_materials[0] == null) m_materials = new[] { new Material((Shader)null) }; return m_materials[0]; }
 			set { if (m_materials.Length == 0) m_materials = new[] { value }; else m_materials[0] = value; }
 		}
-		public Material sharedMaterial { get { return material; } set { material = value; } }
 		public Material[] materials { get { return m_materials; } set { m_materials = value; } }
 		public Material[] sharedMaterials { get { return m_materials; } set { m_materials = value; } }
 		internal override void resetClone()
@@ -158,8 +116,6 @@ namespace UnityEngine
 	public class SkinnedMeshRenderer : Renderer
 	{
 		public Mesh sharedMesh;
-		public Transform[] bones = new Transform[0];
-		public Transform rootBone;
 		/// <summary>The current pose is the shared mesh here (no skinning): copies it.</summary>
 		public void BakeMesh(Mesh mesh)
 		{
@@ -172,12 +128,9 @@ namespace UnityEngine
 	{
 		public Vector3[] positions = { Vector3.zero, Vector3.forward };
 		internal override void resetClone() { base.resetClone(); positions = (Vector3[])positions.Clone(); }
-		public float startWidth, endWidth;
 		public bool useWorldSpace = true;
 		public void SetVertexCount(int count) { System.Array.Resize(ref positions, count); }
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-		public void SetColors(Color start, Color end) { }
 	}
 
 	public class Mesh : Object
@@ -186,17 +139,8 @@ namespace UnityEngine
 		public Vector3[] normals = new Vector3[0];
 		public Vector2[] uv = new Vector2[0];
 		public int[] triangles = new int[0];
-		public BoneWeight[] boneWeights = new BoneWeight[0];
-		public Matrix4x4[] bindposes = new Matrix4x4[0];
 		public int vertexCount { get { return vertices.Length; } }
 		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
-		public void RecalculateBounds() { }
-		public void RecalculateNormals() { }
-	}
-	public struct BoneWeight
-	{
-		public int boneIndex0, boneIndex1, boneIndex2, boneIndex3;
-		public float weight0, weight1, weight2, weight3;
 	}
 	public class MeshFilter : Component
 	{
@@ -206,7 +150,6 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		public float startSize = 1, startSpeed = 5, startLifetime = 5, playbackSpeed = 1, duration = 5, startDelay;
-		public Color startColor = Color.white;
 		public bool enableEmission = true, loop = true, playOnAwake = true;
 		public bool isPlaying { get; private set; }
 		public bool isStopped { get { return !isPlaying; } }
@@ -216,7 +159,6 @@ namespace UnityEngine
 		public void Stop(bool withChildren) { isPlaying = false; if (withChildren) each(p => p.isPlaying = false); }
 		public void Pause() { isPlaying = false; }
 		public void Clear() { }
-		public void Simulate(float t) { }
 		void each(System.Action<ParticleSystem> a) { foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) if (p != this) a(p); }
 	}
 
@@ -226,11 +168,7 @@ namespace UnityEngine
 		public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, orthographicSize = 5, depth;
 		public bool orthographic;
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public int cullingMask = -1;
-		public Color backgroundColor = Color.black;
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public RenderTexture targetTexture;
-		public DepthTextureMode depthTextureMode;
 
 		internal override void attach(GameObject go) { base.attach(go); s_cameras.Add(this); }
 		internal override Component cloneComponent() { var c = base.cloneComponent(); s_cameras.Add((Camera)c); return c; }
@@ -247,7 +185,6 @@ namespace UnityEngine
 		public static Camera mainCamera { get { return main; } }
 		public static Camera current { get { return main; } }
 		public static Camera[] allCameras { get { return s_cameras.FindAll(c => !c.m_destroyed && c.enabled && c.gameObject.activeInHierarchy).ToArray(); } }
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		public float pixelWidth { get { return rect.width * Screen.width; } }
 		public float pixelHeight { get { return rect.height * Screen.height; } }
@@ -297,10 +234,5 @@ namespace UnityEngine
 			}
 		}
 	}
-	public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2 }
 
-	public static class QualitySettings
-	{
-		public static int antiAliasing, vSyncCount;
-	}
 }
