@@ -187,7 +187,7 @@ public class CJoySystem : MonoBehaviour
                 m_gJoyPoint.gameObject.transform.position = UICamera.currentCamera.ScreenToWorldPoint(m_targetPos);
                 //按钮死区 静止区域
                 float a = 0f;
-                Vector3 dir = CMathX.Direction(m_targetPos, m_sourcePos);
+                Vector3 dir = CMathX.Direction(m_sourcePos, m_targetPos);
                 if (offset > deadZoom)
                 {
                     //按钮回调 offset存储矢量值

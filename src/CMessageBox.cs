@@ -85,7 +85,7 @@ public class CMessageBox
 
     public static void show_error_box(string button, string goName, string methodName)
     {
-        show(DebugConsole.msg_error, button, goName, methodName);
+        show(GlobalLanguage.LAN_ERROR_Script_Exception, button, goName, methodName);
     }
 
     void open(string text, string button)

@@ -197,6 +197,7 @@ public class ToolsTests
 		main.AddComponent<CMainwork>().enabled = false;
 		Debug.LogException(new InvalidOperationException("boom"));
 		Assert.True(CMessageBox.getInstance().isShow);
+		Assert.Equal(GlobalLanguage.LAN_ERROR_Script_Exception, CMessageBox.getInstance().text);
 		Assert.Contains("Error: InvalidOperationException: boom", DebugConsole.msg_error);
 		UICamera.send(CMessageBox.getInstance().button, "OnClick");
 		Assert.False(CMessageBox.getInstance().isShow);

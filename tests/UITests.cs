@@ -338,7 +338,7 @@ public class UITests : IDisposable
 		Assert.Equal(UICamera.currentCamera.ScreenToWorldPoint(new Vector3(250, 100, 0)), go.transform.Find("point").position);
 		touch();
 		touch(TouchPhase.Began, 1000, 600);
-		Assert.Equal(new[] { "press", "move " + new Vector3(-1, -10, 0), "release", "down " + new Vector3(1000, 600, 0) }, events);
+		Assert.Equal(new[] { "press", "move " + new Vector3(1, -10, 0), "release", "down " + new Vector3(1000, 600, 0) }, events);
 		Assert.False(joy.IsPress);
 	}
 
