@@ -49,7 +49,7 @@ public static class Program
 		PlayerLoop.registerScene(1, buildGameScene);
 	}
 
-	static GameObject make(string name, Transform parent = null)
+	public static GameObject make(string name, Transform parent = null)
 	{
 		var go = new GameObject(name);
 		go.SetActive(false);
@@ -57,14 +57,14 @@ public static class Program
 		return go;
 	}
 
-	static T widget<T>(string name, Transform parent) where T : Component
+	public static T widget<T>(string name, Transform parent) where T : Component
 	{
 		GameObject go = make(name, parent);
 		go.SetActive(true);
 		return go.AddComponent<T>();
 	}
 
-	static GameObject uiRoot()
+	public static GameObject uiRoot()
 	{
 		GameObject root = make("UI Root");
 		root.AddComponent<UIPanel>();
@@ -79,7 +79,7 @@ public static class Program
 		return root;
 	}
 
-	static void camera()
+	public static void camera()
 	{
 		GameObject cam = make("Main Camera");
 		cam.tag = "MainCamera";
@@ -105,23 +105,6 @@ public static class Program
 		update.label_version = widget<UILabel>("label_version", ui);
 		update.label_info = widget<UILabel>("label_info", ui);
 		enter.SetActive(true);
-		view.SetActive(true);
-	}
-
-	/// <summary>Scene 0 as the per-asset update screen: CVersionManager (started by a double tap), CAssetUpdateManager
-	/// and UIDownLoadSlider.</summary>
-	public static void buildAssetUpdateScene()
-	{
-		camera();
-		Transform ui = uiRoot().transform;
-		GameObject view = make("VersionManager", ui);
-		CVersionManager version = view.AddComponent<CVersionManager>();
-		version.label = widget<UILabel>("label", ui);
-		version.label_info = widget<UILabel>("label_info", ui);
-		view.AddComponent<CAssetUpdateManager>();
-		UIDownLoadSlider sliders = view.AddComponent<UIDownLoadSlider>();
-		sliders.slider_uint = widget<UISlider>("slider_uint", ui);
-		sliders.slider_whole = widget<UISlider>("slider_whole", ui);
 		view.SetActive(true);
 	}
 
