@@ -15,7 +15,7 @@ public static class CMathX
 
     public static float DistanceSquare(Vector3 a, Vector3 b)
     {
-        return Vector3Dot(a - b, a - b);
+        return (a - b).sqrMagnitude;
     }
 
     public static float Vector3Dot(Vector3 a, Vector3 b)

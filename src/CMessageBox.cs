@@ -10,7 +10,6 @@ public class CMessageBox
     GameObject m_box;
     UILabel m_label;
     UILabel m_buttonLabel;
-    UIButton m_button;
     EventDelegate.Callback m_callback;
     string m_goName = string.Empty;
     string m_methodName = string.Empty;
@@ -47,24 +46,8 @@ public class CMessageBox
         button.name = "button";
         button.AddComponent<BoxCollider>();
         m_buttonLabel = NGUITools.AddChild(button, false).AddComponent<UILabel>();
-        m_button = button.AddComponent<UIButton>();
-        EventDelegate.Add(m_button.onClick, onButton);
+        EventDelegate.Add(button.AddComponent<UIButton>().onClick, onButton);
         m_box.SetActive(false);
-    }
-
-    public bool isShow
-    {
-        get { return m_box != null && m_box.activeSelf; }
-    }
-
-    public string text
-    {
-        get { return m_label == null ? string.Empty : m_label.text; }
-    }
-
-    public GameObject button
-    {
-        get { return m_button == null ? null : m_button.gameObject; }
     }
 
     public void showMessageBox(string text, string button, EventDelegate.Callback onClick)

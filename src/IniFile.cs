@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using System.IO;
 
 /// <summary>
-/// Settings in ini form: "[section]" lines, "key=value" lines and ";" or "#" comment lines. Keys
-/// before the first section go under the empty section name. Each open adds to what is held, a
-/// later file overriding the same keys.
+/// Settings in ini form: "[section]" lines and "key=value" lines; keys before the first section go
+/// under the empty section name. Each open adds to what is held, a later file overriding the same
+/// keys.
 /// </summary>
 public class IniFile
 {
@@ -32,14 +32,14 @@ public class IniFile
         while ((line = reader.ReadLine()) != null)
         {
             line = line.Trim();
+            int pos = line.IndexOf('=');
             if (line.StartsWith("[") && line.EndsWith("]"))
             {
                 section = line.Substring(1, line.Length - 2).Trim();
                 getSectionToWrite(section);
             }
-            else if (line.Length > 0 && line[0] != ';' && line[0] != '#' && line.IndexOf('=') > 0)
+            else if (pos > 0)
             {
-                int pos = line.IndexOf('=');
                 setString(section, line.Substring(0, pos).Trim(), line.Substring(pos + 1).Trim());
             }
         }
@@ -47,7 +47,7 @@ public class IniFile
 
     public void clean()
     {
-        m_dicSection = new Dictionary<string, Dictionary<string, string>>();
+        m_dicSection.Clear();
     }
 
     public string getString(string section, string key, string defaultValue = "")
@@ -80,29 +80,20 @@ public class IniFile
     }
 
     /// <summary>
-    /// Writes every section in the form open reads, the empty section first without a header.
+    /// Writes every section in the form open reads.
     /// </summary>
     public void save(string path)
     {
         using (StreamWriter writer = new StreamWriter(path))
         {
-            writeSection(writer, string.Empty);
-            foreach (string section in m_dicSection.Keys)
+            foreach (KeyValuePair<string, Dictionary<string, string>> section in m_dicSection)
             {
-                if (section != string.Empty)
+                writer.WriteLine("[" + section.Key + "]");
+                foreach (KeyValuePair<string, string> kvp in section.Value)
                 {
-                    writer.WriteLine("[" + section + "]");
-                    writeSection(writer, section);
+                    writer.WriteLine(kvp.Key + "=" + kvp.Value);
                 }
             }
-        }
-    }
-
-    private void writeSection(StreamWriter writer, string section)
-    {
-        foreach (KeyValuePair<string, string> kvp in getSection(section))
-        {
-            writer.WriteLine(kvp.Key + "=" + kvp.Value);
         }
     }
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -9,18 +8,12 @@ public class AvatarTests
 	const string NetLua = "local D = luanet.import_type('UnityEngine.Debug') function Execute_init() end "
 		+ "function Execute_eventDispatch(id, p) D.Log('net ' .. id .. ' ' .. (p ~= nil and p.Count ~= nil and tostring(p.Count) or '-')) end";
 
-	static void bundle(string dir, string name, string text)
-	{
-		Directory.CreateDirectory(dir);
-		File.WriteAllText(Path.Combine(dir, name + GlobalPath.Extension), text);
-	}
-
 	/// <summary>Writes the avatar, its texture package and its animation package.</summary>
 	static void bundles()
 	{
-		bundle(GlobalPath.PATH_TEX, "tex_knight", "tex_knight\n  +TexturePackage lstTexture=knight_red:4;knight_alpha:4;knight_blue:8\n");
-		bundle(GlobalPath.PATH_ANIM, "anim_knight", "anim_knight\n  +Animation clips=knight_idle:1;knight_run:0.5;knight_attack:0.5\n");
-		bundle(GlobalPath.PATH_AVATAR, "ava_knight", "ava_knight\n"
+		Engine.bundle("tex", "tex_knight", "tex_knight\n  +TexturePackage lstTexture=knight_red:4;knight_alpha:4;knight_blue:8\n");
+		Engine.bundle("anim", "anim_knight", "anim_knight\n  +Animation clips=knight_idle:1;knight_run:0.5;knight_attack:0.5\n");
+		Engine.bundle("ava", "ava_knight", "ava_knight\n"
 			+ "  +CAvatar avatarCapsule=capsuleType=ControllerCapsule|height=2|radius=0.4|boundRadius=1|center=0,1,0"
 			+ " avatarRender=m_isMultTexture=true|name_texPackage=tex_knight|name_texMap=knight_red"
 			+ " animationMotion=m_isUseAnimaPackage=true|name_animaPackage=anim_knight\n"
@@ -40,15 +33,6 @@ public class AvatarTests
 		foreach (string n in new[] { "knight_idle", "knight_run", "knight_attack" }) a.animationMotion.addAnimationNode(n).clipName = n;
 		a.animationMotion.getAnimation("knight_run").wrapMode = WrapMode.Loop;
 		return a.animationMotion;
-	}
-
-	static void near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual); }
-
-	static void startMainLua()
-	{
-		CMessageTranslator.getInstance().createLuaMsgDispatcher(CLuaMessageDispatch.getInstance());
-		CLuaMain.getInstance().setLua(File.ReadAllText(Path.Combine(Program.Root, "Lua/main.lua")));
-		CLuaMain.getInstance().start();
 	}
 
 	static void startNetLua()
@@ -177,7 +161,7 @@ public class AvatarTests
 	public void E3AnimationPlaysPausesStopsCallsBackAndSendsClipEventToMainLua()
 	{
 		Engine.reset();
-		startMainLua();
+		Engine.startMainLua();
 		CAvatar a = knight();
 		AvatarAnimation anim = nodes(a);
 		Engine.run(1);
@@ -239,16 +223,11 @@ public class AvatarTests
 		Assert.Null(anim.getAnimation("dle"));
 	}
 
-	/// <summary>Scene 1 with a net Lua that only logs (no server).</summary>
 	[Fact]
 	public void E4ManagerCreatesMovesAndRemovesThePlayerTickedByMainwork()
 	{
-		Engine.reset();
+		CMainwork work = Engine.boot();
 		bundles();
-		Program.buildGameScene();
-		CMainwork work = CMainwork.getInstance();
-		work.LuaNetTxt = new TextAsset(NetLua);
-		Assert.True(Engine.runUntil(() => Engine.log.Contains("main Lua Execute_init")));
 		CAvatarManager m = CAvatarManager.getInstance();
 		EVENT_ELEMENT create = e =>
 		{
@@ -272,7 +251,7 @@ public class AvatarTests
 		m.EventCall_CreatePlayer -= create;
 		m.setPlayer(null);
 		CMessageTranslator.getInstance().passToNet("DONE", null);
-		Assert.True(Engine.runUntil(() => Engine.log.Contains("net DONE -")));
+		Assert.True(Engine.runUntil(() => Engine.log.Contains("net DONE nil")));
 		work.release();
 	}
 
@@ -387,9 +366,9 @@ public class AvatarTests
 		CBattleGrid grid = CBattleGrid.getInstance();
 		grid.loadGridInScene(scene);
 		grid.moveToLocalGrid(new Vector3(12, 0, 0));
-		near(new Vector3(8.5f, 0, 1.8f), grid.getAPos(0));
-		near(new Vector3(11.3f, 0, 3.3f), grid.getAPos(1, 2));
-		near(new Vector3(11.3f, 0, -3.3f), grid.getBPos(5));
+		Engine.near(new Vector3(8.5f, 0, 1.8f), grid.getAPos(0));
+		Engine.near(new Vector3(11.3f, 0, 3.3f), grid.getAPos(1, 2));
+		Engine.near(new Vector3(11.3f, 0, -3.3f), grid.getBPos(5));
 		Assert.Equal(180f, grid.EularA.y, 1);
 	}
 }

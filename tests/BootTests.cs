@@ -3,11 +3,9 @@ using Xunit;
 
 public class BootTests
 {
-	const string Lua = "local Debug = luanet.import_type('UnityEngine.Debug')\nfunction Execute_init() end\n" +
-		"function Execute_eventDispatch(id, p) Debug.Log(WHO .. ' ' .. id .. ' ' .. tostring(p)) end\n";
-
 	/// <summary>Scene 1 as the start builds it, after the update screen read the settings and left its start view.</summary>
-	static void boot()
+	[Fact]
+	public void SceneOneBootsBothLuaStatesAndClosesTheStartView()
 	{
 		Engine.reset();
 		Engine.settings();
@@ -15,12 +13,6 @@ public class BootTests
 		start.AddComponent<CGameUIStartView>();
 		Object.DontDestroyOnLoad(start);
 		PlayerLoop.loadScene(1);
-	}
-
-	[Fact]
-	public void SceneOneBootsBothLuaStatesAndClosesTheStartView()
-	{
-		boot();
 		Assert.True(Engine.runUntil(() => CGameUIStartView.getInstance() == null));
 		string log = Engine.log;
 		Assert.Contains("net Lua Execute_init 127.0.0.1:27015", log);
@@ -33,11 +25,7 @@ public class BootTests
 	[Fact]
 	public void MessagesReachTheMainLuaQueuedOrDirectAndTheNetLuaOnItsThread()
 	{
-		boot();
-		CMainwork work = GameObject.Find("CMainwork").GetComponent<CMainwork>();
-		work.LuaMainTxt = new TextAsset("WHO = 'main'\n" + Lua);
-		work.LuaNetTxt = new TextAsset("WHO = 'net'\n" + Lua + "function Execute_protocol() end\nfunction Execute_heartbeat() end\n");
-		Assert.True(Engine.runUntil(() => Engine.log.Contains("main MAIN_START")));
+		CMainwork work = Engine.boot();
 		CMessageTranslator msg = CMessageTranslator.getInstance();
 		msg.passToMain("QUEUED", "1");
 		msg.passToMainDirect("DIRECT", "2");

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -48,19 +47,15 @@ efx_shake
 ";
 
 	/// <summary>Fresh world with a main camera and the bundles; the static bundle and object pools are emptied
-	/// through their managers, the input cleared.</summary>
+	/// through their managers.</summary>
 	static void reset()
 	{
 		CAssetBundleManager.getInstance().release();
 		CResourcePool.getInstance().release();
 		Engine.reset();
-		write("efx/efx", Efx);
-		write("anim/anim_camera", "anim_camera\n  +Animation playAutomatically=false clips=camera_in:1.5\n");
-		write("wav/wav_hit", "wav_hit\n  +AudioSource clip=hit:0.5\n  +SoundPlayer\n");
-		Input.touches = new Touch[0];
-		Input.axes.Clear();
-		Input.mouseButtons = new bool[3];
-		InputMotion.IsActive = true;
+		Engine.bundle("efx", "efx", Efx);
+		Engine.bundle("anim", "anim_camera", "anim_camera\n  +Animation playAutomatically=false clips=camera_in:1.5\n");
+		Engine.bundle("wav", "wav_hit", "wav_hit\n  +AudioSource clip=hit:0.5\n  +SoundPlayer\n");
 		Graphics.lastMaterial = null;
 		GameObject cam = new GameObject("Main Camera");
 		cam.SetActive(false);
@@ -69,25 +64,8 @@ efx_shake
 		cam.SetActive(true);
 	}
 
-	static void write(string name, string text)
-	{
-		string path = Path.Combine(Engine.Persistent, "AssetBundles", name + ".asset");
-		Directory.CreateDirectory(Path.GetDirectoryName(path));
-		File.WriteAllText(path, text);
-	}
-
 	/// <summary>Frames of 1/8 s, so effect rates land on exact values.</summary>
 	static void step(int n) { for (int i = 0; i < n; i++) PlayerLoop.step(0.125f); }
-
-	static void near(Vector3 expected, Vector3 actual, float tol = 1e-3f)
-	{
-		Assert.True((expected - actual).magnitude < tol, "expected " + expected + " got " + actual);
-	}
-
-	static void near(float expected, float actual, float tol = 1e-3f)
-	{
-		Assert.True(Mathf.Abs(expected - actual) < tol, "expected " + expected + " got " + actual);
-	}
 
 	static Transform cam { get { return Camera.main.transform; } }
 
@@ -99,25 +77,25 @@ efx_shake
 		TCameraController tc = TCameraController.getInstance();
 		tc.setTargetLookAround(target);
 		step(1);
-		near(Quaternion.Euler(-45, 180, 0) * Vector3.forward * 9, cam.position);
-		near(Vector3.zero, cam.position + cam.forward * 9);
+		Engine.near(Quaternion.Euler(-45, 180, 0) * Vector3.forward * 9, cam.position);
+		Engine.near(Vector3.zero, cam.position + cam.forward * 9);
 		Input.touches = new[] { new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(20, 10) } };
 		step(1);
-		near(Quaternion.Euler(-38, 185, 0) * Vector3.forward * 9, cam.position);
+		Engine.near(Quaternion.Euler(-38, 185, 0) * Vector3.forward * 9, cam.position);
 		Input.touches = new[] { new Touch { phase = TouchPhase.Moved, position = new Vector2(100, 100), deltaPosition = new Vector2(-10, 0) },
 			new Touch { phase = TouchPhase.Moved, position = new Vector2(200, 100), deltaPosition = new Vector2(10, 0) } };
 		step(1);
 		Input.touches = new Touch[0];
 		Assert.Equal(7, tc.distance, 3);
-		near(Quaternion.Euler(-31.5f, 185, 0) * Vector3.forward * 7, cam.position);
+		Engine.near(Quaternion.Euler(-31.5f, 185, 0) * Vector3.forward * 7, cam.position);
 
 		int reached = 0;
 		tc.setToTramsform(new Vector3(4, 3, -6), new Vector3(20, 30, 0), 0.1f, e => reached++);
 		step(1);
 		Assert.Equal(0, reached);
 		Assert.True(Engine.runUntil(() => reached == 1));
-		near(new Vector3(4, 3, -6), cam.position);
-		near(Quaternion.Euler(20, 30, 0) * Vector3.forward, cam.forward);
+		Engine.near(new Vector3(4, 3, -6), cam.position);
+		Engine.near(Quaternion.Euler(20, 30, 0) * Vector3.forward, cam.forward);
 
 		var a = new GameObject("a");
 		var b = new GameObject("b");
@@ -126,8 +104,8 @@ efx_shake
 		CCameraMotion.getInstance().setViewBetween(a, b, 3, 2, 0.15f);
 		Assert.True(Engine.runUntil(() => tc.IsReach));
 		Engine.run(1);
-		near(new Vector3(0, 2, -3), cam.position);
-		near(new Vector3(0, -2, 3).normalized, cam.forward);
+		Engine.near(new Vector3(0, 2, -3), cam.position);
+		Engine.near(new Vector3(0, -2, 3).normalized, cam.forward);
 		tc.setFOV(40);
 		Assert.Equal(40, Camera.main.fieldOfView);
 	}
@@ -143,18 +121,18 @@ efx_shake
 		hero.transform.position = new Vector3(1, 0, 0);
 		step(1);
 		float h = 3 * Mathf.Sin(45 * Mathf.Deg2Rad);
-		near(new Vector3(1, h, -h), cam.position);
+		Engine.near(new Vector3(1, h, -h), cam.position);
 		cc.SetEffectShake();
 		step(1);
 		Assert.True(cc.IsShake);
-		near(new Vector3(1, 0, -h), new Vector3(cam.position.x, 0, cam.position.z));
+		Engine.near(new Vector3(1, 0, -h), new Vector3(cam.position.x, 0, cam.position.z));
 		Assert.InRange(cam.position.y, h - cc.shake_rate, h + cc.shake_rate);
 		step(2);
 		Assert.False(cc.IsShake);
-		near(new Vector3(1, h, -h), cam.position);
+		Engine.near(new Vector3(1, h, -h), cam.position);
 		cc.SetToTramsform(new Vector3(0, 5, -5), new Vector3(30, 0, 0), CameraController.MoveType.SMOOTH);
 		Assert.True(Engine.runUntil(() => cc.IsSmoothReach));
-		near(new Vector3(0, 5, -5), cam.position);
+		Engine.near(new Vector3(0, 5, -5), cam.position);
 	}
 
 	[Fact]
@@ -165,7 +143,7 @@ efx_shake
 		target.transform.position = Vector3.up;
 		Camera.main.gameObject.AddComponent<TargetCamera>().TargetLookAt = target;
 		Engine.run(90);
-		near(Vector3.up + Quaternion.Euler(10, 0, 0) * new Vector3(0, 0, -5), cam.position);
+		Engine.near(Vector3.up + Quaternion.Euler(10, 0, 0) * new Vector3(0, 0, -5), cam.position);
 		Input.mouseButtons[0] = true;
 		Input.axes["Mouse X"] = 1;
 		Engine.run(18);
@@ -174,8 +152,8 @@ efx_shake
 		Engine.run(1);
 		Input.axes.Clear();
 		Engine.run(90);
-		near(Vector3.up + Quaternion.Euler(10, 90, 0) * new Vector3(0, 0, -4), cam.position);
-		near(Vector3.up, cam.position + cam.forward * 4);
+		Engine.near(Vector3.up + Quaternion.Euler(10, 90, 0) * new Vector3(0, 0, -4), cam.position);
+		Engine.near(Vector3.up, cam.position + cam.forward * 4);
 	}
 
 	[Fact]
@@ -187,27 +165,27 @@ efx_shake
 		tc.setToTramsform(new Vector3(0, 2, -8), Vector3.zero, 0);
 		cm.setShakeMotion("0.2;0.02;0.02");
 		Engine.run(1);
-		near(0.18f, tc.posOffset.y);
-		near(2.18f, cam.position.y);
+		Engine.near(0.18f, tc.posOffset.y);
+		Engine.near(2.18f, cam.position.y);
 		Engine.run(1);
-		near(-0.16f, tc.posOffset.y);
+		Engine.near(-0.16f, tc.posOffset.y);
 		Engine.run(15);
 		Assert.Equal(Vector3.zero, tc.posOffset);
-		near(new Vector3(0, 2, -8), cam.position);
+		Engine.near(new Vector3(0, 2, -8), cam.position);
 
 		int back = 0;
 		cm.playCameraAnimation("camera_in", new Vector3(5, 1, 0), new Vector3(0, 90, 0), 0.25f, false, e => back++);
 		Engine.run(2);
 		Assert.True(cm.IsAnimation);
-		near(new Vector3(5, 1, 0), cam.position);
-		near(Vector3.left, cam.forward);
+		Engine.near(new Vector3(5, 1, 0), cam.position);
+		Engine.near(Vector3.left, cam.forward);
 		Engine.run(60);
 		Assert.True(cm.IsAnimation);
 		Assert.True(Engine.runUntil(() => back == 1));
 		Assert.False(cm.IsAnimation);
 		Engine.run(1);
-		near(new Vector3(0, 2, -8), cam.position);
-		near(Vector3.forward, cam.forward);
+		Engine.near(new Vector3(0, 2, -8), cam.position);
+		Engine.near(Vector3.forward, cam.forward);
 	}
 
 	[Fact]
@@ -217,16 +195,14 @@ efx_shake
 		TCameraController tc = TCameraController.getInstance();
 		CEfxManager.getInstance().createAndPlay("efx_shake", Vector3.zero, Vector3.zero);
 		step(2);
-		near(0.18f, tc.posOffset.y);
-		step(1);
-		near(-0.16f, tc.posOffset.y);
-		step(4);
+		Engine.near(0.18f, tc.posOffset.y);
+		step(5);
 		Assert.Equal(0, tc.posOffset.y);
 		CEfxManager.getInstance().createAndPlay("efx_cam", new Vector3(0, 4, -4), Vector3.zero);
 		step(2);
 		Assert.True(CCameraMotion.getInstance().IsAnimation);
-		near(new Vector3(0, 4, -4), tc.transform.position);
-		near(Vector3.back, tc.transform.forward);
+		Engine.near(new Vector3(0, 4, -4), tc.transform.position);
+		Engine.near(Vector3.back, tc.transform.forward);
 		step(15);
 		Assert.False(CCameraMotion.getInstance().IsAnimation);
 	}
@@ -239,7 +215,7 @@ efx_shake
 		bool done = false;
 		FXController a = m.createAndPlay("efx_a", new Vector3(1, 2, 3), Vector3.zero, 1f, e => done = true);
 		Assert.Equal("efx_a", a.name);
-		near(new Vector3(1, 2, 3), a.transform.position);
+		Engine.near(new Vector3(1, 2, 3), a.transform.position);
 		step(4);
 		Assert.False(done);
 		Assert.True(a.IsPlay);
@@ -253,13 +229,13 @@ efx_shake
 		m.batchCreateAndPlay("efx_a;efx_b", Vector3.up, Vector3.zero);
 		FXController b = GameObject.Find("efx_b").GetComponent<FXController>();
 		Assert.True(a.IsPlay && b.IsPlay);
-		near(Vector3.up, a.transform.position);
+		Engine.near(Vector3.up, a.transform.position);
 		m.addToExcuteList("efx_b", Vector3.right, Vector3.zero);
 		step(2);
-		Assert.Single(Object.FindObjectsOfType(typeof(FXController)).Cast<FXController>().Where(o => o.name == "efx_b"));
+		Assert.Single(Object.FindObjectsOfType(typeof(FXController)).Cast<FXController>(), o => o.name == "efx_b");
 		step(1);
 		FXController b2 = Object.FindObjectsOfType(typeof(FXController)).Cast<FXController>().Single(o => o.name == "efx_b" && o != b);
-		near(Vector3.right, b2.transform.position);
+		Engine.near(Vector3.right, b2.transform.position);
 
 		m.addToActiveList(a);
 		m.addToActiveList(b);
@@ -298,23 +274,23 @@ efx_shake
 		step(2);
 		Assert.False(s.gameObject.activeSelf);
 		Assert.True(p.gameObject.activeSelf);
-		near(22.5f, r.transform.eulerAngles.y);
+		Engine.near(22.5f, r.transform.eulerAngles.y);
 		step(1);
 		Assert.Equal(Vector3.zero, s.transform.localScale);
-		near(0.5f, p.transform.localPosition.x);
-		near(45, r.transform.eulerAngles.y);
+		Engine.near(0.5f, p.transform.localPosition.x);
+		Engine.near(45, r.transform.eulerAngles.y);
 		step(2);
-		near(0.5f, s.transform.localScale.x);
-		near(1, p.transform.localPosition.x);
+		Engine.near(0.5f, s.transform.localScale.x);
+		Engine.near(1, p.transform.localPosition.x);
 		step(1);
-		near(1, p.transform.localPosition.x);
+		Engine.near(1, p.transform.localPosition.x);
 		step(1);
 		Assert.Equal(0, p.transform.localPosition.x);
 		Assert.True(s.IsPlay);
 		step(1);
 		Assert.False(s.IsPlay);
 		Assert.Equal(Vector3.one, s.transform.localScale);
-		near(0.5f, p.transform.localPosition.x);
+		Engine.near(0.5f, p.transform.localPosition.x);
 		Assert.True(p.IsPlay);
 	}
 
@@ -339,9 +315,9 @@ efx_shake
 		MeshRenderer screen = CScreenMasker.getInstance().getEfxScreen();
 		Assert.True(screen.enabled);
 		Assert.Equal(new Color(0.75f, 0, 0.25f, 1), mat.GetColor("_Color"));
-		near(0.75f, mat.GetColor("_TintColor").a);
+		Engine.near(0.75f, mat.GetColor("_TintColor").a);
 		Assert.Equal(new Vector2(0.25f, 0.5f), mat.mainTextureOffset);
-		near(0.75f, mat.GetFloat("_Cutoff"));
+		Engine.near(0.75f, mat.GetFloat("_Cutoff"));
 		Assert.Equal(new Color(0.25f, 0.25f, 0, 1), screen.material.GetColor("_Color"));
 		Assert.Equal(new Vector2(0.5f, 0), screen.material.mainTextureOffset);
 		step(7);
@@ -367,24 +343,24 @@ efx_shake
 		fx.play(Vector3.zero, Vector3.zero);
 		step(5);
 		LineRenderer beam = chain.GetComponent<LineRenderer>(), line = arc.GetComponent<LineRenderer>();
-		near(new Vector3(0, 0, 4), beam.positions[1]);
+		Engine.near(new Vector3(0, 0, 4), beam.positions[1]);
 		Assert.Equal(new Vector2(2, 1), beam.material.mainTextureScale);
 		Assert.Equal(5, line.positions.Length);
-		near(new Vector3(2, 1, 0), line.positions[2]);
-		near(to.transform.position, line.positions[4]);
+		Engine.near(new Vector3(2, 1, 0), line.positions[2]);
+		Engine.near(to.transform.position, line.positions[4]);
 		to.transform.position = new Vector3(6, 0, 0);
 		step(1);
-		near(new Vector3(3, 1, 0), line.positions[2]);
+		Engine.near(new Vector3(3, 1, 0), line.positions[2]);
 		Assert.Null(GameObject.Find("efx_b"));
 		step(4);
-		near(new Vector3(0, 0, 8), GameObject.Find("efx_b").transform.position);
+		Engine.near(new Vector3(0, 0, 8), GameObject.Find("efx_b").transform.position);
 	}
 
 	[Fact]
 	public void OtherPiecesPlayAnimationCallLuaPlaySoundSpawnEffectsAndEmitAfterTheirDelay()
 	{
 		reset();
-		CLuaMain.getInstance().start(File.ReadAllText(Path.Combine(Program.Root, "Lua/main.lua")));
+		Engine.startMainLua();
 		FXController fx = CEfxManager.getInstance().createAndPlay("efx_misc", Vector3.zero, Vector3.zero, 2f);
 		ParticleSystem ps = fx.GetComponentsInChildren<ParticleSystem>(true)[0];
 		Assert.False(ps.gameObject.activeSelf);
@@ -392,8 +368,8 @@ efx_shake
 		step(1);
 		Assert.True(fx.GetComponent<Animation>().IsPlaying("spin"));
 		Assert.Contains("main Lua Execute_eventDispatch EFX_HIT 7", Engine.log);
-		near(Vector3.right, GameObject.Find("efx_a").transform.position);
-		near(Vector3.right, GameObject.Find("efx_b").transform.position);
+		Engine.near(Vector3.right, GameObject.Find("efx_a").transform.position);
+		Engine.near(Vector3.right, GameObject.Find("efx_b").transform.position);
 		step(1);
 		Assert.False(ps.gameObject.activeSelf || ps.enableEmission);
 		step(1);
@@ -472,21 +448,21 @@ efx_shake
 		im.activeBloom(true);
 		step(1);
 		Assert.Equal("Hidden/Bloom", Graphics.lastMaterial.shader.name);
-		near(0.6f, Graphics.lastMaterial.GetFloat("_Parameter"));
+		Engine.near(0.6f, Graphics.lastMaterial.GetFloat("_Parameter"));
 		int done = 0;
 		im.tweenBloom(0, 1, 0.5f, 0, e => done++);
 		step(2);
-		near(0.5f, Graphics.lastMaterial.GetFloat("_Parameter"));
+		Engine.near(0.5f, Graphics.lastMaterial.GetFloat("_Parameter"));
 		step(2);
 		Assert.Equal(1, done);
-		near(0, Graphics.lastMaterial.GetFloat("_Parameter"));
+		Engine.near(0, Graphics.lastMaterial.GetFloat("_Parameter"));
 		im.activeBloom(false);
 
 		im.tweenVortex(0, 90, 0.5f, e => done++);
 		Assert.True(vortex.enabled);
 		step(2);
 		Assert.Equal("Hidden/Twist", Graphics.lastMaterial.shader.name);
-		near(45 * Mathf.Deg2Rad, Graphics.lastMaterial.GetFloat("_Angle"));
+		Engine.near(45 * Mathf.Deg2Rad, Graphics.lastMaterial.GetFloat("_Angle"));
 		step(2);
 		Assert.Equal(2, done);
 		Assert.False(vortex.enabled);
@@ -503,7 +479,7 @@ efx_shake
 		Assert.Same(Camera.main.gameObject, fx.gameObject);
 		step(1);
 		Assert.Equal("Hidden/MobileBloom", Graphics.lastMaterial.shader.name);
-		near(0.55f, Graphics.lastMaterial.GetFloat("_Parameter"));
+		Engine.near(0.55f, Graphics.lastMaterial.GetFloat("_Parameter"));
 		Assert.Equal(Screen.width / 8, ((RenderTexture)Graphics.lastMaterial.GetTexture("_Bloom")).width);
 		fx.IsActice = false;
 		Graphics.lastMaterial = null;
@@ -529,7 +505,7 @@ efx_shake
 		face.SetActive(false);
 		face.AddComponent<TEfx_FaceCamera>();
 		face.SetActive(true);
-		near(cam.forward, face.transform.forward);
+		Engine.near(cam.forward, face.transform.forward);
 
 		var timed = new GameObject("timed");
 		timed.AddComponent<SampleDestory>().duration = 0.25f;

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -12,20 +11,17 @@ using Xunit;
 /// <summary>The game server stand-in (stubs/GameServer/server.py) on a free port of 127.0.0.1 for the class.</summary>
 public class GameServer : IDisposable
 {
-	public readonly int Port = NetworkTests.freePort();
+	public readonly int Port = Engine.freePort();
 	readonly Process m_proc;
 	readonly StringBuilder m_out = new StringBuilder();
 
 	public GameServer()
 	{
-		string repo = Path.GetDirectoryName(Path.GetDirectoryName(source()));
-		m_proc = Process.Start(new ProcessStartInfo("python3", "-u " + Path.Combine(repo, "stubs/GameServer/server.py") + " " + Port) { UseShellExecute = false, RedirectStandardOutput = true });
+		m_proc = Process.Start(new ProcessStartInfo("python3", "-u " + Path.Combine(Engine.Repo, "stubs/GameServer/server.py") + " " + Port) { UseShellExecute = false, RedirectStandardOutput = true });
 		m_proc.OutputDataReceived += (s, e) => { lock (m_out) m_out.AppendLine(e.Data); };
 		m_proc.BeginOutputReadLine();
 		SpinWait.SpinUntil(() => log.Contains("game server on"), 5000);
 	}
-
-	static string source([CallerFilePath] string path = "") { return path; }
 
 	public string log { get { lock (m_out) return m_out.ToString(); } }
 
@@ -38,15 +34,6 @@ public class NetworkTests : IClassFixture<GameServer>
 	const string MAIN = "main Lua Execute_eventDispatch ";
 
 	public NetworkTests(GameServer server) { m_server = server; }
-
-	public static int freePort()
-	{
-		var l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
-		return port;
-	}
 
 	/// <summary>Boots scene 1 (CMainwork starts CNetworkMonitor with the net Lua) with the selected settings section
 	/// pointed at ip:port, and waits for the net Lua's connect callback to reach the main Lua.</summary>
@@ -95,7 +82,7 @@ public class NetworkTests : IClassFixture<GameServer>
 	[Fact]
 	public void ConnectToAClosedPortOrAnUnresolvableHostFailsOnce()
 	{
-		boot("127.0.0.1", freePort());
+		boot("127.0.0.1", Engine.freePort());
 		int fails = 0;
 		// A 64-letter label is no valid DNS name: the resolver refuses it without asking any name server.
 		CNetworkMonitor.getInstance().addSocketConnect(new string('a', 64) + ".invalid", 80, e => Interlocked.Increment(ref fails));

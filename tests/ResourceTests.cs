@@ -1,18 +1,10 @@
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 /// <summary>Jobs H1-H3 on bundles written here (plain-text prefabs under persistent/AssetBundles).</summary>
 public class ResourceTests
 {
-	static void bundle(string dir, string name, string text)
-	{
-		string path = Path.Combine(Engine.Persistent, "AssetBundles", dir, name + ".asset");
-		Directory.CreateDirectory(Path.GetDirectoryName(path));
-		File.WriteAllText(path, text);
-	}
-
 	/// <summary>The bundle and object pools are static: empty them through the managers' release, then a fresh world.</summary>
 	static CResourceManager reset()
 	{
@@ -28,8 +20,8 @@ public class ResourceTests
 		var rm = reset();
 		var names = new Dictionary<string, string> { { "ava_a", "ava" }, { "obj_a", "obj" }, { "sce_a", "sce" }, { "tex_a", "tex" },
 			{ "wav_a", "wav" }, { "sky_a", "sky" }, { "cfg_a", "cfg" }, { "ui_a", "ui" }, { "anim_a", "anim" }, { "res_a", "" }, { "plain", "" } };
-		foreach (var kv in names) bundle(kv.Value, kv.Key, kv.Key + "\n");
-		bundle("efx", "efx", "efx_fire\nefx_ice\n");
+		foreach (var kv in names) Engine.bundle(kv.Value, kv.Key, kv.Key + "\n");
+		Engine.bundle("efx", "efx", "efx_fire\nefx_ice\n");
 		foreach (string name in new List<string>(names.Keys) { "efx_fire", "efx_ice" })
 		{
 			var go = (GameObject)rm.load(name);
@@ -45,7 +37,7 @@ public class ResourceTests
 	public void MissingBundleGivesTheResourcesPlaceholder()
 	{
 		var rm = reset();
-		bundle("efx", "efx", "efx_fire\n");
+		Engine.bundle("efx", "efx", "efx_fire\n");
 		var ava = (GameObject)rm.load("ava_gone");
 		Assert.Equal("null", ava.GetComponent<CAvatar>().cfg_name);
 		Assert.NotNull(((GameObject)rm.load("efx_gone")).GetComponent<FXController>());
@@ -59,7 +51,7 @@ public class ResourceTests
 	{
 		var rm = reset();
 		var abm = CAssetBundleManager.getInstance();
-		foreach (string n in new[] { "obj_q1", "obj_q2" }) bundle("obj", n, n + "\n");
+		foreach (string n in new[] { "obj_q1", "obj_q2" }) Engine.bundle("obj", n, n + "\n");
 		var got = new List<string>();
 		var progress = new List<float>();
 		bool end = false;
@@ -79,7 +71,7 @@ public class ResourceTests
 	public void TexturePackageGivesItsTextureByName()
 	{
 		var rm = reset();
-		bundle("tex", "tex_pack", "tex_pack\n  +TexturePackage lstTexture=tex_stone:64;tex_grass:32\n");
+		Engine.bundle("tex", "tex_pack", "tex_pack\n  +TexturePackage lstTexture=tex_stone:64;tex_grass:32\n");
 		Assert.Equal(32, rm.getPackageTexture("tex_pack", "tex_grass").width);
 		Assert.Null(rm.getPackageTexture("tex_pack", "tex_sand"));
 		Assert.Equal(2, rm.getPackage<TexturePackage>("tex_pack").lstTexture.Length);
@@ -90,8 +82,8 @@ public class ResourceTests
 	{
 		var rm = reset();
 		var abm = CAssetBundleManager.getInstance();
-		bundle("obj", "obj_buf", "obj_buf\n");
-		bundle("tex", "tex_keep", "tex_keep\n  +TexturePackage\n");
+		Engine.bundle("obj", "obj_buf", "obj_buf\n");
+		Engine.bundle("tex", "tex_keep", "tex_keep\n  +TexturePackage\n");
 		var go = (GameObject)rm.load("obj_buf");
 		rm.getPackage<TexturePackage>("tex_keep");
 		Engine.run(250);
@@ -108,7 +100,7 @@ public class ResourceTests
 	public void RecoveredObjectComesBackFromThePool()
 	{
 		var rm = reset();
-		bundle("obj", "obj_p", "obj_p\n");
+		Engine.bundle("obj", "obj_p", "obj_p\n");
 		var go = (GameObject)rm.load("obj_p");
 		go.transform.parent = new GameObject("holder").transform;
 		rm.recoverObject(go);
@@ -170,8 +162,8 @@ public class ResourceTests
 	public void SoundsPlayWithVolumesStopAndIdleOnesAreFreed()
 	{
 		reset();
-		bundle("wav", "wav_hit", "wav_hit\n  +AudioSource clip=hit:0.5\n  +SoundPlayer\n");
-		bundle("wav", "wav_bgm", "wav_bgm\n  +AudioSource clip=bgm:3\n  +SoundPlayer playerMode=LOOP\n");
+		Engine.bundle("wav", "wav_hit", "wav_hit\n  +AudioSource clip=hit:0.5\n  +SoundPlayer\n");
+		Engine.bundle("wav", "wav_bgm", "wav_bgm\n  +AudioSource clip=bgm:3\n  +SoundPlayer playerMode=LOOP\n");
 		var sm = CSoundsManager.getInstance();
 		sm.setVolume(1);
 		var efx = new GameObject("efx_sound").AddComponent<Efx_SoundPlayer>();
@@ -226,8 +218,8 @@ public class ResourceTests
 	public void ViewManagerLoadsAPieceInViewAndReleasesItOutOfView()
 	{
 		reset();
-		bundle("obj", "obj_tree", "obj_tree\n");
-		bundle("cfg", "cfg_view", "cfg_view\n  +VODataBase viewObject_list=objectName=obj_tree|vp_center=0,0,10|vp_left=-1,0,10|vp_right=1,0,10"
+		Engine.bundle("obj", "obj_tree", "obj_tree\n");
+		Engine.bundle("cfg", "cfg_view", "cfg_view\n  +VODataBase viewObject_list=objectName=obj_tree|vp_center=0,0,10|vp_left=-1,0,10|vp_right=1,0,10"
 			+ "|vp_up=1,0,9|vp_down=-1,0,11|vp_position=0,0,10|vp_euler=0,90,0|vp_scale=2,2,2\n");
 		var cam = new GameObject("Main Camera") { tag = "MainCamera" };
 		cam.AddComponent<Camera>();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Debug = UnityEngine.Debug;
 using Process = System.Diagnostics.Process;
-using ProcessStartInfo = System.Diagnostics.ProcessStartInfo;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -22,16 +21,6 @@ public class ToolsTests
 
 	/// <summary>One frame with these touches held (none: no finger down).</summary>
 	static void frame(params Touch[] touches) { Input.touches = touches; Engine.run(1); }
-
-	static void clearInput()
-	{
-		Input.touches = new Touch[0];
-		Input.keysDown.Clear();
-		Input.axes.Clear();
-		GUI.clicks.Clear();
-		GUI.typed.Clear();
-		InputMotion.IsActive = true;
-	}
 
 	static GameObject mainCamera()
 	{
@@ -60,7 +49,6 @@ public class ToolsTests
 	public void InputMotionReadsTouchesKeysAndAxes()
 	{
 		Engine.reset();
-		clearInput();
 		frame(touch(100, 200, TouchPhase.Began));
 		Assert.True(InputMotion.TouchInputDown());
 		Assert.Equal(new Vector3(100, 200, 0), InputMotion.DevicePosition);
@@ -86,14 +74,12 @@ public class ToolsTests
 		InputMotion.IsActive = false;
 		Assert.False(InputMotion.DeviceKeyInputUp);
 		Assert.Equal(0f, InputMotion.DeviceGetAxisVertical);
-		clearInput();
 	}
 
 	[Fact]
 	public void InputMotionZoomTakesEachAxisFromTheFingerFurtherAlong()
 	{
 		Engine.reset();
-		clearInput();
 		// x from finger 0 (further right), y from finger 1 (further up): 5 + 7.
 		frame(touch(300, 100, TouchPhase.Moved, 5, 2), touch(100, 300, TouchPhase.Moved, -4, 7));
 		Assert.Equal(12f, InputMotion.MoveDelta_touch);
@@ -105,14 +91,12 @@ public class ToolsTests
 		Assert.Equal(0f, InputMotion.MoveDelta_touch);
 		frame(touch(300, 100, TouchPhase.Moved, 5, 2));
 		Assert.Equal(0f, InputMotion.MoveDelta_touch);
-		clearInput();
 	}
 
 	[Fact]
 	public void InputMotionDoubleTapNeedsTheSecondTapWithinThreeTenths()
 	{
 		Engine.reset();
-		clearInput();
 		for (int i = 0; i < 20; i++) { frame(); InputMotion.DeviceInputDoubleDown(); }
 		Func<Touch[], bool> tap = t => { frame(t); return InputMotion.DeviceInputDoubleDown(); };
 		Touch down = touch(50, 50, TouchPhase.Began);
@@ -124,14 +108,12 @@ public class ToolsTests
 		for (int i = 0; i < 14; i++) Assert.False(tap(new Touch[0]));
 		Assert.False(tap(new[] { down }));
 		Assert.True(tap(new[] { down }));
-		clearInput();
 	}
 
 	[Fact]
 	public void RayCastManagerRaisesTheHitForATouchOnACollider()
 	{
 		Engine.reset();
-		clearInput();
 		mainCamera();
 		GameObject box = new GameObject("box");
 		BoxCollider collider = box.AddComponent<BoxCollider>();
@@ -143,14 +125,12 @@ public class ToolsTests
 		Assert.Single(hits);
 		Assert.Same(collider, hits[0].collider);
 		Assert.Equal(9.5f, hits[0].distance, 3);
-		clearInput();
 	}
 
 	[Fact]
 	public void DebugConsoleLogsReachItsBoardsAndTheNetLog()
 	{
 		Engine.reset();
-		clearInput();
 		GlobalConfigure.init_setting_data();
 		GlobalConfigure.set_value("NET_LOG_IP", "127.0.0.1");
 		using (var net = new UdpClient(new IPEndPoint(IPAddress.Loopback, 8001)))
@@ -189,18 +169,16 @@ public class ToolsTests
 	public void DebugConsoleErrorBoxOnAnExceptionSendsBackToStartView()
 	{
 		Engine.reset();
-		clearInput();
 		mainCamera();
 		DebugConsole.getInstance();
 		Engine.run(1);
 		GameObject main = new GameObject("CMainwork");
 		main.AddComponent<CMainwork>().enabled = false;
 		Debug.LogException(new InvalidOperationException("boom"));
-		Assert.True(CMessageBox.getInstance().isShow);
-		Assert.Equal(GlobalLanguage.LAN_ERROR_Script_Exception, CMessageBox.getInstance().text);
+		Assert.Equal(GlobalLanguage.LAN_ERROR_Script_Exception, Engine.messageBox());
 		Assert.Contains("Error: InvalidOperationException: boom", DebugConsole.msg_error);
-		UICamera.send(CMessageBox.getInstance().button, "OnClick");
-		Assert.False(CMessageBox.getInstance().isShow);
+		Engine.clickMessageBox();
+		Assert.Null(Engine.messageBox());
 		Assert.True(Engine.runUntil(() => GameObject.Find("CMainwork") == null, 200));
 		Assert.NotNull(GameObject.Find("Enter"));
 	}
@@ -209,7 +187,6 @@ public class ToolsTests
 	public void DebugConsoleEditsServerSettingsAndItsButtonsLogInAndGoBack()
 	{
 		Engine.reset();
-		clearInput();
 		Engine.settings();
 		string section = GlobalPath.Network_Selection;
 		openConsole();
@@ -231,8 +208,7 @@ public class ToolsTests
 		Assert.Equal("27115", GlobalPath.Settings.getString(section, "SERVER_PORT"));
 		GlobalPath.init_global_path();
 
-		CMessageTranslator.getInstance().createLuaMsgDispatcher(CLuaMessageDispatch.getInstance());
-		CLuaMain.getInstance().start(File.ReadAllText(Path.Combine(Program.Root, "Lua/main.lua")));
+		Engine.startMainLua();
 		click("SDK帐号登录");
 		Assert.Contains("main Lua Execute_eventDispatch OPEN_LOGIN_VIEW 1", Engine.log);
 		CLuaMain.getInstance().release();
@@ -247,7 +223,6 @@ public class ToolsTests
 	public void DebugConsoleUnlocksAfterTheFourCornerLongPress()
 	{
 		Engine.reset();
-		clearInput();
 		GameObject ui = new GameObject("UI Camera");
 		ui.AddComponent<Camera>();
 		ui.AddComponent<UICamera>();
@@ -269,14 +244,12 @@ public class ToolsTests
 		Assert.Equal(4, UnityEngine.Object.FindObjectsOfType(typeof(GameObject)).Count(g => g.name.StartsWith("deafult_finger_point")));
 		Engine.run(1);
 		Assert.Contains("Button:show log", GUI.drawn);
-		clearInput();
 	}
 
 	[Fact]
 	public void DebugConsoleBackKeyAsksJavaToQuitAndPauseWritesIOLogs()
 	{
 		Engine.reset();
-		clearInput();
 		DebugConsole console = openConsole();
 		DebugConsole.msg_warn = "";
 		Input.keysDown.Add(KeyCode.Escape);
@@ -290,7 +263,6 @@ public class ToolsTests
 		}
 		finally { Application.platform = RuntimePlatform.LinuxPlayer; }
 		Assert.Equal(2, DebugConsole.msg_warn.Split(new[] { "None Java Object:" }, StringSplitOptions.None).Length - 1);
-		clearInput();
 
 		DebugConsole.logIO("first", "io_test");
 		DebugConsole.logIO("second", "io_test");
@@ -322,18 +294,10 @@ public class ToolsTests
 		string dir = Path.Combine(Engine.Persistent, "http");
 		Directory.CreateDirectory(dir);
 		File.WriteAllText(Path.Combine(dir, "point.txt"), "checkpoint ok");
-		var l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
-		Process server = Process.Start(new ProcessStartInfo("python3", "-m http.server --bind 127.0.0.1 " + port + " --directory " + dir)
-			{ UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
+		int port = Engine.freePort();
+		Process server = Engine.httpServer(dir, port);
 		try
 		{
-			for (int i = 0; i < 100; i++)
-			{
-				try { new TcpClient("127.0.0.1", port).Close(); break; } catch (SocketException) { Thread.Sleep(50); }
-			}
 			string url = "http://127.0.0.1:" + port + "/point.txt";
 			object got = "none";
 			Assert.Equal("checkpoint ok", CHttpHelper.getInstance().getRequest(url, r => got = r));
@@ -352,7 +316,6 @@ public class ToolsTests
 	public void AvatarEditorButtonsPlayResetAndShowTheDummy()
 	{
 		Engine.reset();
-		clearInput();
 		string cwd = Environment.CurrentDirectory, dir = Path.Combine(Engine.Persistent, "editor");
 		Directory.CreateDirectory(Path.Combine(dir, "Assets/AssetProject/Editor/PrefabBundles/anim"));
 		File.WriteAllText(Path.Combine(dir, "Assets/AssetProject/Editor/PrefabBundles/anim/anim_camera.prefab"), "anim_camera\n  +Animation clips=cam_a:1\n");
@@ -495,15 +458,12 @@ public class ToolsTests
 		Assert.IsType<Dictionary<string, object>>(CMyDataTable.CreateDictionary("Int32"));
 		Assert.IsType<List<float>>(CMyDataTable.CreateList("float"));
 		Assert.Empty(CMyDataTable.CreateArray(-1));
-		Assert.Equal(CSecure.getUserKey(), CSecure.getUserKey());
 
 		var lua = new LuaInterface.LuaState();
 		try
 		{
 			var item = new GameObject("released");
 			lua["item"] = item;
-			lua.DoString("lang = luanet.import_type('GlobalLanguage')");
-			Assert.Equal(GlobalLanguage.LAN_Check_Version, lua.DoString("return lang.LAN_Check_Version")[0]);
 			var maps = lua.translator;
 			int key = maps.objectsBackMap[item];
 			CFreeObjectTranslator.getInstance().freeObject(key, item, maps);

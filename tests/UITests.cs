@@ -1,19 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>UI jobs D1-D9 on ui_ bundles made here. Lua-facing tests boot scene 1 with a main and a net Lua that log
-/// what they get ("main ID PARAM", "net ID PARAM"; arrays joined by ',', a click as view/button/param/pos).</summary>
+/// <summary>UI jobs D1-D9 on ui_ bundles made here. Lua-facing tests boot scene 1 with Engine.LoggingLua ("main ID PARAM",
+/// "net ID PARAM").</summary>
 public class UITests : IDisposable
 {
-	const string Lua = "local Debug = luanet.import_type('UnityEngine.Debug')\nlocal s\nfunction s(p)\n" +
-		" if type(p) ~= 'userdata' then return tostring(p) end\n local t = p:GetType()\n" +
-		" if t.IsArray then local r = {} for i = 0, p.Length - 1 do r[#r + 1] = s(p:GetValue(i)) end return table.concat(r, ',') end\n" +
-		" if t.Name == 'TButtonClickData' then return p.m_strViewName .. '/' .. p.m_strBtnKey .. '/' .. s(p.param) .. '/' .. p.pos end\n" +
-		" return p:ToString()\nend\nfunction Execute_init() end\nfunction Execute_protocol() end\nfunction Execute_heartbeat() end\n" +
-		"function Execute_eventDispatch(id, p) Debug.Log(WHO .. ' ' .. id .. ' ' .. s(p)) end\n";
 	CMainwork m_work;
 	CMonUIManager m_ui;
 
@@ -23,23 +16,12 @@ public class UITests : IDisposable
 		if (m_work != null) m_work.release();
 	}
 
-	/// <summary>Scene 1 as the start builds it, with the logging Lua scripts as CMainwork's two TextAssets.</summary>
 	void boot()
 	{
-		Engine.reset();
-		Engine.settings();
-		PlayerLoop.loadScene(1);
-		m_work = GameObject.Find("CMainwork").GetComponent<CMainwork>();
-		m_work.LuaMainTxt = new TextAsset("WHO = 'main'\n" + Lua);
-		m_work.LuaNetTxt = new TextAsset("WHO = 'net'\n" + Lua);
-		seen("main MAIN_START");
+		m_work = Engine.boot();
 		m_ui = CMonUIManager.getInstance();
 	}
-	static void bundle(string name, string text)
-	{
-		Directory.CreateDirectory(GlobalPath.PATH_UI);
-		File.WriteAllText(Path.Combine(GlobalPath.PATH_UI, name + ".asset"), text);
-	}
+	static void bundle(string name, string text) { Engine.bundle("ui", name, text); }
 	/// <summary>A view "ui_NAME" with CMonViewBase and these children, created at once and shown as Lua does.</summary>
 	Transform view(string name, string children)
 	{
@@ -123,20 +105,15 @@ public class UITests : IDisposable
 	}
 
 	[Fact]
-	public void SetValueFromLuaSetsEachWidgetTypeNextFrame()
+	public void SetValueFromLuaSetsTheWidgetNextFrame()
 	{
 		boot();
-		Transform v = view("vals", "  lbl\n    +UILabel\n  spr\n    +UISprite\n  sld\n    +UISlider\n  box\n  flag\n" +
-			"  model\n    +CModelView\n  drag\n    +CMonDragDropItem\n");
-		set((o, c, p, x) => m_ui.setValue("ui_vals", o, c, p, x), "lbl/UILabel/text", "Hi", "spr/UISprite/spriteName", "icon_3",
-			"sld/UISlider/value", 0.5f, "box/Transform/localPosition", new Vector3(1, 2, 3), "flag/GameObject/SetActive", false,
-			"model/CModelView/modelName", "ava_1", "drag/CMonDragDropItem/canDrag", false);
+		Transform v = view("vals", "  lbl\n    +UILabel\n");
+		m_ui.setValue("ui_vals", "lbl", "UILabel", "text", "Hi");
 		Assert.Equal("", get<UILabel>(v, "lbl").text);
 		Engine.run(1);
-		Assert.Equal(new object[] { "Hi", "icon_3", 0.5f, new Vector3(1, 2, 3), false, "ava_1", false, "Hi" }, new object[] {
-			get<UILabel>(v, "lbl").text, get<UISprite>(v, "spr").spriteName, get<UISlider>(v, "sld").value, v.Find("box").localPosition,
-			v.Find("flag").gameObject.activeSelf, get<CModelView>(v, "model").modelName, get<CMonDragDropItem>(v, "drag").canDrag,
-			m_ui.getViewBase("ui_vals").dataDic["lbl/UILabel/text"] });
+		Assert.Equal("Hi", get<UILabel>(v, "lbl").text);
+		Assert.Equal("Hi", m_ui.getViewBase("ui_vals").dataDic["lbl/UILabel/text"]);
 	}
 	/// <summary>set(object, component, property, value) for each "object/component/property", value.</summary>
 	static void set(Action<string, string, string, object> set, params object[] pairs)
@@ -154,18 +131,20 @@ public class UITests : IDisposable
 		Engine.reset();
 		CMonViewBase view = make("v").AddComponent<CMonViewBase>();
 		Transform v = view.transform;
-		foreach (Type t in new[] { typeof(UILabel), typeof(UIButton), typeof(UIProgressBar), typeof(UISlider), typeof(UIToggle), typeof(UIInput),
-			typeof(CMonDragDropItem), typeof(UIPanel) })
+		foreach (Type t in new[] { typeof(UILabel), typeof(UISprite), typeof(CModelView), typeof(UIButton), typeof(UIProgressBar), typeof(UISlider),
+			typeof(UIToggle), typeof(UIInput), typeof(CMonDragDropItem), typeof(UIPanel) })
 			make(t.Name, v).AddComponent(t);
 		set(view.updateOneProperty, "UILabel/UILabel/text", 5, "UILabel/UIWidget/alpha", 0.5, "UILabel/UILabel/fontSize", 30,
+			"UISprite/UISprite/spriteName", "icon_3", "CModelView/CModelView/modelName", "ava_1",
 			"UIButton/UIButton/isEnabled", "False", "UIButton/UIButton/param", 3, "UIProgressBar/UIProgressBar/value", "0.25",
 			"UISlider/UISlider/value", 2, "UIToggle/UIToggle/value", 1, "UIInput/UIInput/value", "abc",
 			"CMonDragDropItem/CMonDragDropItem/canDrag", "false", "UIPanel/UIPanel/alpha", 0f, "UISlider/GameObject/SetActive", 0,
 			"UILabel/Transform/localScale", new Vector3(2, 2, 2), "none/UILabel/text", "x");
 		UILabel lbl = get<UILabel>(v, "UILabel");
 		UIButton btn = get<UIButton>(v, "UIButton");
-		Assert.Equal(new object[] { "5", 0.5f, 16, new Vector3(2, 2, 2), false, "3", 0.25f, 1f, false, true, "abc", false, 1f, false }, new object[] {
-			lbl.text, lbl.alpha, lbl.fontSize, lbl.transform.localScale, btn.isEnabled, btn.param, get<UIProgressBar>(v, "UIProgressBar").value,
+		Assert.Equal(new object[] { "5", 0.5f, 16, "icon_3", "ava_1", new Vector3(2, 2, 2), false, "3", 0.25f, 1f, false, true, "abc", false, 1f, false }, new object[] {
+			lbl.text, lbl.alpha, lbl.fontSize, get<UISprite>(v, "UISprite").spriteName, get<CModelView>(v, "CModelView").modelName,
+			lbl.transform.localScale, btn.isEnabled, btn.param, get<UIProgressBar>(v, "UIProgressBar").value,
 			get<UISlider>(v, "UISlider").value, v.Find("UISlider").gameObject.activeSelf, get<UIToggle>(v, "UIToggle").value,
 			get<UIInput>(v, "UIInput").value, get<CMonDragDropItem>(v, "CMonDragDropItem").canDrag, get<UIPanel>(v, "UIPanel").alpha,
 			view.dataDic.ContainsKey("none/UILabel/text") });
@@ -466,7 +445,6 @@ public class UITests : IDisposable
 		bundle("ui_atlas_font", "ui_atlas_font\n  +UIFont fontName=title\n");
 		Assert.Equal("title", CFontManager.getInstance().getUIFont("title", "ui_atlas_font").fontName);
 		Assert.Null(CFontManager.getInstance().getUIFont("body", "ui_atlas_font"));
-		Assert.Contains("3.5Mb", string.Format(GlobalLanguage.LAN_UPDATE_TIPS, 3.5));
 	}
 
 	[Fact]

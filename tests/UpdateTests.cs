@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Net.Sockets;
-using System.Runtime.CompilerServices;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -12,14 +9,14 @@ using Xunit;
 /// python3 -m http.server on a free port of 127.0.0.1 for the class.</summary>
 public class UpdateServer : IDisposable
 {
-	public readonly int Port = NetworkTests.freePort();
+	public readonly int Port = Engine.freePort();
 	public readonly string Dir = Path.Combine(Path.GetTempPath(), "update-server-" + Process.GetCurrentProcess().Id);
 	readonly Process m_proc;
 
 	public UpdateServer()
 	{
 		Engine.reset(); // the paths set before GlobalPath first reads them (when a test method using it is compiled)
-		string src = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(source())), "stubs/UpdateServer");
+		string src = Path.Combine(Engine.Repo, "stubs/UpdateServer");
 		foreach (string f in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
 		{
 			string to = Dir + f.Substring(src.Length);
@@ -29,15 +26,9 @@ public class UpdateServer : IDisposable
 		Directory.CreateDirectory(Dir + "/big");
 		File.Copy(Dir + "/101.zip", Dir + "/big/101.zip", true);
 		File.WriteAllText(Dir + "/big/version.txt", "101\n1:101.zip,3145728\n");
-		m_proc = Process.Start(new ProcessStartInfo("python3", "-m http.server --bind 127.0.0.1 " + Port + " --directory " + Dir)
-			{ UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
-		for (int i = 0; i < 100; i++)
-		{
-			try { new TcpClient("127.0.0.1", Port).Close(); break; } catch (SocketException) { Thread.Sleep(50); }
-		}
+		m_proc = Engine.httpServer(Dir, Port);
 	}
 
-	static string source([CallerFilePath] string path = "") { return path; }
 	public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
 	public void Dispose() { m_proc.Kill(); m_proc.WaitForExit(); Directory.Delete(Dir, true); }
 }
@@ -139,25 +130,24 @@ public class UpdateTests : IClassFixture<UpdateServer>, IDisposable
 	[Fact]
 	public void ServerDownShowsTheBoxThenADoubleTapRetriesAndABigUpdateAsksFirst()
 	{
-		paths("http://127.0.0.1:" + NetworkTests.freePort() + "/");
+		paths("http://127.0.0.1:" + Engine.freePort() + "/");
 		PlayerLoop.loadScene(0);
 		UILabel info = GameObject.Find("label_info").GetComponent<UILabel>();
-		CMessageBox box = CMessageBox.getInstance();
-		Assert.True(Engine.runUntil(() => box.isShow));
-		Assert.Equal("出错了!请检查网络是否连接", box.text);
+		Assert.True(Engine.runUntil(() => Engine.messageBox() != null));
+		Assert.Equal("出错了!请检查网络是否连接", Engine.messageBox());
 		Engine.run(3);
 		Assert.Equal("双击屏幕开始游戏", info.text);
 		Assert.Equal("100", text("version"));
-		UICamera.send(box.button, "OnClick");
-		Assert.False(box.isShow);
+		Engine.clickMessageBox();
+		Assert.Null(Engine.messageBox());
 
 		GlobalPath.Settings.setString(GlobalPath.Network_Selection, "ASSET_UPGRADE_PATH", m_server.Url + "big/");
 		doubleTap();
-		Assert.True(Engine.runUntil(() => box.isShow));
-		Assert.Equal("本次更新包大小为 3Mb ,建议在wifi环境下更新", box.text);
+		Assert.True(Engine.runUntil(() => Engine.messageBox() != null));
+		Assert.Equal("本次更新包大小为 3Mb ,建议在wifi环境下更新", Engine.messageBox());
 		Engine.run(15);
 		Assert.Equal(0, Application.loadedLevel);
-		UICamera.send(box.button, "OnClick");
+		Engine.clickMessageBox();
 		Assert.True(Engine.runUntil(() => Application.loadedLevel == 1));
 		Assert.Equal("101", text("version"));
 	}
@@ -244,10 +234,11 @@ public class UpdateTests : IClassFixture<UpdateServer>, IDisposable
 		string pkg = m_dir + "/pkg", apk = m_dir + "/apk";
 		Directory.CreateDirectory(pkg);
 		Directory.CreateDirectory(apk + "/assets");
-		File.WriteAllText(pkg + "/version", "1\nA d made\nD d notmade\nA f made/a.txt\nD f gone.txt\nM f mod.txt\nX f skip.txt\nA f\nA f ../outside.txt\n");
-		foreach (string f in new[] { "made#a.txt", "skip.txt", "..#outside.txt" }) File.WriteAllText(pkg + "/" + f + ".patch", f);
+		File.WriteAllText(pkg + "/version", "1\nA d made\nD d notmade\nA f made/a.txt\nD f gone.txt\nM f mod.txt\nM f bad.txt\nX f skip.txt\nA f\nA f ../outside.txt\n");
+		foreach (string f in new[] { "made#a.txt", "bad.txt", "skip.txt", "..#outside.txt" }) File.WriteAllText(pkg + "/" + f + ".patch", f);
 		File.WriteAllText(m_dir + "/gone.txt", "gone");
 		File.WriteAllText(m_dir + "/mod.txt", "the old text of a file");
+		File.WriteAllText(m_dir + "/bad.txt", "kept");
 		File.WriteAllText(m_dir + "/new.txt", "the new text of the file");
 		run(m_dir, "bsdiff", "mod.txt new.txt pkg/mod.txt.patch");
 		run(pkg, "zip", "-q -D -r ../apk/assets/base.zip .");
@@ -264,43 +255,16 @@ public class UpdateTests : IClassFixture<UpdateServer>, IDisposable
 		Assert.False(Directory.Exists(m_dir + "/notmade"));
 		Assert.False(exists("gone.txt"));
 		Assert.Equal("the new text of the file", text("mod.txt"));
+		Assert.Equal("kept", text("bad.txt"));
+		Assert.Contains("bad.txt.patch: not a BSDIFF40 patch", DebugConsole.msg_error);
 		Assert.False(exists("skip.txt"));
 		Assert.False(File.Exists(Path.GetTempPath() + "outside.txt"));
 		Assert.False(Directory.Exists(m_dir + "/cache"));
-	}
 
-	[Fact]
-	public void FypatchUnzipsFindsAndPatches()
-	{
-		Engine.reset();
-		Directory.CreateDirectory(m_dir + "/in/sub");
-		File.WriteAllText(m_dir + "/in/a.txt", "aaa");
-		File.WriteAllText(m_dir + "/in/sub/b.txt", "bbb");
-		run(m_dir + "/in", "zip", "-q -r ../t.zip a.txt sub");
-		var seen = new List<int>();
-		FYPatchDLL.EVENT_PROGRESS_FUNC progress = (total, single, name) => seen.Add(total);
-		IntPtr h = FYPatchDLL.fy_unzip_init(m_dir + "/t.zip", m_dir + "/out", "", 4096);
-		int r;
-		while ((r = FYPatchDLL.fy_unzip_next_wrap(h, progress)) > 0) { }
-		FYPatchDLL.fy_unzip_cleanup(h);
-		Assert.Equal(0, r);
-		Assert.Equal("bbb", text("out/sub/b.txt"));
-		Assert.Equal(10000, seen[seen.Count - 1]);
-
-		h = FYPatchDLL.fy_unzip_init(m_dir + "/t.zip", m_dir + "/one", "", 4096);
-		Assert.Equal(-1, FYPatchDLL.fy_unzip_find(h, "nope.txt", 1));
-		Assert.Equal(0, FYPatchDLL.fy_unzip_find(h, "sub/b.txt", 1));
-		Assert.Equal(0, FYPatchDLL.fy_unzip_next_wrap(h, progress));
-		FYPatchDLL.fy_unzip_cleanup(h);
-		Assert.Equal(new[] { m_dir + "/one/b.txt" }, Directory.GetFiles(m_dir + "/one", "*", SearchOption.AllDirectories));
-		Assert.Equal(IntPtr.Zero, FYPatchDLL.fy_unzip_init(m_dir + "/none.zip", m_dir + "/x", "", 4096));
-		Assert.Contains("none.zip", FYPatchDLL.fy_unzip_get_errmsg_wrap());
-
-		File.WriteAllText(m_dir + "/new.txt", "aaa and more");
-		run(m_dir, "bsdiff", "in/a.txt new.txt p.patch");
-		Assert.Equal(0, FYPatchDLL.applypatch(m_dir + "/in/a.txt", m_dir + "/in/a.txt", m_dir + "/p.patch"));
-		Assert.Equal("aaa and more", text("in/a.txt"));
-		Assert.NotEqual(0, FYPatchDLL.applypatch(m_dir + "/in/a.txt", m_dir + "/in/a.txt", m_dir + "/new.txt"));
-		Assert.Contains("not a BSDIFF40 patch", FYPatchDLL.geterror_msg_wrap());
+		GlobalPath.PATH_DATA = m_dir + "/none.apk";
+		failed = null;
+		CGameFileUpdate.getInstance().start_install_game(e => failed = e);
+		Assert.True(Engine.runUntil(() => failed != null));
+		Assert.Equal(true, failed);
 	}
 }

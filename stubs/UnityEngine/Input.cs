@@ -11,23 +11,20 @@ namespace UnityEngine
 	public struct Touch
 	{
 		public Vector2 position, deltaPosition;
-		public float deltaTime;
 		public TouchPhase phase;
 	}
 
 	public static class Input
 	{
-		/// <summary>Set by a driver: the touches, held keys, keys pressed this frame, mouse buttons held, axes.</summary>
+		/// <summary>Set by a driver: the touches, keys pressed this frame, mouse buttons held, axes.</summary>
 		public static Touch[] touches = new Touch[0];
-		public static HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
+		public static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		public static bool[] mouseButtons = new bool[3];
 		public static Dictionary<string, float> axes = new Dictionary<string, float>();
 		public static Vector3 mousePosition;
 		public static int touchCount { get { return touches.Length; } }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetMouseButton(int button) { return mouseButtons[button]; }
-		public static bool GetMouseButtonDown(int button) { return mouseButtons[button]; }
-		public static bool GetMouseButtonUp(int button) { return false; }
 		public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0; }
 	}
 
@@ -114,8 +111,8 @@ namespace UnityEngine
 			drawn.Clear();
 			foreach (Object o in Object.FindObjectsOfType(typeof(MonoBehaviour)))
 			{
-				PlayerLoop.invoke((Component)o, "OnDrawGizmos", null, false);
-				if (selected) PlayerLoop.invoke((Component)o, "OnDrawGizmosSelected", null, false);
+				PlayerLoop.invoke((Component)o, "OnDrawGizmos");
+				if (selected) PlayerLoop.invoke((Component)o, "OnDrawGizmosSelected");
 			}
 		}
 	}

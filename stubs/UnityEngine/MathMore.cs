@@ -11,26 +11,17 @@ namespace UnityEngine
 		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 		public static Color white { get { return new Color(1, 1, 1); } }
-		public static Color black { get { return new Color(0, 0, 0); } }
 		public static Color red { get { return new Color(1, 0, 0); } }
 		public static Color green { get { return new Color(0, 1, 0); } }
 		public static Color blue { get { return new Color(0, 0, 1); } }
 		public static Color yellow { get { return new Color(1, 0.9215686f, 0.01568628f); } }
 		public static Color cyan { get { return new Color(0, 1, 1); } }
-		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
-		public static Color grey { get { return gray; } }
-		public static Color clear { get { return new Color(0, 0, 0, 0); } }
+		public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f); } }
 		public static Color operator +(Color x, Color y) { return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a); }
-		public static Color operator -(Color x, Color y) { return new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a); }
-		public static Color operator *(Color x, Color y) { return new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a); }
-		public static Color operator *(Color x, float d) { return new Color(x.r * d, x.g * d, x.b * d, x.a * d); }
-		public static Color operator *(float d, Color x) { return x * d; }
-		public static Color operator /(Color x, float d) { return new Color(x.r / d, x.g / d, x.b / d, x.a / d); }
+		public static Color operator *(float d, Color x) { return new Color(x.r * d, x.g * d, x.b * d, x.a * d); }
 		public static bool operator ==(Color x, Color y) { return (Vector4)x == (Vector4)y; }
 		public static bool operator !=(Color x, Color y) { return !(x == y); }
 		public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
-		public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
-		public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return x + (y - x) * t; }
 		public override bool Equals(object o) { return o is Color && this == (Color)o; }
 		public override int GetHashCode() { return ((Vector4)this).GetHashCode(); }
 		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
@@ -40,13 +31,6 @@ namespace UnityEngine
 	{
 		public float x, y, width, height;
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-		public float xMin { get { return x; } set { width += x - value; x = value; } }
-		public float yMin { get { return y; } set { height += y - value; y = value; } }
-		public float xMax { get { return x + width; } set { width = value - x; } }
-		public float yMax { get { return y + height; } set { height = value - y; } }
-		public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
-		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
-		public bool Contains(Vector3 p) { return Contains((Vector2)p); }
 		public static bool operator ==(Rect l, Rect r) { return l.x == r.x && l.y == r.y && l.width == r.width && l.height == r.height; }
 		public static bool operator !=(Rect l, Rect r) { return !(l == r); }
 		public override bool Equals(object o) { return o is Rect && this == (Rect)o; }
@@ -58,10 +42,8 @@ namespace UnityEngine
 	{
 		public Vector3 center, extents;
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-		public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
 		public Vector3 min { get { return center - extents; } }
 		public Vector3 max { get { return center + extents; } }
-		public bool Contains(Vector3 p) { Vector3 a = min, b = max; return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z; }
 		public override string ToString() { return "Center: " + center + ", Extents: " + extents; }
 	}
 
@@ -69,8 +51,8 @@ namespace UnityEngine
 	{
 		Vector3 m_origin, m_direction;
 		public Ray(Vector3 origin, Vector3 direction) { m_origin = origin; m_direction = direction.normalized; }
-		public Vector3 origin { get { return m_origin; } set { m_origin = value; } }
-		public Vector3 direction { get { return m_direction; } set { m_direction = value.normalized; } }
+		public Vector3 origin { get { return m_origin; } }
+		public Vector3 direction { get { return m_direction; } }
 		public Vector3 GetPoint(float distance) { return m_origin + m_direction * distance; }
 		public override string ToString() { return "Origin: " + m_origin + ", Dir: " + m_direction; }
 	}
@@ -78,35 +60,19 @@ namespace UnityEngine
 	public static class Random
 	{
 		static readonly System.Random rnd = new System.Random();
-		public static float value { get { return (float)rnd.NextDouble(); } }
 		public static float Range(float min, float max) { return min + (max - min) * (float)rnd.NextDouble(); }
-		// max is exclusive for ints, as in Unity
-		public static int Range(int min, int max) { return max > min ? rnd.Next(min, max) : min; }
 	}
 
 	public struct Keyframe
 	{
 		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
 		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 	}
 
 	public class AnimationCurve
 	{
-		List<Keyframe> m_keys = new List<Keyframe>();
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-		public Keyframe[] keys { get { return m_keys.ToArray(); } set { m_keys = new List<Keyframe>(value); m_keys.Sort((p, q) => p.time.CompareTo(q.time)); } }
-		public int length { get { return m_keys.Count; } }
-		public Keyframe this[int i] { get { return m_keys[i]; } }
-		public int AddKey(Keyframe key)
-		{
-			int i = m_keys.FindIndex(k => k.time >= key.time);
-			if (i >= 0 && m_keys[i].time == key.time) return -1;
-			if (i < 0) i = m_keys.Count;
-			m_keys.Insert(i, key);
-			return i;
-		}
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
+		List<Keyframe> m_keys;
+		public AnimationCurve(params Keyframe[] keys) { m_keys = new List<Keyframe>(keys); m_keys.Sort((p, q) => p.time.CompareTo(q.time)); }
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
 			float t = (valueEnd - valueStart) / (timeEnd - timeStart);

@@ -14,19 +14,14 @@ namespace UnityEngine
 	public class WaitForEndOfFrame : YieldInstruction { }
 	public class AsyncOperation : YieldInstruction
 	{
-		internal bool m_done;
 		internal int m_doneFrame = int.MaxValue;
-		public bool isDone { get { return m_done || Time.frameCount >= m_doneFrame; } }
-		public float progress { get { return isDone ? 1 : 0; } }
-		public int priority { get; set; }
+		public bool isDone { get { return Time.frameCount >= m_doneFrame; } }
 	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal MonoBehaviour m_owner;
-		internal IEnumerator m_routine;
-		internal string m_method;
 		internal object m_wait;
 		internal int m_resumeFrame;
 		internal float m_resumeTime;
@@ -81,59 +76,36 @@ namespace UnityEngine
 				{
 					m_awoken = true;
 					PlayerLoop.s_behaviours.Add(this);
-					PlayerLoop.invoke(this, "Awake", null, false);
+					PlayerLoop.invoke(this, "Awake");
 					if (!m_gameObject.activeInHierarchy) return;
 				}
-				if (enabled) PlayerLoop.invoke(this, "OnEnable", null, false);
+				if (enabled) PlayerLoop.invoke(this, "OnEnable");
 			}
 			else
 			{
-				if (enabled) PlayerLoop.invoke(this, "OnDisable", null, false);
+				if (enabled) PlayerLoop.invoke(this, "OnDisable");
 				StopAllCoroutines();
 			}
 		}
-		internal override void enabledChanged(bool value) { PlayerLoop.invoke(this, value ? "OnEnable" : "OnDisable", null, false); }
+		internal override void enabledChanged(bool value) { PlayerLoop.invoke(this, value ? "OnEnable" : "OnDisable"); }
 		internal override void destroyMessage()
 		{
-			if (m_awoken) PlayerLoop.invoke(this, "OnDestroy", null, false);
+			if (m_awoken) PlayerLoop.invoke(this, "OnDestroy");
 			StopAllCoroutines();
-			CancelInvoke();
 			PlayerLoop.s_behaviours.Remove(this);
 		}
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			var c = new Coroutine { m_owner = this, m_routine = routine };
+			var c = new Coroutine { m_owner = this };
 			c.m_stack.Push(routine);
 			if (c.advance()) PlayerLoop.s_coroutines.Add(c);
 			return c;
 		}
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			var e = (IEnumerator)PlayerLoop.call(this, methodName, value);
-			var c = new Coroutine { m_owner = this, m_routine = e, m_method = methodName };
-			c.m_stack.Push(e);
-			if (c.advance()) PlayerLoop.s_coroutines.Add(c);
-			return c;
-		}
-		public void StopCoroutine(string methodName) { stop(c => c.m_method == methodName); }
-		public void StopCoroutine(IEnumerator routine) { stop(c => c.m_routine == routine); }
-		public void StopCoroutine(Coroutine routine) { stop(c => c == routine); }
-		public void StopAllCoroutines() { stop(c => true); }
-		void stop(Predicate<Coroutine> match)
+		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in PlayerLoop.s_coroutines)
-				if (c.m_owner == (object)this && match(c)) c.m_done = true;
+				if (c.m_owner == (object)this) c.m_done = true;
 		}
-
-		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			PlayerLoop.s_invokes.Add(new PlayerLoop.Invocation { owner = this, method = methodName, at = Time.time + time, rate = repeatRate });
-		}
-		public void CancelInvoke() { PlayerLoop.s_invokes.RemoveAll(i => i.owner == (object)this); }
-		public void CancelInvoke(string methodName) { PlayerLoop.s_invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
-
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
 {
 	public enum HideFlags { None = 0, DontSave = 52, HideAndDontSave = 61 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum Space { World, Self }
 
 	public class Object
 	{
@@ -100,15 +99,8 @@ namespace UnityEngine
 			return copy;
 		}
 
-		public static void Destroy(Object obj, float t)
-		{
-			if (isNull(obj)) return;
-			if (t <= 0) { Destroy(obj); return; }
-			PlayerLoop.delayed(t, () => Destroy(obj));
-		}
 		public static void Destroy(Object obj) { if (!isNull(obj)) PlayerLoop.s_toDestroy.Add(obj); }
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+		public static void DestroyImmediate(Object obj)
 		{
 			if (isNull(obj)) return;
 			if (obj is GameObject) ((GameObject)obj).destroyTree();
@@ -156,15 +148,10 @@ namespace UnityEngine
 			m_transform.attach(this);
 			s_all.Add(this);
 		}
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
 
 		public Transform transform { get { return m_transform; } }
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return m_activeSelf; } }
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public bool activeInHierarchy
 		{
 			get { return !m_destroyed && m_activeSelf && !m_prefab && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy); }
@@ -174,11 +161,15 @@ namespace UnityEngine
 			if (m_activeSelf == value) return;
 			bool was = activeInHierarchy;
 			m_activeSelf = value;
+			activeMayChange(was);
+		}
+		/// <summary>Tells the components of this object and its children when a change made it (in)active in the hierarchy.</summary>
+		internal void activeMayChange(bool was)
+		{
 			bool now = activeInHierarchy;
 			if (was != now)
 				foreach (Component c in GetComponentsInChildren<Component>(true)) c.activeChanged(now);
 		}
-		public bool CompareTag(string t) { return tag == t; }
 
 		public Component AddComponent(Type type)
 		{
@@ -191,7 +182,6 @@ namespace UnityEngine
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(string className) { return AddComponent(PlayerLoop.findType(className)); }
 
 		public Component GetComponent(Type type)
 		{
@@ -200,28 +190,20 @@ namespace UnityEngine
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(string type) { Type t = PlayerLoop.findType(type); return t == null ? null : GetComponent(t); }
-		public Component[] GetComponents(Type type) { return m_transform.GetComponents(type); }
 		public T[] GetComponents<T>() { return m_transform.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return m_transform.GetComponentInChildren<T>(); }
-		public Component GetComponentInChildren(Type type) { return m_transform.GetComponentInChildren(type); }
 		public T[] GetComponentsInChildren<T>() { return m_transform.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_transform.GetComponentsInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_transform.GetComponentsInChildren(type, includeInactive); }
-		public T GetComponentInParent<T>() { return m_transform.GetComponentInParent<T>(); }
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			bool found = false;
 			foreach (Component c in m_components.ToArray())
-				if (c is MonoBehaviour && PlayerLoop.invoke(c, methodName, value, true)) found = true;
+				if (c is MonoBehaviour && PlayerLoop.invoke(c, methodName, value)) found = true;
 			if (!found && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (Transform t in m_transform.GetComponentsInChildren<Transform>(false)) t.gameObject.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-		}
 
 		public static GameObject Find(string name)
 		{
@@ -285,7 +267,6 @@ namespace UnityEngine
 		internal GameObject m_gameObject;
 		public GameObject gameObject { get { return m_gameObject; } }
 		public Transform transform { get { return m_gameObject?.transform; } }
-		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
 		public new string name { get { return m_gameObject?.name; } set { m_gameObject.name = value; } }
 
 		internal virtual void attach(GameObject go)
@@ -313,53 +294,22 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
 		public Component GetComponent(string type) { return m_gameObject.GetComponent(type); }
-		public Component[] GetComponents(Type type) { return GetComponentsInChildren(type, true, false); }
-		public T[] GetComponents<T>() { return Array.ConvertAll(GetComponents(typeof(T)), c => (T)(object)c); }
-		public Component GetComponentInChildren(Type type)
+		public T[] GetComponents<T>() { return find<T>(true, false); }
+		public T GetComponentInChildren<T>() { T[] all = find<T>(false, true); return all.Length > 0 ? all[0] : default(T); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return find<T>(includeInactive, true); }
+		T[] find<T>(bool includeInactive, bool recurse)
 		{
-			Component[] all = GetComponentsInChildren(type, false, true);
-			return all.Length > 0 ? all[0] : null;
-		}
-		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return GetComponentsInChildren(type, includeInactive, true); }
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
-		{
-			return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive, true), c => (T)(object)c);
-		}
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transform; t != null; t = t.parent)
-			{
-				Component c = t.gameObject.GetComponent(typeof(T));
-				if (c != null && t.gameObject.activeInHierarchy) return (T)(object)c;
-			}
-			return default(T);
-		}
-		Component[] GetComponentsInChildren(Type type, bool includeInactive, bool recurse)
-		{
-			var list = new List<Component>();
-			collect(m_gameObject, type, includeInactive, recurse, list);
+			var list = new List<T>();
+			collect(m_gameObject, includeInactive, recurse, list);
 			return list.ToArray();
 		}
-		static void collect(GameObject go, Type type, bool includeInactive, bool recurse, List<Component> list)
+		static void collect<T>(GameObject go, bool includeInactive, bool recurse, List<T> list)
 		{
 			if (!includeInactive && !go.activeInHierarchy) return;
-			foreach (Component c in go.m_components) if (type.IsInstanceOfType(c)) list.Add(c);
+			foreach (Component c in go.m_components) if (c is T) list.Add((T)(object)c);
 			if (recurse)
-				foreach (Transform child in go.transform.m_children) collect(child.gameObject, type, includeInactive, true, list);
+				foreach (Transform child in go.transform.m_children) collect(child.gameObject, includeInactive, true, list);
 		}
-
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			m_gameObject.SendMessage(methodName, value, options);
-		}
-		public void SendMessage(string methodName, SendMessageOptions options) { m_gameObject.SendMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			m_gameObject.BroadcastMessage(methodName, parameter, options);
-		}
-		public bool CompareTag(string t) { return m_gameObject.tag == t; }
 
 		public Camera camera { get { return GetComponent<Camera>(); } }
 	}
@@ -378,6 +328,8 @@ namespace UnityEngine
 			}
 		}
 		internal virtual void enabledChanged(bool value) { }
+		/// <summary>Once a frame for the components registered in Ticking.</summary>
+		internal virtual void tick(float dt) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -398,5 +350,4 @@ namespace UnityEngine
 	}
 	[AttributeUsage(AttributeTargets.Field)]
 	public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
 }

@@ -10,8 +10,8 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public static float time, deltaTime, unscaledDeltaTime, realtimeSinceStartup, timeSinceLevelLoad;
-		public static float timeScale = 1f, fixedDeltaTime = 0.02f;
+		public static float time, deltaTime, unscaledDeltaTime, realtimeSinceStartup;
+		public static float timeScale = 1f;
 		public static int frameCount;
 	}
 
@@ -20,13 +20,9 @@ namespace UnityEngine
 		static readonly object s_lock = new object();
 		internal static Application.LogCallback s_callback;
 		public static void Log(object message) { write(message, LogType.Log); }
-		public static void Log(object message, Object context) { write(message, LogType.Log); }
 		public static void LogWarning(object message) { write(message, LogType.Warning); }
-		public static void LogWarning(object message, Object context) { write(message, LogType.Warning); }
 		public static void LogError(object message) { write(message, LogType.Error); }
-		public static void LogError(object message, Object context) { write(message, LogType.Error); }
 		public static void LogException(Exception e) { write(e.GetType().Name + ": " + e.Message, LogType.Exception, e.StackTrace); }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		static void write(object message, LogType type, string stack = "")
 		{
 			string text = message == null ? "Null" : message.ToString();
@@ -53,33 +49,27 @@ namespace UnityEngine
 		/// <summary>Loads the scene at the end of the frame: everything but DontDestroyOnLoad objects goes, then the
 		/// scene builder that the start registered for the index runs.</summary>
 		public static void LoadLevel(int index) { PlayerLoop.s_levelToLoad = index; }
-		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 	}
 
 	/// <summary>What the engine does each frame: Start, FixedUpdate (once), Update, coroutines, LateUpdate, camera renders
 	/// (OnRenderImage), OnGUI, end of frame, destroys, scene loads. Not an engine type: the start program and the tests call it.</summary>
 	public static class PlayerLoop
 	{
-		internal class Invocation { public MonoBehaviour owner; public string method; public float at, rate; }
 		internal static List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
 		internal static List<Coroutine> s_coroutines = new List<Coroutine>();
-		internal static List<Invocation> s_invokes = new List<Invocation>();
 		internal static List<Object> s_toDestroy = new List<Object>();
 		internal static int s_levelToLoad = -1;
-		static List<KeyValuePair<float, Action>> s_delayed = new List<KeyValuePair<float, Action>>();
 		static Dictionary<int, Action> s_scenes = new Dictionary<int, Action>();
-		static Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
-		/// <summary>Called during OnGUI passes, before each behaviour's OnGUI.</summary>
-		public static event Action beforeGUI;
+		static Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
 
 		public static void registerScene(int index, Action builder) { s_scenes[index] = builder; }
 		/// <summary>Empties the world and the clock, as a new player process would be (for tests).</summary>
 		public static void reset()
 		{
 			foreach (GameObject go in GameObject.s_all.ToArray()) if (go.transform.parent == null) go.destroyTree();
-			s_behaviours.Clear(); s_coroutines.Clear(); s_invokes.Clear(); s_toDestroy.Clear(); s_delayed.Clear();
+			s_behaviours.Clear(); s_coroutines.Clear(); s_toDestroy.Clear();
 			s_levelToLoad = -1;
-			Time.time = Time.deltaTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = Time.timeSinceLevelLoad = 0;
+			Time.time = Time.deltaTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = 0;
 			Time.timeScale = 1;
 			Time.frameCount = 0;
 			Debug.s_callback = null;
@@ -94,33 +84,19 @@ namespace UnityEngine
 			Time.realtimeSinceStartup += dt;
 			Time.deltaTime = dt * Time.timeScale;
 			Time.time += Time.deltaTime;
-			Time.timeSinceLevelLoad += Time.deltaTime;
 			foreach (MonoBehaviour b in s_behaviours.ToArray())
-				if (live(b) && !b.m_started) { b.m_started = true; invoke(b, "Start", null, false); }
-			foreach (MonoBehaviour b in s_behaviours.ToArray()) if (live(b) && b.m_started) invoke(b, "FixedUpdate", null, false);
-			foreach (MonoBehaviour b in s_behaviours.ToArray()) if (live(b) && b.m_started) invoke(b, "Update", null, false);
-			foreach (Invocation i in s_invokes.ToArray())
-			{
-				if (Time.time < i.at || !s_invokes.Contains(i)) continue;
-				if (i.rate < 0) s_invokes.Remove(i); else i.at += Math.Max(i.rate, 0.0001f);
-				if (live(i.owner)) invoke(i.owner, i.method, null, false);
-			}
-			foreach (var d in s_delayed.ToArray())
-				if (Time.time >= d.Key) { s_delayed.Remove(d); d.Value(); }
+				if (live(b) && !b.m_started) { b.m_started = true; invoke(b, "Start"); }
+			send("FixedUpdate");
+			send("Update");
 			runCoroutines(false);
-			Animations.tick();
-			NavAgents.tick();
-			foreach (MonoBehaviour b in s_behaviours.ToArray()) if (live(b) && b.m_started) invoke(b, "LateUpdate", null, false);
+			Ticking.tick();
+			send("LateUpdate");
 			foreach (Camera c in Camera.allCameras) c.Render();
 			GUI.beginFrame();
-			foreach (MonoBehaviour b in s_behaviours.ToArray())
-				if (live(b) && b.m_started && method(b.GetType(), "OnGUI") != null)
-				{
-					beforeGUI?.Invoke();
-					invoke(b, "OnGUI", null, false);
-				}
+			send("OnGUI");
 			endOfFrame();
 		}
+		static void send(string message) { foreach (MonoBehaviour b in s_behaviours.ToArray()) if (live(b) && b.m_started) invoke(b, message); }
 		static void endOfFrame()
 		{
 			runCoroutines(true);
@@ -133,7 +109,6 @@ namespace UnityEngine
 				foreach (GameObject go in GameObject.s_all.ToArray())
 					if (go.transform.parent == null && !go.m_dontDestroy) go.destroyTree();
 				Application.loadedLevel = level;
-				Time.timeSinceLevelLoad = 0;
 				Action build;
 				if (s_scenes.TryGetValue(level, out build)) build();
 			}
@@ -145,11 +120,10 @@ namespace UnityEngine
 			s_coroutines.RemoveAll(c => c.m_done);
 		}
 		static bool live(MonoBehaviour b) { return !b.m_destroyed && b.enabled && b.gameObject.activeInHierarchy; }
-		internal static void delayed(float seconds, Action a) { s_delayed.Add(new KeyValuePair<float, Action>(Time.time + seconds, a)); }
 
 		/// <summary>Calls the component's method by name (public or not, 0 or 1 parameter), as the engine sends messages;
 		/// a returned IEnumerator runs as a coroutine. False when the component has no such method.</summary>
-		internal static bool invoke(Component c, string name, object arg, bool passArg)
+		internal static bool invoke(Component c, string name, object arg = null)
 		{
 			MethodInfo m = method(c.GetType(), name);
 			if (m == null) return false;
@@ -161,21 +135,18 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 			return true;
 		}
-		internal static object call(Component c, string name, object arg)
+		/// <summary>The type's method of that name (public or not, inherited too) with at most maxParameters parameters, looked
+		/// up once per type.</summary>
+		internal static MethodInfo method(Type t, string name, int maxParameters = 1)
 		{
-			MethodInfo m = method(c.GetType(), name);
-			return m.Invoke(c, m.GetParameters().Length == 1 ? new[] { arg } : null);
-		}
-		internal static MethodInfo method(Type t, string name)
-		{
-			string key = t.FullName + ":" + name;
+			var key = (t, name, maxParameters);
 			MethodInfo m;
 			lock (s_methods)
 			{
 				if (s_methods.TryGetValue(key, out m)) return m;
 				for (Type b = t; b != null && m == null; b = b.BaseType)
 					foreach (MethodInfo mi in b.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (mi.Name == name && mi.GetParameters().Length <= 1 && !mi.IsGenericMethodDefinition) { m = mi; break; }
+						if (mi.Name == name && mi.GetParameters().Length <= maxParameters && !mi.IsGenericMethodDefinition) { m = mi; break; }
 				s_methods[key] = m;
 			}
 			return m;

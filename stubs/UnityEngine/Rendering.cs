@@ -31,7 +31,6 @@ namespace UnityEngine
 			m_values = new Dictionary<string, object>(source.m_values);
 		}
 		T get<T>(string key, T def) { object v; return m_values.TryGetValue(key, out v) ? (T)v : def; }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return get("_MainTex@scale", Vector2.one); } set { m_values["_MainTex@scale"] = value; } }
@@ -49,38 +48,25 @@ namespace UnityEngine
 	public class Texture : Object
 	{
 		public int width, height;
-		public TextureWrapMode wrapMode;
 	}
-	public enum TextureWrapMode { Repeat, Clamp }
 	public class Texture2D : Texture { }
 	public class RenderTexture : Texture
 	{
-		public RenderTextureFormat format;
 		public Vector2 texelSize { get { return new Vector2(width == 0 ? 0 : 1f / width, height == 0 ? 0 : 1f / height); } }
-		public int depth;
-		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
-		public static RenderTexture GetTemporary(int width, int height, int depth = 0, RenderTextureFormat format = RenderTextureFormat.Default)
-		{
-			return new RenderTexture(width, height, depth, format);
-		}
+		public RenderTexture(int width, int height) { this.width = width; this.height = height; }
+		public static RenderTexture GetTemporary(int width, int height, int depth, RenderTextureFormat format) { return new RenderTexture(width, height); }
 		public static void ReleaseTemporary(RenderTexture temp) { }
-		public bool Create() { return true; }
-		public void Release() { }
 	}
 
 	public static class Graphics
 	{
-		/// <summary>Nothing is drawn: the last blit's source and destination and the last material blitted with are kept so
-		/// their values can be read.</summary>
-		public static Texture lastSource;
-		public static RenderTexture lastDestination;
+		/// <summary>Nothing is drawn: the last material blitted with is kept so its values can be read.</summary>
 		public static Material lastMaterial;
 		public static void Blit(Texture source, RenderTexture dest) { Blit(source, dest, null, -1); }
 		public static void Blit(Texture source, RenderTexture dest, Material mat) { Blit(source, dest, mat, -1); }
 		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass)
 		{
-			lastSource = source; lastDestination = dest; if (mat != null) lastMaterial = mat;
+			if (mat != null) lastMaterial = mat;
 		}
 	}
 
@@ -99,7 +85,6 @@ namespace UnityEngine
 	{
 		Material[] m_materials = new Material[0];
 		public bool enabled = true;
-		public Bounds bounds;
 		public Material material
 		{
 			get { if (m_materials.Length == 0 || m_materials[0] == null) m_materials = new[] { new Material((Shader)null) }; return m_materials[0]; }
@@ -119,7 +104,7 @@ namespace UnityEngine
 		/// <summary>The current pose is the shared mesh here (no skinning): copies it.</summary>
 		public void BakeMesh(Mesh mesh)
 		{
-			mesh.vertices = (Vector3[])sharedMesh.vertices.Clone(); mesh.normals = (Vector3[])sharedMesh.normals.Clone();
+			mesh.vertices = (Vector3[])sharedMesh.vertices.Clone();
 			mesh.uv = (Vector2[])sharedMesh.uv.Clone(); mesh.triangles = (int[])sharedMesh.triangles.Clone();
 		}
 	}
@@ -136,39 +121,30 @@ namespace UnityEngine
 	public class Mesh : Object
 	{
 		public Vector3[] vertices = new Vector3[0];
-		public Vector3[] normals = new Vector3[0];
 		public Vector2[] uv = new Vector2[0];
 		public int[] triangles = new int[0];
 		public int vertexCount { get { return vertices.Length; } }
-		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
 	}
 	public class MeshFilter : Component
 	{
-		public Mesh mesh, sharedMesh;
+		public Mesh mesh;
 	}
 
 	public class ParticleSystem : Component
 	{
-		public float startSize = 1, startSpeed = 5, startLifetime = 5, playbackSpeed = 1, duration = 5, startDelay;
-		public bool enableEmission = true, loop = true, playOnAwake = true;
+		public float startSize = 1;
+		public bool enableEmission = true;
 		public bool isPlaying { get; private set; }
-		public bool isStopped { get { return !isPlaying; } }
-		public void Play() { Play(true); }
-		public void Play(bool withChildren) { isPlaying = true; if (withChildren) each(p => p.isPlaying = true); }
-		public void Stop() { Stop(true); }
-		public void Stop(bool withChildren) { isPlaying = false; if (withChildren) each(p => p.isPlaying = false); }
-		public void Pause() { isPlaying = false; }
-		public void Clear() { }
-		void each(System.Action<ParticleSystem> a) { foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) if (p != this) a(p); }
+		/// <summary>Plays this system and those of its children.</summary>
+		public void Play() { isPlaying = true; foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.isPlaying = true; }
 	}
 
 	public class Camera : Behaviour
 	{
 		static List<Camera> s_cameras = new List<Camera>();
-		public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, orthographicSize = 5, depth;
+		public float fieldOfView = 60, nearClipPlane = 0.3f, orthographicSize = 5;
 		public bool orthographic;
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public RenderTexture targetTexture;
 
 		internal override void attach(GameObject go) { base.attach(go); s_cameras.Add(this); }
 		internal override Component cloneComponent() { var c = base.cloneComponent(); s_cameras.Add((Camera)c); return c; }
@@ -179,11 +155,10 @@ namespace UnityEngine
 			get
 			{
 				s_cameras.RemoveAll(c => c.m_destroyed);
-				return s_cameras.Find(c => c.enabled && c.gameObject.activeInHierarchy && c.CompareTag("MainCamera"));
+				return s_cameras.Find(c => c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera");
 			}
 		}
 		public static Camera mainCamera { get { return main; } }
-		public static Camera current { get { return main; } }
 		public static Camera[] allCameras { get { return s_cameras.FindAll(c => !c.m_destroyed && c.enabled && c.gameObject.activeInHierarchy).ToArray(); } }
 
 		public float pixelWidth { get { return rect.width * Screen.width; } }
@@ -223,14 +198,14 @@ namespace UnityEngine
 			return new Ray(origin, orthographic ? transform.forward : (far - origin).normalized);
 		}
 		/// <summary>Nothing is drawn: a screen-sized source goes through each enabled, started OnRenderImage of this object
-		/// (the player loop renders every camera after LateUpdate).</summary>
-		public void Render()
+		/// into the screen (null), as the player loop renders every camera after LateUpdate.</summary>
+		internal void Render()
 		{
-			var source = new RenderTexture(Screen.width, Screen.height, 24);
+			RenderTexture source = null;
 			foreach (MonoBehaviour b in GetComponents<MonoBehaviour>())
 			{
-				var m = b.enabled && b.m_started ? b.GetType().GetMethod("OnRenderImage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) : null;
-				if (m != null) m.Invoke(b, new object[] { source, targetTexture });
+				var m = b.enabled && b.m_started ? PlayerLoop.method(b.GetType(), "OnRenderImage", 2) : null;
+				if (m != null) m.Invoke(b, new object[] { source = source ?? new RenderTexture(Screen.width, Screen.height), null });
 			}
 		}
 	}

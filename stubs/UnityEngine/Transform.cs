@@ -1,10 +1,9 @@
 // Stand-in for the Unity engine's Transform (no engine here): the local/world hierarchy with real arithmetic.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal List<Transform> m_children = new List<Transform>();
 		Transform m_parent;
@@ -12,26 +11,19 @@ namespace UnityEngine
 		public Quaternion localRotation = Quaternion.identity;
 		public Vector3 localScale = Vector3.one;
 
-		internal override void attach(GameObject go) { m_gameObject = go; go.m_components.Add(this); }
-
-		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
-		public void SetParent(Transform p) { SetParent(p, true); }
-		public void SetParent(Transform p, bool worldPositionStays)
+		public Transform parent { get { return m_parent; } set { reparent(value); } }
+		/// <summary>Keeps the world position, rotation and scale, as setting parent does in the engine.</summary>
+		void reparent(Transform p)
 		{
 			Vector3 pos = position, scale = lossyScale;
 			Quaternion rot = rotation;
 			bool was = gameObject.activeInHierarchy;
 			setParent(p);
-			if (worldPositionStays)
-			{
-				position = pos;
-				rotation = rot;
-				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-				localScale = new Vector3(div(scale.x, ps.x), div(scale.y, ps.y), div(scale.z, ps.z));
-			}
-			bool now = gameObject.activeInHierarchy;
-			if (was != now)
-				foreach (Component c in GetComponentsInChildren<Component>(true)) c.activeChanged(now);
+			position = pos;
+			rotation = rot;
+			Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+			localScale = new Vector3(div(scale.x, ps.x), div(scale.y, ps.y), div(scale.z, ps.z));
+			gameObject.activeMayChange(was);
 		}
 		static float div(float a, float b) { return b == 0 ? 0 : a / b; }
 		internal void setParent(Transform p)
@@ -43,7 +35,6 @@ namespace UnityEngine
 		public Transform root { get { return m_parent == null ? this : m_parent.root; } }
 		public int childCount { get { return m_children.Count; } }
 		public Transform GetChild(int index) { return m_children[index]; }
-		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
 
 		/// <summary>Finds a child by name or by a path of names ("a/b").</summary>
 		public Transform Find(string name)
@@ -73,9 +64,8 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -89,32 +79,10 @@ namespace UnityEngine
 			Vector3 v = Quaternion.Inverse(localRotation) * (p - localPosition);
 			return new Vector3(div(v.x, localScale.x), div(v.y, localScale.y), div(v.z, localScale.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
-		public void Translate(Vector3 t) { Translate(t, Space.Self); }
-		public void Translate(Vector3 t, Space relativeTo) { position += relativeTo == Space.Self ? TransformDirection(t) : t; }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-		public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
-		public void Rotate(Vector3 euler, Space relativeTo)
-		{
-			Quaternion q = Quaternion.Euler(euler);
-			if (relativeTo == Space.Self) localRotation = localRotation * q;
-			else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-		public void Rotate(Vector3 axis, float angle, Space relativeTo)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			if (relativeTo == Space.Self) localRotation = localRotation * q;
-			else rotation = q * rotation;
-		}
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+		public void LookAt(Vector3 worldPosition)
 		{
 			Vector3 d = worldPosition - position;
-			if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp);
+			if (d != Vector3.zero) rotation = Quaternion.LookRotation(d);
 		}
 	}
 }
