@@ -87,23 +87,6 @@ public class UpdateTests : IClassFixture<UpdateServer>, IDisposable
 	string text(string path) { return File.ReadAllText(Path.Combine(m_dir, path)); }
 	bool exists(string path) { return File.Exists(Path.Combine(m_dir, path)); }
 
-	/// <summary>Scene 0 as the per-asset update screen: CVersionManager (started by a double tap), CAssetUpdateManager
-	/// and UIDownLoadSlider.</summary>
-	static void buildAssetUpdateScene()
-	{
-		Program.camera();
-		Transform ui = Program.uiRoot().transform;
-		GameObject view = Program.make("VersionManager", ui);
-		CVersionManager version = view.AddComponent<CVersionManager>();
-		version.label = Program.widget<UILabel>("label", ui);
-		version.label_info = Program.widget<UILabel>("label_info", ui);
-		view.AddComponent<CAssetUpdateManager>();
-		UIDownLoadSlider sliders = view.AddComponent<UIDownLoadSlider>();
-		sliders.slider_uint = Program.widget<UISlider>("slider_uint", ui);
-		sliders.slider_whole = Program.widget<UISlider>("slider_whole", ui);
-		view.SetActive(true);
-	}
-
 	[Fact]
 	public void InstallsTheBasePackageUpdatesFromTheServerThenStartsStraightOn()
 	{
@@ -160,8 +143,7 @@ public class UpdateTests : IClassFixture<UpdateServer>, IDisposable
 		Directory.CreateDirectory(m_dir + "/AssetBundles");
 		File.WriteAllText(m_dir + "/AssetBundles/old.asset", "old");
 		File.WriteAllText(m_dir + "/version.txt", "version=1.00\nAssetBundles/old.asset=1\n");
-		PlayerLoop.registerScene(0, buildAssetUpdateScene);
-		PlayerLoop.loadScene(0);
+		PlayerLoop.loadScene(2);
 		UISlider whole = GameObject.Find("slider_whole").GetComponent<UISlider>();
 		Engine.run(3);
 		Assert.False(whole.gameObject.activeSelf);
@@ -176,9 +158,8 @@ public class UpdateTests : IClassFixture<UpdateServer>, IDisposable
 		// Same version as the server's: nothing is fetched and the game loads after the timer.
 		File.Delete(m_dir + "/AssetBundles/ui/ui_news.asset");
 		Engine.reset();
-		PlayerLoop.registerScene(0, buildAssetUpdateScene);
 		PlayerLoop.registerScene(1, () => { });
-		PlayerLoop.loadScene(0);
+		PlayerLoop.loadScene(2);
 		doubleTap();
 		Assert.True(Engine.runUntil(() => Application.loadedLevel == 1));
 		Assert.False(exists("AssetBundles/ui/ui_news.asset"));
