@@ -243,17 +243,17 @@ public class CDeploymentGrid : MonoBehaviour,IUIEvent,IUpdateControl {
     /// <param name="to">终止</param>
     public void swapObjectInNode(int from, int to)
     {
-        // The source slot must hold a child. Re-parenting first means GetChild(0) on the target
-        // can now return the moved unit, not the unit that was there before.
+        // The source slot must hold a child. The target's unit moves out first, so GetChild(0) on
+        // the target is never the moved unit.
         Transform transform_from = m_lstNode[from].transform.GetChild(0);
-        transform_from.parent = m_lstNode[to].transform;
-        transform_from.position = m_lstNode[to].transform.position;
         if (m_lstNode[to].transform.childCount > 0)
         {
             Transform transform_to = m_lstNode[to].transform.GetChild(0);
             transform_to.parent = m_lstNode[from].transform;
             transform_to.position = m_lstNode[from].transform.position;
         }
+        transform_from.parent = m_lstNode[to].transform;
+        transform_from.position = m_lstNode[to].transform.position;
     }
     /// <summary>
     /// 布局对象加入布局集合空间

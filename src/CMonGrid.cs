@@ -219,19 +219,16 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 			GameObject _target = m_lstItems[index];
 			if ( _target!=null )
 			{
-				int num = m_lstItems.Count;
-				// Walks from the end down so each later item takes its predecessor's position
-				// before that one moves, closing the gap left by the removed item.
-				for(int i = num-1; i > index; --i)
-				{
-					m_lstItems[i].transform.localPosition = m_lstItems[i-1].transform.localPosition;
-				}
-
 				// The name is reset to the template key before returning to the pool, since
 				// getGameObject renames items to the grid name plus index.
 				_target.name="ui_"+itemFileName;
 				CResourcePool.getInstance().recoverObject(_target,false,1);
 				lstItems.RemoveAt(index);
+				// Later items are placed again one cell back, which also gives their buttons their new pos.
+				for(int i = index; i < m_lstItems.Count; ++i)
+				{
+					setItemPlace(m_lstItems[i],i);
+				}
 			}
 		}
 	}
@@ -704,10 +701,9 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 		if(isCenter&&gameObject!=null)
 		{
 			Vector2 vec2=getNowRowAndColumn();
-			// Offsets the grid left and down by half its span, using spaceColumn horizontally here
-			// unlike setItemPlace.
-			float xpos=(float)(centerPlace.x-0.5*(vec2.x)*(spaceColumn+m_nItemWidth));
-			float ypos=(float)(centerPlace.y-0.5*(vec2.y)*(spaceRow+m_nItemHeight));
+			// Offsets the grid left and down by half its span, with the gaps setItemPlace uses.
+			float xpos=(float)(centerPlace.x-0.5*(vec2.x)*(spaceRow+m_nItemWidth));
+			float ypos=(float)(centerPlace.y-0.5*(vec2.y)*(spaceColumn+m_nItemHeight));
 			gameObject.transform.localPosition=new Vector3(xpos,ypos,gameObject.transform.localPosition.z);
 		}
 	}
@@ -721,8 +717,8 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 			Vector2 vec2=getNowRowAndColumn();
 			// Span is n cells plus n-1 gaps plus a margin each side; 5 columns of 100 with gap 10
 			// and margin 0 give width 540.
-			int width=(int)(vec2.x*(spaceColumn+m_nItemWidth)-spaceColumn+(2*backDistance.x));
-			int height=(int)(vec2.y*(spaceRow+m_nItemHeight)-spaceRow+(2*backDistance.y));
+			int width=(int)(vec2.x*(spaceRow+m_nItemWidth)-spaceRow+(2*backDistance.x));
+			int height=(int)(vec2.y*(spaceColumn+m_nItemHeight)-spaceColumn+(2*backDistance.y));
 			widgetBack.width=width;
 			widgetBack.height=height;
 			// Item origins are taken as their centres, so the background's corner sits half an

@@ -484,7 +484,7 @@ public class CMonUIManager : IUIEventTranslator{
 		goTarget = findGameObject(strAssetName);
 		if (goTarget != null){
 			goTarget.SetActive(true);
-			CMonViewBase viewBase = getViewBase(goTarget.name);
+			CMonViewBase viewBase = getViewBase(strAssetName);
 			if (viewBase != null){
 				viewBase.sendEvent("Created_" + strAssetName, null, string.Empty, 0, UIButtonColor.SEND_TYPE.BOTH.ToString());
 			}

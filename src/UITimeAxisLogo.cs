@@ -138,6 +138,7 @@ public class UITimeAxisLogo : MonoBehaviour {
 			m_currentValue = Mathf.Clamp01(m_currentValue);
 			
 			gameObject.transform.localPosition = new Vector3 (m_currentValue * weightBoard, m_sourceHeight, 0);
+			m_isReach = true;
 		}
 		else
 		{

@@ -62,7 +62,7 @@ public class UITests : IDisposable
 	public void ViewsAreLoadedShownClosedPooledAndDestroyedForTheMainLua()
 	{
 		boot();
-		foreach (string n in new[] { "ui_bag", "ui_shop", "ui_note", "ui_tip" }) bundle(n, n + "\n  +CMonViewBase m_strFileName=" + n + "\n");
+		foreach (string n in new[] { "ui_bag", "ui_shop", "ui_note", "ui_tip", "ui_rank2" }) bundle(n, n + "\n  +CMonViewBase m_strFileName=" + n + "\n");
 		m_ui.createUI("ui_bag", "", "page1");
 		seen("main SHOW_GAME_UI ui_bag (GameObject),page1,UI Root");
 		GameObject bag = m_ui.findGameObject("ui_bag");
@@ -79,6 +79,8 @@ public class UITests : IDisposable
 		GameObject tip = m_ui.createView("tip");
 		Assert.Same(tip, m_ui.createView("tip"));
 		Assert.True(tip.activeSelf);
+		Assert.Same(m_ui.createView("ui_rank2", "rank_main", "", true), m_ui.createView("ui_rank2", "rank_main", "", true));
+		seen("main Created_ui_rank2", "net Created_ui_rank2");
 		Assert.Equal(tip.transform.position, m_ui.copyUI(tip).transform.position);
 		bag.name = "bag_2";
 		m_ui.backToPool("ui_bag");
@@ -179,11 +181,12 @@ public class UITests : IDisposable
 			"m_strRefreshEvent=LIST isCenter=true widgetBack=back m_strCenterEvent=FOCUS\n      +UICenterOnChild\n      back\n        +UISprite\n");
 		CMonGrid grid = get<CMonGrid>(v, "scroll/list");
 		Assert.Equal(new Vector3(0, -55, 0), grid.lstItems[2].transform.localPosition);
-		Assert.Equal(new Vector3(-105, -60, 0), grid.transform.localPosition);
-		Assert.Equal(205, get<UISprite>(v, "scroll/list/back").width);
+		Assert.Equal(new Vector3(-110, -55, 0), grid.transform.localPosition);
+		Assert.Equal(210, get<UISprite>(v, "scroll/list/back").width);
 		m_ui.refreshValue("ui_shelf", "LIST", "NAME", 2, "text", "Bow");
+		m_ui.refreshValue("ui_shelf", "LIST", "NAME", 3, "text", "Cup");
 		Engine.run(1);
-		Assert.Equal("Bow", get<UILabel>(grid.lstItems[1].transform, "n").text);
+		Assert.Equal(new[] { "Bow", "Cup" }, grid.lstItems.GetRange(1, 2).ConvertAll(i => get<UILabel>(i.transform, "n").text));
 		UICamera.send(grid.lstItems[2], "OnClick");
 		grid.centerIndex(2);
 		seen("net PICK ui_shelf/list_2//3", "net FOCUS ui_shelf/list/3/0");
@@ -217,6 +220,7 @@ public class UITests : IDisposable
 		grid.delItemIndex(3);
 		Assert.Equal(abc, grid.lstItems);
 		Assert.Equal(new[] { Vector3.zero, new Vector3(110, 0, 0), new Vector3(220, 0, 0) }, at());
+		Assert.Equal(3, abc[2].GetComponent<UIButton>().pos);
 		grid.addItemCountBegin(1);
 		Assert.Same(abc[0], grid.lstItems[1]);
 		Assert.Equal(new Vector3(110, 0, 0), at()[1]);
@@ -294,6 +298,8 @@ public class UITests : IDisposable
 		touch(TouchPhase.Ended, 5, 5);
 		seen("net DEPLOYMENT_CHANGE 2,-1");
 		Assert.Equal("null", deploy.getChildName(2));
+		deploy.swapObjectInNode(0, 1);
+		Assert.Equal(new[] { "null", "mage" }, new[] { deploy.getChildName(0), deploy.getChildName(1) });
 	}
 
 	[Fact]
@@ -371,6 +377,9 @@ public class UITests : IDisposable
 		UITimeAxisLogo logo = make("logo").AddComponent<UITimeAxisLogo>();
 		logo.setActive(true);
 		logo.setSourceHeight(5);
+		logo.setToValue(0.3f, 0);
+		Engine.run(1);
+		Assert.Equal(30f, logo.transform.localPosition.x, 3);
 		logo.setToValue(0.5f, 1);
 		Engine.run(46);
 		Assert.Equal(new Vector3(50, 5, 0), logo.transform.localPosition);

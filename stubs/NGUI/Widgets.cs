@@ -30,13 +30,13 @@ public class UIWidget : UIRect, IUpdateControl
 public class UISprite : UIWidget
 {
 	public string spriteName = string.Empty;
-	float mFill = 1f;
+	[SerializeField] float mFill = 1f;
 	public float fillAmount { get { return mFill; } set { mFill = Mathf.Clamp01(value); } }
 }
 
 public class UILabel : UIWidget
 {
-	string mText = string.Empty;
+	[SerializeField] string mText = string.Empty;
 	public int fontSize = 16;
 	public string text { get { return mText; } set { mText = value ?? string.Empty; } }
 
@@ -70,7 +70,7 @@ public class UILabel : UIWidget
 
 public class UIPanel : UIRect
 {
-	float mAlpha = 1f;
+	[SerializeField] float mAlpha = 1f;
 	public int depth;
 	public Vector2 clipOffset;
 	/// <summary>Clip centre x, y and size z, w; a zero size means no clipping (the view is the screen).</summary>
@@ -132,7 +132,7 @@ public class UIFont : MonoBehaviour
 
 public class UIProgressBar : MonoBehaviour
 {
-	float mValue = 1f;
+	[SerializeField] float mValue = 1f;
 	public virtual float value { get { return mValue; } set { mValue = Mathf.Clamp01(value); } }
 }
 
@@ -170,7 +170,7 @@ public class UIInput : MonoBehaviour, IUpdateControl
 	public string m_strLabelKey = string.Empty;
 	[SerializeField] protected string m_strRefreshEvent = string.Empty;
 	[SerializeField] protected string m_className = string.Empty;
-	string mValue = string.Empty;
+	[SerializeField] string mValue = string.Empty;
 
 	public string refreshEvent { get { return m_strRefreshEvent; } set { m_strRefreshEvent = value; } }
 	public string className { get { return m_className; } set { m_className = value; } }

@@ -31,8 +31,8 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public static implicit operator bool(Object o) { return !isNull(o); }
 
-		/// <summary>Copies the object; a GameObject is copied with its children and its components' fields, references
-		/// inside the copied hierarchy pointing at the copies, as the engine does.</summary>
+		/// <summary>Copies the object; a GameObject is copied with its children and its components' serialized fields,
+		/// references inside the copied hierarchy pointing at the copies, as the engine does.</summary>
 		public static Object Instantiate(Object original)
 		{
 			GameObject go = original as GameObject ?? (original as Component)?.gameObject;
@@ -46,7 +46,7 @@ namespace UnityEngine
 			GameObject clone = go.cloneTree(null, map);
 			clone.name = go.name + "(Clone)";
 			foreach (var pair in map)
-				if (pair.Value is Component) remapFields(pair.Value, map);
+				if (pair.Value is Component) remapFields((Component)pair.Value, map);
 			clone.awakeTree();
 			return original is Component ? (Object)map[original] : clone;
 		}
@@ -60,42 +60,51 @@ namespace UnityEngine
 		}
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
-		static void remapFields(object comp, Dictionary<object, object> map)
+		/// <summary>The engine's own fields keep their (shallow) copies, references into the hierarchy taken to the copies;
+		/// the serialized fields of scripts get copies of their values.</summary>
+		static void remapFields(Component comp, Dictionary<object, object> map)
 		{
-			for (Type t = comp.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
+			for (Type t = comp.GetType(); t != typeof(Component); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					object v = f.GetValue(comp);
-					if (v == null) continue;
-					object n;
-					if (v is Object && map.TryGetValue(v, out n)) f.SetValue(comp, n);
-					else if (v is IList && !(v is Array && !typeof(Object).IsAssignableFrom(v.GetType().GetElementType())) && !f.FieldType.IsValueType)
-					{
-						IList src = (IList)v;
-						IList dst = v is Array ? (IList)((Array)v).Clone() : (IList)Activator.CreateInstance(v.GetType());
-						for (int i = 0; i < src.Count; i++)
-						{
-							object e = src[i];
-							if (e != null && map.TryGetValue(e, out n)) e = n;
-							else if (serialized(e)) e = copySerialized(e, map);
-							if (v is Array) dst[i] = e; else dst.Add(e);
-						}
-						f.SetValue(comp, dst);
-					}
-					else if (serialized(v)) f.SetValue(comp, copySerialized(v, map));
+					object v = f.GetValue(comp), n;
+					if (t.Assembly != typeof(Object).Assembly) { if (serialized(f)) f.SetValue(comp, copyValue(v, map)); }
+					else if (v != null && map.TryGetValue(v, out n)) f.SetValue(comp, n);
 				}
 		}
-		/// <summary>A [Serializable] class of the game's own is copied per instance: a new one (its own defaults) given the
-		/// serialized (public or [SerializeField]) fields of the original.</summary>
-		static bool serialized(object v) { return v != null && !(v is Array) && !(v is Object) && !(v is Delegate) && v.GetType().IsClass && v.GetType().IsSerializable && !v.GetType().FullName.StartsWith("System."); }
-		static object copySerialized(object v, Dictionary<object, object> map)
+		/// <summary>Unity's rule: a field is serialized if it is public or [SerializeField], not readonly nor [NonSerialized],
+		/// and of a primitive, enum, string, engine struct, Object, or non-abstract [Serializable] class or struct of the
+		/// game's, or an array or List of one of these.</summary>
+		internal static bool serialized(FieldInfo f)
 		{
-			Type t = v.GetType();
-			object copy = t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(t);
-			for (Type b = t; b != typeof(object); b = b.BaseType)
+			if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsInitOnly || f.IsNotSerialized) return false;
+			Type t = f.FieldType;
+			if (t.IsArray) t = t.GetElementType();
+			else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) t = t.GetGenericArguments()[0];
+			return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsValueType && t.Assembly == typeof(Object).Assembly
+				|| t.IsSerializable && !t.IsAbstract && !t.IsArray && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t) && !t.FullName.StartsWith("System.");
+		}
+		/// <summary>A serialized value as the copy has it: a reference into the copied hierarchy is the copy's; an array, a
+		/// List or a [Serializable] class or struct of the game's is a new one (its own defaults) given copies of the
+		/// original's serialized contents.</summary>
+		static object copyValue(object v, Dictionary<object, object> map)
+		{
+			object n;
+			Type t = v == null ? null : v.GetType();
+			if (t == null || v is string || t.IsPrimitive || t.IsEnum || t.IsValueType && t.Assembly == typeof(Object).Assembly) return v;
+			if (v is Object) return map.TryGetValue(v, out n) ? n : v;
+			if (v is IList)
+			{
+				IList src = (IList)v;
+				IList dst = v is Array ? (IList)((Array)v).Clone() : (IList)Activator.CreateInstance(v.GetType());
+				for (int i = 0; i < src.Count; i++)
+					if (v is Array) dst[i] = copyValue(src[i], map); else dst.Add(copyValue(src[i], map));
+				return dst;
+			}
+			object copy = t.IsValueType || t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(t);
+			for (Type b = t; b != typeof(object) && b != typeof(ValueType); b = b.BaseType)
 				foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized) f.SetValue(copy, f.GetValue(v));
-			remapFields(copy, map);
+					if (serialized(f)) f.SetValue(copy, copyValue(f.GetValue(v), map));
 			return copy;
 		}
 
@@ -274,9 +283,14 @@ namespace UnityEngine
 			m_gameObject = go;
 			go.m_components.Add(this);
 		}
+		/// <summary>A new component (its own field initialisers, as AddComponent makes it) given the engine's own fields
+		/// and the serialized ones of scripts; Instantiate then copies the values of the latter.</summary>
 		internal virtual Component cloneComponent()
 		{
-			var c = (Component)MemberwiseClone();
+			var c = (Component)Activator.CreateInstance(GetType());
+			for (Type t = GetType(); t != typeof(Component); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (t.Assembly == typeof(Object).Assembly || serialized(f)) f.SetValue(c, f.GetValue(this));
 			c.resetClone();
 			return c;
 		}
