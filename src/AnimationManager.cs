@@ -905,7 +905,7 @@ public class AvatarAnimation
             m_bIsPause = false;
 
             //底层的播放器接口。
-            this.m_Animation.Play(this.CurrentAnimation.name);
+            this.m_Animation[this.CurrentAnimation.clipName].enabled = true;
         }
     }
 
@@ -916,9 +916,8 @@ public class AvatarAnimation
         {
             m_bIsPause = true;
 
-            // Pause stops the component outright. continueAnimation restarts it by node name, not
-            // from the saved time.
-            this.m_Animation.Stop();
+            // A disabled state keeps its time, so continueAnimation goes on from here.
+            this.m_Animation[m_curAnimation.clipName].enabled = false;
         }
     }
 

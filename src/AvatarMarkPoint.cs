@@ -67,8 +67,7 @@ public class AvatarMarkPoint
             return;
         }
         //Mark point相对于Body的相对路径，如：Bip001/Bip001 Pelvis/Rune_Mid
-        string markP = strMarkPoint.Substring(strMarkPoint.IndexOf('/') + 1);
-        Transform mTran = AvatarObject.transform.FindChild(markP);
+        Transform mTran = AvatarObject.transform.FindChild(strMarkPoint);
         if (mTran != null)
         {
             lstMarkPoint.Add(mTran.gameObject);

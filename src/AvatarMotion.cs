@@ -448,8 +448,8 @@ public class AvatarMotion
         }
         else
         {
-            // When the slide ends it hands over to RUN with whatever MOVETYPE was last set.
-            MOTIONTYPE = EMOTIONTYPE.EMOTIONTYPE_RUN;
+            // The slide ends where it stopped.
+            setStay();
         }
     }
     //角色直走

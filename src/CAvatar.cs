@@ -134,9 +134,9 @@ public class CAvatar : MonoBehaviour
 
             avatarRender.reSizeAvatarEffect(size);
 
-            // Only a collider that has already been built is resized. A collider created
-            // afterwards takes its sizes straight from avatarCapsule.
-            if (m_capsuleController != null)
+            // Reading CapsuleController builds the collider first, so a resize right after load
+            // also sizes it.
+            if (CapsuleController != null)
             {
                 avatarCapsule.reSize(size);
 

@@ -17,7 +17,8 @@ public class AvatarTests
 			+ "  +CAvatar avatarCapsule=capsuleType=ControllerCapsule|height=2|radius=0.4|boundRadius=1|center=0,1,0"
 			+ " avatarRender=m_isMultTexture=true|name_texPackage=tex_knight|name_texMap=knight_red"
 			+ " animationMotion=m_isUseAnimaPackage=true|name_animaPackage=anim_knight\n"
-			+ "  avatar\n    +Animation\n    body\n      +SkinnedMeshRenderer sharedMesh=body\n    Bip001\n      Bip001 Pelvis\n");
+			+ "  avatar\n    +Animation\n    body\n      +SkinnedMeshRenderer sharedMesh=body\n    Bip001\n      Bip001 Pelvis\n"
+			+ "        Rune_Mid\n          +Transform localPosition=0,0.5,0\n");
 	}
 
 	/// <summary>One avatar, loaded as the game does.</summary>
@@ -46,10 +47,9 @@ public class AvatarTests
 	{
 		Engine.reset();
 		CAvatar a = knight();
+		a.reSizeAvatar(2);
 		Engine.run(1);
 		var cc = (CharacterController)a.CapsuleController;
-		Assert.Equal(2f, cc.height);
-		a.reSizeAvatar(2);
 		Assert.Equal(4f, cc.height);
 		Assert.Equal(0.8f, cc.radius, 4);
 		Assert.Equal(new Vector3(0, 2, 0), cc.center);
@@ -90,17 +90,18 @@ public class AvatarTests
 	}
 
 	[Fact]
-	public void E1MarkPointIsMadeUnderItsBoneAndTakesAnAttachment()
+	public void E1MarkPointIsTheModelsOwnOrMadeUnderItsBoneAndTakesAnAttachment()
 	{
 		Engine.reset();
 		CAvatar a = knight();
 		a.avatar.transform.Find("Bip001/Bip001 Pelvis").localPosition = new Vector3(0, 1, 0);
 		a.avatarMarkPoint.unserialMarkPoint("Bip001/Bip001 Pelvis/Rune_Mid");
+		a.avatarMarkPoint.unserialMarkPoint("Bip001/Bip001 Pelvis/Rune_Top");
 		var sword = new GameObject("sword");
-		a.avatarMarkPoint.addObjectToMarkPoint(sword, "Rune_Mid");
+		a.avatarMarkPoint.addObjectToMarkPoint(sword, "Rune_Top");
 		Assert.Equal("Bip001 Pelvis", sword.transform.parent.parent.name);
 		Assert.Equal(new Vector3(0, 1, 0), sword.transform.position);
-		Assert.Equal(new Vector3(0, 1, 0), a.avatarMarkPoint.getMarkPointPosition("Rune_Mid"));
+		Assert.Equal(new Vector3(0, 1.5f, 0), a.avatarMarkPoint.getMarkPointPosition("Rune_Mid"));
 	}
 
 	[Fact]
@@ -118,8 +119,8 @@ public class AvatarTests
 		Assert.True(a.moveMotion.IsMoveStop);
 		Assert.Equal(90f, a.avatar.transform.eulerAngles.y, 1);
 		a.moveMotion.setMotionSlide(new Vector3(0, 0, 1), 6, 0.5f, AvatarMotion.ESLIDETYPE.ESLIDETYPE_UNIFORM);
-		Engine.run(20);
-		Assert.Equal(20 / 45f * 6, a.transform.position.z, 2);
+		Engine.run(30);
+		Assert.Equal(23 / 45f * 6, a.transform.position.z, 2);
 		var target = new GameObject("target").transform;
 		target.position = new Vector3(-1, 0, -1);
 		target.eulerAngles = new Vector3(0, 45, 0);
@@ -164,10 +165,11 @@ public class AvatarTests
 		Engine.startMainLua();
 		CAvatar a = knight();
 		AvatarAnimation anim = nodes(a);
+		anim.addAnimationNode("slash").clipName = "knight_attack";
 		Engine.run(1);
-		anim.getAnimation("attack").addClipEvent("hit", "HIT", 0.5f, "slash");
+		anim.getAnimation("slash").addClipEvent("hit", "HIT", 0.5f, "slash");
 		int ended = 0;
-		anim.play("attack", true, e => ended++);
+		anim.play("slash", true, e => ended++);
 		Assert.True(a.animation.IsPlaying("knight_attack"));
 		Engine.run(12);
 		Assert.Contains("main Lua Execute_eventDispatch ANIMA_EVENT", Engine.log);
@@ -176,6 +178,8 @@ public class AvatarTests
 		Engine.run(30);
 		Assert.Equal(0, ended);
 		anim.continueAnimation();
+		Engine.run(1);
+		Assert.Equal(13 / 45f, a.animation["knight_attack"].time, 3);
 		Engine.run(20);
 		Assert.Equal(1, ended);
 		anim.play("run");
@@ -241,11 +245,14 @@ public class AvatarTests
 		m.createPlayer(41, "ava_knight");
 		Assert.True(Engine.runUntil(() => m.getPlayer() != null, 10));
 		CAvatar p = m.getPlayer();
+		m.registerAvatar(9, ((GameObject)CResourceManager.getInstance().load("ava_nosuch")).GetComponent<CAvatar>());
+		m.moveAvatar(9, new Vector3(0, 0, 2));
 		m.moveAvatar(41, new Vector3(0, 0, 2));
 		Engine.run(2);
 		Assert.True(p.animation.IsPlaying("knight_run"));
 		Assert.True(Engine.runUntil(() => p.transform.position == new Vector3(0, 0, 2), 60));
 		m.removeAvatar(41);
+		m.removeAvatar(9);
 		Engine.run(2);
 		Assert.False(p.gameObject.activeSelf);
 		m.EventCall_CreatePlayer -= create;
