@@ -219,11 +219,11 @@ public class CCameraMotion : MonoBehaviour
         if (m_source_target != null)
         {
             TCameraController.getInstance().setTargetLookAt(m_source_target);
-            TCameraController.getInstance().setLockInput(false);
             //清空目标保存内容
             m_source_target = null;
 
         }
+        TCameraController.getInstance().setLockInput(false);
         if (callback != null)
         {
             callback(null);

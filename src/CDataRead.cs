@@ -39,14 +39,15 @@ class CDataRead
         switch (type.Name)
         {
             case "byte":
-            case "Byte": castByte(objValue); break;
+            case "Byte": objTarget = castByte(objValue); break;
             case "bool":
             case "Boolean": objTarget = castBool(objValue); break;
             case "int":
             case "Int32": objTarget = castInt32(objValue); break;
             case "float":
             case "Single": objTarget = castFloat(objValue); break;
-            case "double": objTarget = castDouble(objValue); break;
+            case "double":
+            case "Double": objTarget = castDouble(objValue); break;
             // The vector, quaternion and colour cases expect a comma-separated string, for example
             // "1,2,3" gives Vector3(1, 2, 3). Any other value type fails the string cast.
             case "Vector2": objTarget = readVector2((string)objValue); break;

@@ -299,5 +299,6 @@ public class CMainwork : MonoBehaviour
         {
             m_battleManager.onUpdate();
         }
+        CFreeObjectTranslator.getInstance().onUpdate();
 	}
 }

@@ -16,7 +16,8 @@ public class Efx_Animation : BaseEffect {
 		}
 	}
 
-	void Start() {
+	// Awake, not Start: Run activates an inactive piece and plays it in the same call, before its Start.
+	void Awake() {
 		if( m_animation == null ) {
 			if( ( m_animation = gameObject.GetComponent<Animation>() ) == null ) {
 				m_animation = gameObject.GetComponentInChildren<Animation>();

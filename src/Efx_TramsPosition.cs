@@ -21,8 +21,11 @@ public class Efx_TramsPosition : BaseEffect {
 
 	protected override void onEffectEnd()
 	{
-		// The end snap always writes localPosition, whatever spaceWorld says.
-		m_transform.localPosition = to;
+		if( spaceWorld ) {
+			m_transform.position = to;
+		} else {
+			m_transform.localPosition = to;
+		}
 	}
 
 	protected override void onEffectPlay()

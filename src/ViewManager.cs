@@ -24,7 +24,7 @@ public class ViewManager : MonoBehaviour
     }
     private float m_view_range = 120f;
     private float half_angle_range = 60f;
-    private float max_dot_value = 1f;
+    private float max_dot_value = 0.5f;
     /// <summary>
     /// Visibility is rechecked only on frames divisible by this, so 45 means every 45th frame.
     /// </summary>

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -33,6 +34,22 @@ public class BootTests
 		Assert.DoesNotContain("main QUEUED 1", Engine.log);
 		msg.passToNet("NET", "3");
 		Assert.True(Engine.runUntil(() => Engine.log.Contains("main QUEUED 1") && Engine.log.Contains("net NET 3")));
+		work.release();
+	}
+
+	/// <summary>Objects Lua collects are queued in CFreeObjectTranslator, which drops them from the translator's maps
+	/// on the next frame.</summary>
+	[Fact]
+	public void ObjectsLuaCollectsLeaveTheTranslatorOnTheNextFrame()
+	{
+		CMainwork work = Engine.boot();
+		var lua = new LuaInterface.LuaState();
+		lua.DoString("local GameObject = luanet.import_type('UnityEngine.GameObject') for i = 1, 20 do GameObject('temp') end collectgarbage()");
+		Assert.Equal(20, lua.translator.objects.Values.OfType<GameObject>().Count());
+		Engine.run(1);
+		Assert.Empty(lua.translator.objects.Values.OfType<GameObject>());
+		Assert.Empty(lua.translator.objectsBackMap.Keys.OfType<GameObject>());
+		lua.Dispose();
 		work.release();
 	}
 }

@@ -38,6 +38,8 @@ efx_misc
   sparks
     +ParticleSystem startSize=2
     +Efx_ParticlePlayer delay=0.25
+    +Animation playAutomatically=false clip=spin:0.5 clips=spin:0.5
+    +Efx_Animation delay=0.25
 efx_cam
   +FXController duration=2
   +Efx_CameraAnimation clipName=camera_in recover=0.25
@@ -186,6 +188,12 @@ efx_shake
 		Engine.run(1);
 		Engine.near(new Vector3(0, 2, -8), cam.position);
 		Engine.near(Vector3.forward, cam.forward);
+		tc.setTargetLookAround(new GameObject("hero"));
+		Engine.run(1);
+		Input.touches = new[] { new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(20, 10) } };
+		Engine.run(1);
+		Input.touches = new Touch[0];
+		Engine.near(Quaternion.Euler(-38, 185, 0) * Vector3.forward * 9, cam.position);
 	}
 
 	[Fact]
@@ -270,6 +278,9 @@ efx_shake
 		p.modeType = BaseEffect.ModeType.Loop;
 		var r = piece<Efx_TramsEular>(root, 0, 0.5f);
 		r.to = new Vector3(0, 90, 0);
+		var w = piece<Efx_TramsPosition>(root, 0, 0.25f);
+		w.to = new Vector3(0, 6, 0);
+		root.transform.position = new Vector3(10, 0, 0);
 		root.SetActive(true);
 		step(2);
 		Assert.False(s.gameObject.activeSelf);
@@ -290,6 +301,7 @@ efx_shake
 		step(1);
 		Assert.False(s.IsPlay);
 		Assert.Equal(Vector3.one, s.transform.localScale);
+		Assert.Equal(new Vector3(0, 6, 0), w.transform.position);
 		Engine.near(0.5f, p.transform.localPosition.x);
 		Assert.True(p.IsPlay);
 	}
@@ -373,7 +385,7 @@ efx_shake
 		step(1);
 		Assert.False(ps.gameObject.activeSelf || ps.enableEmission);
 		step(1);
-		Assert.True(ps.gameObject.activeSelf && ps.enableEmission && ps.isPlaying);
+		Assert.True(ps.gameObject.activeSelf && ps.enableEmission && ps.isPlaying && ps.GetComponent<Animation>().IsPlaying("spin"));
 		Assert.True(Engine.runUntil(() => CSoundsManager.getInstance().getSound("wav_hit") != null));
 		Assert.True(CSoundsManager.getInstance().getSound("wav_hit").audioSource.isPlaying);
 		CLuaMain.getInstance().release();

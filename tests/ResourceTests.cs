@@ -224,7 +224,6 @@ public class ResourceTests
 		var cam = new GameObject("Main Camera") { tag = "MainCamera" };
 		cam.AddComponent<Camera>();
 		var vm = ViewManager.getInstance();
-		vm.setViewAngleRange(120);
 		vm.createOcclusionView("cfg_view");
 		BaseViewObject piece = vm.findViewObject("obj_tree");
 		Assert.True(Engine.runUntil(() => piece.objectExist, 100));

@@ -451,6 +451,8 @@ public class ToolsTests
 		Assert.Equal(new Vector3(1, 2.5f, 3), one(typeof(Vector3), "1,2.5,3"));
 		Assert.Equal(new Color(1, 0, 0, 0.5f), one(typeof(Color), "0.5,1,0,0"));
 		Assert.Equal(7, one(typeof(int), "7"));
+		Assert.Equal(200, one(typeof(byte), "200"));
+		Assert.Equal(2.25, one(typeof(double), "2.25"));
 		Assert.Equal(true, one(typeof(bool), "TRUE"));
 		Assert.Equal(TouchPhase.Moved, one(typeof(TouchPhase), "moved"));
 
@@ -458,19 +460,5 @@ public class ToolsTests
 		Assert.IsType<Dictionary<string, object>>(CMyDataTable.CreateDictionary("Int32"));
 		Assert.IsType<List<float>>(CMyDataTable.CreateList("float"));
 		Assert.Empty(CMyDataTable.CreateArray(-1));
-
-		var lua = new LuaInterface.LuaState();
-		try
-		{
-			var item = new GameObject("released");
-			lua["item"] = item;
-			var maps = lua.translator;
-			int key = maps.objectsBackMap[item];
-			CFreeObjectTranslator.getInstance().freeObject(key, item, maps);
-			Assert.True(maps.objects.ContainsKey(key));
-			CFreeObjectTranslator.getInstance().onUpdate();
-			Assert.False(maps.objects.ContainsKey(key) || maps.objectsBackMap.ContainsKey(item));
-		}
-		finally { lua.Dispose(); }
 	}
 }

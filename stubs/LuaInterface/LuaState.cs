@@ -9,6 +9,9 @@ namespace LuaInterface
 		NLua.Lua lua = new NLua.Lua();
 		public ObjectTranslator translator;
 
+		// Before NLua makes any metatable: every __gc NLua sets is this delegate.
+		static LuaState() { typeof(NLua.MetaFunctions).GetField("GcFunction").SetValue(null, (KeraLua.LuaFunction)ObjectTranslator.collectObject); }
+
 		public LuaState()
 		{
 			lua.State.Encoding = System.Text.Encoding.UTF8;

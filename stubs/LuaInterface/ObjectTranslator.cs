@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 
 namespace LuaInterface
 {
@@ -13,6 +15,7 @@ namespace LuaInterface
 		public Dictionary<int, object> objects;
 		public Dictionary<object, int> objectsBackMap;
 		internal List<Assembly> assemblies;
+		static ConditionalWeakTable<KeraLua.Lua, ObjectTranslator> translators = new ConditionalWeakTable<KeraLua.Lua, ObjectTranslator>();
 
 		internal ObjectTranslator(NLua.ObjectTranslator translator)
 		{
@@ -20,6 +23,21 @@ namespace LuaInterface
 			objects = (Dictionary<int, object>)field("_objects");
 			objectsBackMap = (Dictionary<object, int>)field("_objectsBackMap");
 			assemblies = (List<Assembly>)field("assemblies");
+			translators.Add(translator.Interpreter.State, this);
+		}
+
+		// LuaInterface's collectObject as the project has it (LuaState makes it NLua's __gc): an object Lua collects, on
+		// whichever thread runs that Lua, goes to CFreeObjectTranslator, which drops it from the maps on the main thread.
+		internal static int collectObject(IntPtr state)
+		{
+			KeraLua.Lua luaState = KeraLua.Lua.FromIntPtr(state);
+			IntPtr udata = luaState.ToUserData(1);
+			int key = udata == IntPtr.Zero ? -1 : Marshal.ReadInt32(udata);
+			ObjectTranslator translator;
+			object o;
+			if (translators.TryGetValue(luaState.MainThread, out translator) && translator.objects.TryGetValue(key, out o))
+				CFreeObjectTranslator.getInstance().freeObject(key, o, translator);
+			return 0;
 		}
 
 		object field(string name) { return typeof(NLua.ObjectTranslator).GetField(name, Inside).GetValue(inner); }
