@@ -64,6 +64,7 @@ class CDataRead
             case "String":
             case "string":
             case "char": 
+            case "Char":
                 if (objValue == null)
                 {
                     Debug.Log(objValue);

@@ -47,14 +47,13 @@ public class CMainwork : MonoBehaviour
 	}
 
     /// <summary>
-    /// UTC now minus local midnight of today, so the result is shifted by the local UTC offset
-    /// rather than being milliseconds since local midnight.
+    /// Milliseconds since local midnight of today.
     /// </summary>
     public static double getSystemTimes
     {
         get
         {
-           return (System.DateTime.UtcNow - new System.DateTime(
+           return (System.DateTime.Now - new System.DateTime(
                System.DateTime.Now.Year, 
                System.DateTime.Now.Month, 
                System.DateTime.Now.Day, 0, 0, 0, 0)).TotalMilliseconds;

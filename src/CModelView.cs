@@ -83,7 +83,7 @@ public class CModelView : MonoBehaviour, IUpdateControl
     }
 
     /// <summary>
-    /// Box centre is raised by half the height; the height is scaled by the x scale here, not y.
+    /// Box centre is raised by half the scaled height.
     /// </summary>
     Vector3 center
     {
@@ -91,7 +91,7 @@ public class CModelView : MonoBehaviour, IUpdateControl
         {
             float nHalfHeight = viewBounds.y * 0.5f;
             Vector3 vecPos = this.transform.position;
-            return new Vector3(vecPos.x, vecPos.y + nHalfHeight * this.transform.lossyScale.x, vecPos.z);
+            return new Vector3(vecPos.x, vecPos.y + nHalfHeight * this.transform.lossyScale.y, vecPos.z);
         }
     }
 
@@ -113,8 +113,8 @@ public class CModelView : MonoBehaviour, IUpdateControl
 
         if( box != null )
         {
-            box.center = center;
-            box.size = size;
+            box.center = new Vector3(0, viewBounds.y * 0.5f, 0);
+            box.size = new Vector3(viewBounds.x, viewBounds.y, viewBounds.x);
         }
  
     }

@@ -113,8 +113,7 @@ public class InputMotion
         return false;
     }
     /// <summary>
-    /// Unlike DeviceInputDoubleDown this does not count taps: once armed, it returns true on any
-    /// frame a finger is down within the window, including the frame of the first tap itself.
+    /// Like DeviceInputDoubleDown: true once, on the second tap begun within the window.
     /// </summary>
     public static bool TouchInputDoubleDown()
     {
@@ -122,6 +121,7 @@ public class InputMotion
             return false;
         if(TouchInputDown())
         {
+            click_time++;
             if (!ifClicked)
                 ifClicked = true;
         }
@@ -131,14 +131,16 @@ public class InputMotion
             time_buffer += Time.deltaTime;
             if(time_buffer > deadzoom_double_buffer)
             {
-                // Only the timer resets here; ifClicked stays set, so the detector rearms
-                // immediately.
                 time_buffer = 0;
+                click_time = 0;
+                ifClicked = false;
                 return false;
             }
-            if(TouchInput())
+            if(click_time > 1)
             {
                 time_buffer = 0;
+                click_time = 0;
+                ifClicked = false;
                 return true;
             }
         }

@@ -97,17 +97,24 @@ public class ToolsTests
 	public void InputMotionDoubleTapNeedsTheSecondTapWithinThreeTenths()
 	{
 		Engine.reset();
-		for (int i = 0; i < 20; i++) { frame(); InputMotion.DeviceInputDoubleDown(); }
-		Func<Touch[], bool> tap = t => { frame(t); return InputMotion.DeviceInputDoubleDown(); };
-		Touch down = touch(50, 50, TouchPhase.Began);
-		Assert.False(tap(new[] { down }));
-		for (int i = 0; i < 5; i++) Assert.False(tap(new Touch[0]));
-		Assert.True(tap(new[] { down }));
-		// A first tap left alone for more than 0.3 s (14 frames at 45 fps) is dropped.
-		Assert.False(tap(new[] { down }));
-		for (int i = 0; i < 14; i++) Assert.False(tap(new Touch[0]));
-		Assert.False(tap(new[] { down }));
-		Assert.True(tap(new[] { down }));
+		// The mouse and the touch detector count taps alike.
+		foreach (Func<bool> detect in new Func<bool>[] { () => InputMotion.DeviceInputDoubleDown(), InputMotion.TouchInputDoubleDown })
+		{
+			for (int i = 0; i < 20; i++) { frame(); detect(); }
+			Func<Touch[], bool> tap = t => { frame(t); return detect(); };
+			Touch down = touch(50, 50, TouchPhase.Began);
+			Assert.False(tap(new[] { down }));
+			for (int i = 0; i < 5; i++) Assert.False(tap(new Touch[0]));
+			Assert.True(tap(new[] { down }));
+			// A first tap left alone for more than 0.3 s (14 frames at 45 fps) is dropped.
+			Assert.False(tap(new[] { down }));
+			for (int i = 0; i < 14; i++) Assert.False(tap(new Touch[0]));
+			Assert.False(tap(new[] { down }));
+			Assert.True(tap(new[] { down }));
+			// A held finger is one tap.
+			Assert.False(tap(new[] { down }));
+			for (int i = 0; i < 20; i++) Assert.False(tap(new[] { touch(50, 50, TouchPhase.Stationary) }));
+		}
 	}
 
 	[Fact]
@@ -402,17 +409,23 @@ public class ToolsTests
 		GameObject battle = new GameObject("battle");
 		battle.AddComponent<CBattleGrid>();
 		GameObject view = new GameObject("view");
-		view.transform.localScale = new Vector3(2, 2, 2);
+		view.transform.position = new Vector3(2, 0, 0);
+		view.transform.localScale = new Vector3(1, 2, 1);
 		CModelView model = view.AddComponent<CModelView>();
 		Gizmos.drawAll(false);
 		Assert.Equal(1 + 2 * 9, Gizmos.drawn.Count(d => d.StartsWith("WireSphere ")));
 		Assert.Contains("Sphere (0.0, 0.0, 1.0) 0.25", Gizmos.drawn);
 		Assert.Contains("Sphere (0.0, 0.0, -1.0) 0.25", Gizmos.drawn);
-		Assert.Contains("WireCube (0.0, 1.0, 0.0) (1.0, 2.0, 1.0)", Gizmos.drawn);
+		Assert.Contains("WireCube (2.0, 1.0, 0.0) (0.5, 2.0, 0.5)", Gizmos.drawn);
 		PlayerLoop.contextMenu(model, "Attach BoxCollider");
 		BoxCollider box = view.GetComponent<BoxCollider>();
-		Assert.Equal(new Vector3(0, 1, 0), box.center);
-		Assert.Equal(new Vector3(1, 2, 1), box.size);
+		Assert.Equal(new Vector3(0, 0.5f, 0), box.center);
+		Assert.Equal(new Vector3(0.5f, 1, 0.5f), box.size);
+		// Its world box is the gizmo's: a ray down x = 2 meets its top at y = 2.
+		RaycastHit hit;
+		Assert.True(Physics.Raycast(new Ray(new Vector3(2, 5, 0), new Vector3(0, -1, 0)), out hit, 10));
+		Assert.Same(box, hit.collider);
+		Assert.Equal(3f, hit.distance, 3);
 
 		GameObject check = new GameObject("check");
 		check.AddComponent<Renderer>().sharedMaterials = new[] { new Material(Shader.Find("Mobile/Diffuse")), new Material(Shader.Find("Unlit/Texture")) };
@@ -460,5 +473,28 @@ public class ToolsTests
 		Assert.IsType<Dictionary<string, object>>(CMyDataTable.CreateDictionary("Int32"));
 		Assert.IsType<List<float>>(CMyDataTable.CreateList("float"));
 		Assert.Empty(CMyDataTable.CreateArray(-1));
+	}
+
+	[Fact]
+	public void LuaReadsACharValueAndTheTimeSinceLocalMidnight()
+	{
+		string tz = Environment.GetEnvironmentVariable("TZ");
+		var lua = new LuaInterface.LuaState();
+		try
+		{
+			Assert.Equal("x", lua.DoString("return luanet.import_type('CDataRead').getOneValue(luanet.import_type('System.Type').GetType('System.Char'), 'x')")[0]);
+			// Off UTC, so local midnight is not UTC midnight.
+			Environment.SetEnvironmentVariable("TZ", "Asia/Shanghai");
+			TimeZoneInfo.ClearCachedData();
+			double before = (DateTime.Now - DateTime.Today).TotalMilliseconds;
+			double ms = (double)lua.DoString("return luanet.import_type('CMainwork').getSystemTimes")[0];
+			Assert.InRange(ms, before, (DateTime.Now - DateTime.Today).TotalMilliseconds);
+		}
+		finally
+		{
+			lua.Dispose();
+			Environment.SetEnvironmentVariable("TZ", tz);
+			TimeZoneInfo.ClearCachedData();
+		}
 	}
 }
