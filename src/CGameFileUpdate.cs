@@ -65,7 +65,7 @@ public class CGameFileUpdate : MonoBehaviour
 	{
 		get 
 		{   
-            if (downloader != null)
+            if (downloader != null && downloader.Progress < 1f)
             {
                 return downloader.Speed;
 		    }	

@@ -37,6 +37,7 @@ public class CMonUIManager : IUIEventTranslator{
 		public EOPTTYPE m_optType;
 		public string m_strViewName;
 		public string m_strParentName;
+		public string m_strRootName;
 		public string m_strData;
 		public bool m_bViewBase;
 	}              
@@ -207,10 +208,8 @@ public class CMonUIManager : IUIEventTranslator{
 			case EOPTTYPE.EOPTTYPE_DESTORY:
 				GameObject go = findGameObject(opt.m_strViewName);
 				if (go != null){
-					// The dictionary entry is keyed by the object's name, which only matches when
-					// the view was registered under that same name.
-					if (m_dicViewBase.ContainsKey(go.name)){
-						m_dicViewBase.Remove(go.name);
+					if (m_dicViewBase.ContainsKey(opt.m_strViewName)){
+						m_dicViewBase.Remove(opt.m_strViewName);
 					}
 					GameObject.Destroy(go);
 				}
@@ -289,6 +288,9 @@ public class CMonUIManager : IUIEventTranslator{
 		obj.SetActive(false);
 
 		TOptViewData optData = (TOptViewData)param;
+		if (optData.m_strRootName != null){
+			obj.name = optData.m_strRootName;
+		}
 		NGUITools.CreateUI(obj.transform, false, m_goRoot.layer);
 		// A null parent name would pass this test and search for null; callers pass an empty
 		// string to mean no parent, and an unknown parent leaves the view under the root.
@@ -512,10 +514,10 @@ public class CMonUIManager : IUIEventTranslator{
 
 	public void createViewAsyn(string strAssetName, string strRootName ="", string strParentName ="", bool bViewBase = false, string viewData = ""){
 		TOptViewData optData = new TOptViewData();
-		// The adjusted root name is never used here; the loaded object keeps its asset name.
 		if (strRootName == string.Empty){
 			strRootName = strAssetName;
 		}
+		optData.m_strRootName = strRootName;
 		optData.m_strParentName = strParentName;
 		optData.m_strViewName = strAssetName;
 		optData.m_bViewBase = bViewBase;

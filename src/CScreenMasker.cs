@@ -177,14 +177,13 @@ public class CScreenMasker : MonoBehaviour
                 }
             }
             else {
-                if (m_bufCrossIn >= m_crossIn) {
+                if (m_bufCrossIn > m_crossIn) {
                     // Hold time only starts counting once the fade-in has finished.
                     m_bufDuration += Time.deltaTime;
                 }
                 else {
                     m_bufCrossIn += Time.deltaTime;
-                    // With inCross of 0 this branch is skipped because 0 >= 0, so the colour jumps
-                    // with no fade-in.
+                    // With inCross of 0 one step sets the target colour before the hold.
                     float passed = m_bufCrossIn / m_crossIn;
                     float curColor = Mathf.Lerp(m_sourceColor, m_targetColor, passed);
 
@@ -346,9 +345,8 @@ public class CScreenMasker : MonoBehaviour
                     break;
             }
 
-            // Exact equality holds once the clamped lerp reaches m_to; a zero m_time gives NaN, so
-            // the tween never ends and the callback never fires.
-            if (m_current == m_to)
+            // The tween ends, and calls back once, when its time has run.
+            if (m_bufTime >= m_time)
             {
                 if (this.m_callBack != null)
                 {

@@ -109,11 +109,11 @@ public class UIAnimation : MonoBehaviour, IUpdateControl {
             // Unscaled time keeps UI timing running while the game is paused or time-scaled.
             this.m_current_time += Time.unscaledDeltaTime;
             
-            // m_isPlay is never reset here, so timing keeps counting after the callback has fired.
             if (this.m_current_time > this.m_clip_length && this.callback != null) {
                 this.callback(null);
                 this.callback = null;
             }
+            this.m_isPlay = this.m_current_time <= this.m_clip_length;
         }
     }
 }

@@ -62,7 +62,7 @@ public class UITests : IDisposable
 	public void ViewsAreLoadedShownClosedPooledAndDestroyedForTheMainLua()
 	{
 		boot();
-		foreach (string n in new[] { "ui_bag", "ui_shop", "ui_note", "ui_tip", "ui_rank2" }) bundle(n, n + "\n  +CMonViewBase m_strFileName=" + n + "\n");
+		foreach (string n in new[] { "ui_bag", "ui_shop", "ui_note", "ui_tip", "ui_rank2" }) bundle(n, n + "\n  +CMonViewBase m_strFileName=" + n + "\n  lbl\n    +UILabel\n");
 		m_ui.createUI("ui_bag", "", "page1");
 		seen("main SHOW_GAME_UI ui_bag (GameObject),page1,UI Root");
 		GameObject bag = m_ui.findGameObject("ui_bag");
@@ -71,9 +71,9 @@ public class UITests : IDisposable
 		m_ui.showUI("ui_bag", "page2");
 		m_ui.closeUI("ui_bag");
 		m_ui.preLoadViewAsyn("ui_shop");
-		m_ui.createViewAsyn("ui_note", "", "ui_bag", true, "n1");
+		m_ui.createViewAsyn("ui_note", "note_main", "ui_bag", true, "n1");
 		seen("main SHOW_GAME_UI ui_bag (GameObject),page2,UI Root", "main CLOSE_UI ui_bag", "main PRELOAD_FINISH ui_shop",
-			"main SHOW_GAME_UI ui_note (GameObject),n1,ui_bag");
+			"main SHOW_GAME_UI note_main (GameObject),n1,ui_bag");
 		Assert.False(m_ui.getViewBase("ui_shop").gameObject.activeSelf);
 
 		GameObject tip = m_ui.createView("tip");
@@ -86,9 +86,15 @@ public class UITests : IDisposable
 		m_ui.backToPool("ui_bag");
 		Assert.Equal("ui_bag", bag.name);
 		m_ui.destoryUI("ui_bag", "");
+		m_ui.destoryUI("ui_rank2", "");
 		Engine.run(2);
 		Assert.True(bag == null);
 		Assert.Null(m_ui.getViewBase("ui_bag"));
+		// Registered under its asset name, named by its root name: destroyed, created again and set.
+		GameObject rank = m_ui.createView("ui_rank2", "rank_main", "", true);
+		m_ui.setValue("ui_rank2", "lbl", "UILabel", "text", "Hi");
+		Engine.run(1);
+		Assert.Equal("Hi", rank.transform.Find("lbl").GetComponent<UILabel>().text);
 		Assert.Equal(new Vector3(20, 20, 5), m_ui.ScreenPointToPositionPoint(new Vector3(640, 360, 5)));
 	}
 
@@ -396,9 +402,14 @@ public class UITests : IDisposable
 		anim.play("open", e => calls++);
 		Engine.run(22);
 		int before = calls;
+		Assert.True(anim.isPlay);
 		Engine.run(2);
+		Assert.False(anim.isPlay);
 		anim.play("none", e => calls += 10);
 		Assert.Equal(new[] { 0, 11 }, new[] { before, calls });
+		anim.play("open");
+		Engine.run(23);
+		Assert.False(anim.isPlay);
 
 		UIFollow follow = make("hp").AddComponent<UIFollow>();
 		GameObject target = make("target");
@@ -475,6 +486,13 @@ public class UITests : IDisposable
 		Engine.run(24);
 		Assert.Equal(0f, sprite.alpha);
 		Assert.Equal(2, done);
+		// A tween whose lerp never lands exactly on its end still ends when its time has run.
+		masker.tweenMaskAlpha(0.5f, 0.2f, 0.2f, e => done++);
+		Engine.run(11);
+		masker.setMaskAlpha(0.8f);
+		Engine.run(1);
+		Assert.Equal(0.8f, sprite.alpha);
+		Assert.Equal(3, done);
 
 		MeshRenderer screen = masker.getEfxScreen();
 		masker.playViewMask("0.2;0.5;1;0.5");
@@ -484,6 +502,18 @@ public class UITests : IDisposable
 		while (screen.enabled && frames < 200) { Engine.run(1); frames++; }
 		Assert.InRange(frames, 89, 93);
 		Assert.Equal(Color.white, screen.material.GetColor("_Color"));
+		// A fade-in of 0 shows the target colour for the whole hold, then fades out as before.
+		masker.playViewMask("0.5;0;1;0.3");
+		Engine.run(1);
+		float shown = screen.material.GetColor("_Color").r;
+		Engine.run(44);
+		Assert.Equal(new[] { 0.5f, 0.5f }, new[] { shown, screen.material.GetColor("_Color").r });
+		Engine.run(16);
+		Assert.False(screen.enabled);
+		Assert.Equal(Color.white, screen.material.GetColor("_Color"));
+		masker.openStaticViewMask(0.5f, 0);
+		Engine.run(2);
+		Assert.Equal(0.5f, screen.material.GetColor("_Color").r);
 
 		GameObject start = make("StartView");
 		start.AddComponent<CGameUIStartView>().Close();

@@ -90,8 +90,21 @@ public class UpdateTests : IClassFixture<UpdateServer>, IDisposable
 	[Fact]
 	public void InstallsTheBasePackageUpdatesFromTheServerThenStartsStraightOn()
 	{
-		paths(m_server.Url);
-		Assert.True(startScene());
+		// slow/: the package with 8 MB of zeros added, so that its install lasts some frames.
+		string slow = m_server.Dir + "/slow";
+		Directory.CreateDirectory(slow);
+		foreach (string f in new[] { "101.zip", "version.txt" }) File.Copy(m_server.Dir + "/" + f, slow + "/" + f, true);
+		File.WriteAllBytes(slow + "/pad", new byte[1 << 23]);
+		run(slow, "zip", "-qm 101.zip pad");
+		paths(m_server.Url + "slow/");
+		PlayerLoop.loadScene(0);
+		UILabel info = GameObject.Find("label_info").GetComponent<UILabel>();
+		var shown = new List<string>();
+		Assert.True(Engine.runUntil(() => { shown.Add(info.text); return Application.loadedLevel == 1; }));
+		// From the version check on: the update's install shows only its tag, there is no transfer rate then.
+		shown.RemoveRange(0, shown.FindIndex(t => t.StartsWith("正在检查版本号")));
+		Assert.Contains("正在安装 (此过程不消耗流量)", shown);
+		Assert.DoesNotContain(shown, t => t.StartsWith("正在安装") && t.EndsWith("/s)"));
 		Assert.Equal("101", text("version"));
 		Assert.Contains("clips=camera_in:1.5;camera_out:1.5", text("AssetBundles/anim/anim_camera.asset"));
 		Assert.Contains("text=News", text("AssetBundles/ui/ui_news.asset"));
@@ -100,7 +113,7 @@ public class UpdateTests : IClassFixture<UpdateServer>, IDisposable
 		Assert.Equal(1f, CGameFileUpdate.Total_Progress);
 		Assert.Equal(1f, CGameFileUpdate.Single_Progress);
 		Assert.Equal(1f, CGameFileUpdate.Install_Progress);
-		Assert.Equal(m_server.Url, GlobalPath.ASSET_UPGRADE_PATH);
+		Assert.Equal(m_server.Url + "slow/", GlobalPath.ASSET_UPGRADE_PATH);
 
 		DateTime written = File.GetLastWriteTimeUtc(m_dir + "/version");
 		Engine.reset();
