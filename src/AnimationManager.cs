@@ -317,13 +317,12 @@ public class AnimationClipNode
         {
             return;
         }
-        // Removing during a forward loop skips the element right after each match, so adjacent
-        // duplicates can survive.
         for (int i = 0; i < m_lstClipEvent.Count; i++)
         {
             if (m_lstClipEvent[i].m_strName == strName)
             {
                 m_lstClipEvent.RemoveAt(i);
+                i--;
             }
         }
     }
@@ -707,16 +706,12 @@ public class AvatarAnimation
 
 
 
-    /// <summary>
-    /// The component's state is looked up by the node's name, not its clipName, so speed only
-    /// applies when the two match.
-    /// </summary>
     public void setAnimationSpeed(string clipName, float speed)
     {
         AnimationClipNode anim = getAnimation(clipName);
         if (anim != null)
         {
-            UnityEngine.AnimationState state = this.m_Animation[anim.name];
+            UnityEngine.AnimationState state = this.m_Animation[anim.clipName];
             if (state != null)
             {
                 state.speed = speed;
@@ -815,7 +810,8 @@ public class AvatarAnimation
         if (this.m_Animation.GetClipCount() == 0)
         {
             playAsyn(strName);
-            m_curAnimation.activeEvent = activeEvent;
+            if (m_curAnimation != null)
+                m_curAnimation.activeEvent = activeEvent;
             m_callBack = eCall;
             return;
         }

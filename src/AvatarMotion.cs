@@ -209,10 +209,10 @@ public class AvatarMotion
     {
         if (m_lstRunDirectionBuffer.Count > 0)
         {
-            // Jumps to the last queued point and drops all others. MOTIONTYPE is left unchanged,
-            // and the callback fires only when asked.
+            // Jumps to the last queued point and stops there (setStay drops the queue); the
+            // callback fires only when asked.
             m_character.position = m_lstRunDirectionBuffer[m_lstRunDirectionBuffer.Count-1];
-            m_lstRunDirectionBuffer.Clear();
+            setStay();
             if (needCallback)
             {
                 if (m_rpCallback != null)
@@ -227,8 +227,9 @@ public class AvatarMotion
     {
         MOVETYPE = EMOVETYPE.EMOVETYPE_DIRECTION;
         MOTIONTYPE = EMOTIONTYPE.EMOTIONTYPE_RUN;
-        // Replaces any stored callback, even with null, but does not clear the waypoint queue.
+        // Replaces any stored callback, even with null, and clears the waypoint queue.
         m_rpCallback = eCall;
+        m_lstRunDirectionBuffer.Clear();
         updateSetMotionRun(destinaPos);
     }
     public void setMotionRun( Vector3 _directPos , EMOVETYPE _typeRun=EMOVETYPE.EMOVETYPE_DIRECTION)
@@ -327,6 +328,7 @@ public class AvatarMotion
         m_bIsStop = true;
         m_bIsSlow = true;
         this.m_trackTransform = null;
+        m_lstRunDirectionBuffer.Clear();
         MOTIONTYPE = EMOTIONTYPE.EMOTIONTYPE_STAY;
     }
     //角色旋转
@@ -689,9 +691,8 @@ public class AvatarMotion
     {
         if (!m_bReachTurn)
         {
-            // Raw difference of angles with no wrap, so 359 against -1 is not treated as equal;
-            // SmoothDampAngle itself handles the wrap while turning.
-            if (Mathf.Abs(m_avatar.eulerAngles.y - m_fAngleDesireY) > 0.001f)
+            // Wrapped difference, so 359 against -1 is treated as equal.
+            if (Mathf.Abs(Mathf.DeltaAngle(m_avatar.eulerAngles.y, m_fAngleDesireY)) > 0.001f)
             {
                 // m_fVelocity_y carries over between turns and is never reset.
                 float angleAvatarY = Mathf.SmoothDampAngle(m_avatar.eulerAngles.y, m_fAngleDesireY, ref m_fVelocity_y, this.m_fSpeedTurn);

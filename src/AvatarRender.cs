@@ -43,19 +43,15 @@ public class AvatarRender
         avatarGameObject = gObj;
         m_Renders = gObj.GetComponentsInChildren<SkinnedMeshRenderer>();
 
-        if (prticalSet == null)
+        prticalSet = gObj.GetComponentsInChildren<ParticleSystem>();
+        if (prticalSet != null)
         {
-            prticalSet = gObj.GetComponentsInChildren<ParticleSystem>();
-            if (prticalSet != null)
+            // Start sizes are recorded for each new model, and reSizeAvatarEffect always scales
+            // from these originals.
+            sourcePrticalSize = new float[prticalSet.Length];
+            for (int i = 0; i < prticalSet.Length; ++i)
             {
-                // Start sizes are recorded once on the first call, so later calls with new
-                // children keep the first set, and reSizeAvatarEffect always scales from these
-                // originals.
-                sourcePrticalSize = new float[prticalSet.Length];
-                for (int i = 0; i < prticalSet.Length; ++i)
-                {
-                    sourcePrticalSize[i] = prticalSet[i].startSize;
-                }
+                sourcePrticalSize[i] = prticalSet[i].startSize;
             }
         }
     }

@@ -223,6 +223,9 @@ public class CAvatar : MonoBehaviour
 
         avatar = gObj;
         avatar.name = "avatar";
+        m_trans_avatar = avatar.transform;
+        avatarMarkPoint.AvatarObject = avatar;
+        avatarRender.onAwake(avatar);
 
         moveMotion.avatar = avatar;
 

@@ -150,8 +150,8 @@ public class CAvatarManager
     // 刷新移动
     private void updateMove()
     {
-        // onUpdate runs moves before creates, so a move for an avatar not yet registered is
-        // dropped, not kept. Count is checked outside the lock; an item added just after waits for
+        // onUpdate runs creates before moves, so a move for an avatar created in the same frame is
+        // applied. Count is checked outside the lock; an item added just after waits for
         // the next frame.
         if (m_listMove.Count > 0)
         {
@@ -263,11 +263,11 @@ public class CAvatarManager
     //------------------------------------------------------------------------------------
     public void onUpdate()
     {
-        // 处理移动
-        updateMove();
-
         // 处理创建
         updateCreate();
+
+        // 处理移动
+        updateMove();
 
         // 处理删除
         updateRemove();

@@ -8,17 +8,18 @@ public class AvatarTests
 	const string NetLua = "local D = luanet.import_type('UnityEngine.Debug') function Execute_init() end "
 		+ "function Execute_eventDispatch(id, p) D.Log('net ' .. id .. ' ' .. (p ~= nil and p.Count ~= nil and tostring(p.Count) or '-')) end";
 
-	/// <summary>Writes the avatar, its texture package and its animation package.</summary>
+	/// <summary>Writes the avatar (as ava_knight and ava_imp), its texture package and its animation package.</summary>
 	static void bundles()
 	{
 		Engine.bundle("tex", "tex_knight", "tex_knight\n  +TexturePackage lstTexture=knight_red:4;knight_alpha:4;knight_blue:8\n");
 		Engine.bundle("anim", "anim_knight", "anim_knight\n  +Animation clips=knight_idle:1;knight_run:0.5;knight_attack:0.5\n");
-		Engine.bundle("ava", "ava_knight", "ava_knight\n"
-			+ "  +CAvatar avatarCapsule=capsuleType=ControllerCapsule|height=2|radius=0.4|boundRadius=1|center=0,1,0"
-			+ " avatarRender=m_isMultTexture=true|name_texPackage=tex_knight|name_texMap=knight_red"
-			+ " animationMotion=m_isUseAnimaPackage=true|name_animaPackage=anim_knight\n"
-			+ "  avatar\n    +Animation\n    body\n      +SkinnedMeshRenderer sharedMesh=body\n    Bip001\n      Bip001 Pelvis\n"
-			+ "        Rune_Mid\n          +Transform localPosition=0,0.5,0\n");
+		foreach (string n in new[] { "ava_knight", "ava_imp" })
+			Engine.bundle("ava", n, n + "\n"
+				+ "  +CAvatar avatarCapsule=capsuleType=ControllerCapsule|height=2|radius=0.4|boundRadius=1|center=0,1,0"
+				+ " avatarRender=m_isMultTexture=true|name_texPackage=tex_knight|name_texMap=knight_red"
+				+ " animationMotion=m_isUseAnimaPackage=true|name_animaPackage=anim_knight\n"
+				+ "  avatar\n    +Animation\n    body\n      +SkinnedMeshRenderer sharedMesh=body\n    Bip001\n      Bip001 Pelvis\n"
+				+ "        Rune_Mid\n          +Transform localPosition=0,0.5,0\n");
 	}
 
 	/// <summary>One avatar, loaded as the game does.</summary>
@@ -104,6 +105,29 @@ public class AvatarTests
 		Assert.Equal(new Vector3(0, 1.5f, 0), a.avatarMarkPoint.getMarkPointPosition("Rune_Mid"));
 	}
 
+	/// <summary>Issue 21: a model set by setAvatarObject is rendered, marked, faced and resized as Awake's was.</summary>
+	[Fact]
+	public void E1SetAvatarObjectGivesTheNewModelWhatAwakeGives()
+	{
+		Engine.reset();
+		CAvatar a = knight();
+		Engine.run(1);
+		var v2 = new GameObject("v2");
+		var cape = new GameObject("cape").AddComponent<SkinnedMeshRenderer>();
+		var fx = new GameObject("fx").AddComponent<ParticleSystem>();
+		cape.transform.parent = fx.transform.parent = v2.transform;
+		v2.transform.eulerAngles = new Vector3(0, 90, 0);
+		a.setAvatarObject(v2);
+		a.avatarRender.setColor(Color.green);
+		a.avatarRender.displayAvatar(false);
+		Assert.Equal(Color.green, cape.material.GetColor("_Color"));
+		Assert.False(cape.enabled);
+		Assert.Same(v2, a.avatarMarkPoint.getMarkPoint("Rune_Top"));
+		Engine.near(new Vector3(1, 0, 0), a.getForward());
+		a.reSizeAvatar(2);
+		Assert.Equal(2f, fx.startSize);
+	}
+
 	[Fact]
 	public void E2MotionRunsSlidesTracksAndTurns()
 	{
@@ -130,6 +154,10 @@ public class AvatarTests
 		a.moveMotion.setStay();
 		a.moveMotion.setTurn(new Vector3(0, 0, -1), 0);
 		Assert.Equal(180f, a.avatar.transform.eulerAngles.y, 1);
+		a.moveMotion.setAngleDesireY(-90);
+		Engine.run(90);
+		Assert.True(a.moveMotion.IsTurnTo);
+		Assert.Equal(270f, a.avatar.transform.eulerAngles.y, 1);
 	}
 
 	[Fact]
@@ -156,6 +184,40 @@ public class AvatarTests
 		a.moveMotion.setRunPoint(new Vector3(9, 0, 8));
 		a.moveMotion.setRunPointEnd(true);
 		Assert.Equal("end", got[1]);
+	}
+
+	/// <summary>Issue 21: a new destination, the queue's end and a slide's end leave no old waypoints behind.</summary>
+	[Fact]
+	public void E2NewMovesAndStopsDropTheWaypointQueue()
+	{
+		Engine.reset();
+		CAvatar a = knight();
+		Engine.run(1);
+		var got = new List<Vector3>();
+		EVENT_ELEMENT cb = e => got.Add(a.transform.position);
+		a.moveMotion.setRunPoint(new Vector3(0, 0, 10), cb);
+		a.moveMotion.setRunPoint(new Vector3(10, 0, 10));
+		Engine.run(5);
+		a.moveMotion.setDestination(new Vector3(2, 0, 0), cb);
+		Engine.run(90);
+		Assert.Equal(new[] { new Vector3(2, 0, 0) }, got.ToArray());
+		a.moveMotion.setRunPoint(new Vector3(0, 0, 10), cb);
+		a.moveMotion.setRunPoint(new Vector3(10, 0, 10));
+		Engine.run(5);
+		a.moveMotion.setRunPointEnd(false);
+		Engine.run(5);
+		Assert.Equal(new Vector3(10, 0, 10), a.transform.position);
+		Assert.True(a.moveMotion.IsMoveStop);
+		Assert.Single(got);
+		a.moveMotion.setRunPoint(new Vector3(10, 0, 0));
+		a.moveMotion.setRunPoint(new Vector3(0, 0, 0));
+		Engine.run(5);
+		a.moveMotion.setMotionSlide(new Vector3(1, 0, 0), 6, 0.2f, AvatarMotion.ESLIDETYPE.ESLIDETYPE_UNIFORM);
+		Engine.run(15);
+		Vector3 from = a.transform.position;
+		a.moveMotion.setMotionRun(new Vector3(-3, 0, 0), AvatarMotion.EMOVETYPE.EMOVETYPE_DIRECTIONBUFFER);
+		Engine.run(10);
+		Engine.near(from + (new Vector3(-3, 0, 0) - from).normalized * 10 * 10 / 45, a.transform.position);
 	}
 
 	[Fact]
@@ -215,6 +277,27 @@ public class AvatarTests
 		Assert.Equal("knight_run", anim.CurrentAnimation.name);
 	}
 
+	/// <summary>Issue 21: a speed set by tag reaches the node's clip; removing an event key removes every such event.</summary>
+	[Fact]
+	public void E3SpeedReachesTheNodesClipAndRemoveTakesEveryMatchingEvent()
+	{
+		Engine.reset();
+		CAvatar a = knight();
+		AvatarAnimation anim = nodes(a);
+		anim.addAnimationNode("knight_spin").clipName = "knight_attack";
+		Engine.run(1);
+		anim.setAnimationSpeed("spin", 2);
+		int ended = 0;
+		anim.play("spin", true, e => ended++);
+		Assert.Equal(2f, a.animation["knight_attack"].speed);
+		Assert.True(Engine.runUntil(() => ended > 0, 15));
+		AnimationClipNode spin = anim.getAnimation("spin");
+		foreach (string n in new[] { "hit", "hit", "step" }) spin.addClipEvent(n, n.ToUpper(), 0.5f);
+		spin.removeClipEvent("hit");
+		Assert.Equal(0, spin.getTypeEventCount("HIT"));
+		Assert.Equal(1, spin.getTypeEventCount("STEP"));
+	}
+
 	[Fact]
 	public void E3TagLookupTakesTheWholeNameWithoutUnderscore()
 	{
@@ -260,6 +343,44 @@ public class AvatarTests
 		CMessageTranslator.getInstance().passToNet("DONE", null);
 		Assert.True(Engine.runUntil(() => Engine.log.Contains("net DONE nil")));
 		work.release();
+	}
+
+	/// <summary>Issue 21: a unit created and moved by one Lua event moves; a pooled unit back under a new id takes its move.</summary>
+	[Fact]
+	public void E4LuaCreatesAndMovesInOneEventAndAPooledUnitMovesAgain()
+	{
+		Engine.reset();
+		bundles();
+		CAvatarManager m = CAvatarManager.getInstance();
+		var made = new Dictionary<int, CAvatar>();
+		EVENT_ELEMENT create = e =>
+		{
+			var d = (CAvatarManager.dataCreate)e;
+			m.registerAvatar(d.id, made[d.id] = ((GameObject)CResourceManager.getInstance().load((string)d.data)).GetComponent<CAvatar>());
+		};
+		m.EventCall_CreateAvatar += create;
+		System.Action<int> tick = n => { for (int i = 0; i < n; i++) { Engine.run(1); m.onUpdate(); } };
+		CMessageTranslator.getInstance().createLuaMsgDispatcher(CLuaMessageDispatch.getInstance());
+		CLuaMain.getInstance().start("local M = luanet.import_type('CAvatarManager').getInstance()\n"
+			+ "local V = luanet.import_type('UnityEngine.Vector3')\nfunction Execute_eventDispatch(id, p)\n"
+			+ " M:createAvatar(p:GetValue(0), 'ava_imp') M:moveAvatar(p:GetValue(0), V(p:GetValue(1), 0, 0))\nend");
+		CMessageTranslator.getInstance().passToMainDirect("SPAWN", new object[] { 21, 3 });
+		CMessageTranslator.getInstance().passToMainDirect("SPAWN", new object[] { 31, 3 });
+		CLuaMain.getInstance().release();
+		tick(10);
+		m.removeAvatar(31);
+		tick(1);
+		m.createAvatar(32, "ava_imp");
+		tick(1);
+		Assert.Same(made[31], made[32]);
+		m.moveAvatar(32, new Vector3(-3, 0, 0));
+		tick(90);
+		Engine.near(new Vector3(3, 0, 0), made[21].transform.position);
+		Engine.near(new Vector3(-3, 0, 0), made[32].transform.position);
+		m.removeAvatar(21);
+		m.removeAvatar(32);
+		tick(1);
+		m.EventCall_CreateAvatar -= create;
 	}
 
 	[Fact]
