@@ -145,9 +145,8 @@ public class CAssetBundleManager : MonoBehaviour
 
     void check_render(UnityEngine.Object obj)
     {
-        // IndexOf never returns below -1, so this early return is not taken and every object
-        // reaches the shader pass.
-        if (obj.name.IndexOf("ava") < -1 && obj.name.IndexOf("sce") < -1 && obj.name.IndexOf("obj") < -1)
+        // Only names with "ava", "sce" or "obj" reach the shader pass.
+        if (obj.name.IndexOf("ava") == -1 && obj.name.IndexOf("sce") == -1 && obj.name.IndexOf("obj") == -1)
             return;
 
         GameObject go = obj as GameObject;

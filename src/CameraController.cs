@@ -208,12 +208,10 @@ public class CameraController : MonoBehaviour
         }
         else if (_type == MoveType.SMOOTH)
         {
-            // Height, length and left are the target-to-camera offsets measured here, while the
-            // follow formula adds them to the target. In this branch the sign is the reverse of
-            // the _pre_ values they ease toward.
-            _heigth = _target.transform.position.y - gameObject.transform.position.y;
-            _length = _target.transform.position.z - gameObject.transform.position.z;
-            _left = _target.transform.position.x - gameObject.transform.position.x;
+            // Height, length and left start as the camera's current offsets from the target.
+            _heigth = gameObject.transform.position.y - _target.transform.position.y;
+            _length = gameObject.transform.position.z - _target.transform.position.z;
+            _left = gameObject.transform.position.x - _target.transform.position.x;
 
             _vel_vector = Vector3.zero;
             _vel_eular = Vector3.zero;
@@ -308,10 +306,9 @@ public class CameraController : MonoBehaviour
 
             if (!_isReach)
             {
-                // Arrival is judged on the sum of the three offsets, so offsets that cancel out
-                // can be treated as arrived early. After arrival it snaps to the exact target
-                // values.
-                if (Mathf.Abs((_heigth + _left + _length) - (_pre_left + _pre_length + _pre_height)) < 0.01f && CMathX.GapValueBetweenEuler(transform.eulerAngles, _pre_eular) < 0.3f)
+                // Arrival needs each offset near its target. After arrival it snaps to the exact
+                // target values.
+                if (Mathf.Abs(_heigth - _pre_height) < 0.01f && Mathf.Abs(_left - _pre_left) < 0.01f && Mathf.Abs(_length - _pre_length) < 0.01f && CMathX.GapValueBetweenEuler(transform.eulerAngles, _pre_eular) < 0.3f)
                 {
                     _heigth = _pre_height;
                     _left = _pre_left;
@@ -364,8 +361,7 @@ public class CameraController : MonoBehaviour
         }
 
         // Shake runs after the motion for this frame and overwrites its position with a random
-        // vertical jitter within ±shake_rate for time_shake seconds. The follow shake drops the
-        // _left offset.
+        // vertical jitter within ±shake_rate for time_shake seconds.
         if (IsShake)
         {
             _shake_time_buffer += Time.deltaTime;
@@ -378,10 +374,10 @@ public class CameraController : MonoBehaviour
 
                 if (motionType == MotionType.TARGETLOOKAT)
                 {
-                    // At the end of the shake the follow position is restored, again without
+                    // At the end of the shake the follow position is restored, with
                     // _left. A FREE camera returns to its stored pose only if it had arrived, so a
                     // glide in progress is not disturbed.
-                    transform.position = new Vector3(targetLookAt.transform.position.x, targetLookAt.transform.position.y + _heigth, targetLookAt.transform.position.z + _length);
+                    transform.position = new Vector3(targetLookAt.transform.position.x + _left, targetLookAt.transform.position.y + _heigth, targetLookAt.transform.position.z + _length);
                 }
                 else if (motionType == MotionType.FREE && _isReach)
                 {
@@ -392,7 +388,7 @@ public class CameraController : MonoBehaviour
             {
                 if (motionType == MotionType.TARGETLOOKAT)
                 {
-                    transform.position = new Vector3(targetLookAt.transform.position.x,
+                    transform.position = new Vector3(targetLookAt.transform.position.x + _left,
                                                      targetLookAt.transform.position.y + _heigth + UnityEngine.Random.Range(-shake_rate, shake_rate),
                                                      targetLookAt.transform.position.z + _length);
 

@@ -15,7 +15,8 @@ public class Efx_CameraAnimation : BaseEffect
 
     public override void stop()
     {
-        CCameraMotion.getInstance().stopAnimation();
+        if (CCameraMotion.getInstance().IsAnimation)
+            CCameraMotion.getInstance().stopAnimation();
         base.stop();
     }
 }

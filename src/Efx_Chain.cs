@@ -32,13 +32,12 @@ public class Efx_Chain : BaseEffect {
 
 	protected override void onEffectPlay ()
 	{
-		// On play, every line is set to the full source-to-target segment. The next update then
-		// draws it growing.
+		// On play, every line is collapsed at the source. The next update then draws it growing.
 		current_pos = source_pos;
 		if( lineSet != null ) {
 			for( int i = 0 ; i < lineSet.Length ; i++ ) {
 				lineSet[ i ].SetPosition( 0 , source_pos );
-				lineSet[ i ].SetPosition( 1 , target_pos );
+				lineSet[ i ].SetPosition( 1 , source_pos );
 			}
 		}
 	}

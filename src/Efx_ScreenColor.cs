@@ -34,8 +34,8 @@ public class Efx_ScreenColor : BaseEffect
             this.m_matScreen.SetColor(nameColor, this.m_sourceColor);
             this.m_matScreen.mainTexture = null;
             this.m_matScreen = null;
+            CScreenMasker.getInstance().setEfxScreenActive(false);
         }
-        CScreenMasker.getInstance().setEfxScreenActive(false);
     }
 
     public override void stop()

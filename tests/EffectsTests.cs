@@ -43,6 +43,9 @@ efx_misc
 efx_cam
   +FXController duration=2
   +Efx_CameraAnimation clipName=camera_in recover=0.25
+efx_cut
+  +FXController duration=2
+  +Efx_CameraAnimation clipName=camera_cut recover=0.25
 efx_shake
   +FXController duration=1
   +Efx_ScreenShake duration=0.5
@@ -56,7 +59,7 @@ efx_shake
 		CResourcePool.getInstance().release();
 		Engine.reset();
 		Engine.bundle("efx", "efx", Efx);
-		Engine.bundle("anim", "anim_camera", "anim_camera\n  +Animation playAutomatically=false clips=camera_in:1.5\n");
+		Engine.bundle("anim", "anim_camera", "anim_camera\n  +Animation playAutomatically=false clips=camera_in:1.5;camera_cut:0.5\n");
 		Engine.bundle("wav", "wav_hit", "wav_hit\n  +AudioSource clip=hit:0.5\n  +SoundPlayer\n");
 		Graphics.lastMaterial = null;
 		GameObject cam = new GameObject("Main Camera");
@@ -137,6 +140,36 @@ efx_shake
 		Engine.near(new Vector3(0, 5, -5), cam.position);
 	}
 
+	/// <summary>SMOOTH glides from the camera's pose, shakes around the follow position (_left included) and arrives
+	/// only when each offset has (a move by (1,0,-1) leaves their sum unchanged).</summary>
+	[Fact]
+	public void CameraControllerGlidesFromItsPoseAndShakesAroundTheFollow()
+	{
+		reset();
+		CameraController cc = CameraController.getInstance();
+		var hero = new GameObject("hero");
+		hero.transform.position = new Vector3(2, 0, 3);
+		Engine.run(1);
+		cam.position = new Vector3(0, 5, -10);
+		cc.SetTargetLookAt(hero, CameraController.MoveType.SMOOTH);
+		Engine.run(1);
+		Engine.near(new Vector3(0.0421f, 4.9394f, -9.771f), cam.position);
+		cc.SetEffectShake();
+		Engine.run(1);
+		Engine.near(new Vector3(0.1467f, 0, -9.2022f), new Vector3(cam.position.x, 0, cam.position.z));
+		Assert.True(Engine.runUntil(() => !cc.IsShake));
+		Engine.near(new Vector3(1.4004f, 2.9843f, -2.3827f), cam.position);
+		Assert.True(Engine.runUntil(() => cc.IsSmoothReach));
+		float h = 3 * Mathf.Sin(45 * Mathf.Deg2Rad);
+		Engine.near(new Vector3(2, h, 3 - h), cam.position);
+		hero.transform.position = new Vector3(3, 0, 2);
+		cc.SetTargetLookAt(hero, CameraController.MoveType.SMOOTH);
+		Engine.run(1);
+		Assert.False(cc.IsSmoothReach);
+		Assert.True(Engine.runUntil(() => cc.IsSmoothReach));
+		Engine.near(new Vector3(3, h, 2 - h), cam.position);
+	}
+
 	[Fact]
 	public void TargetCameraOrbitsByMouseAndZoomsByWheel()
 	{
@@ -213,6 +246,33 @@ efx_shake
 		Engine.near(Vector3.back, tc.transform.forward);
 		step(15);
 		Assert.False(CCameraMotion.getInstance().IsAnimation);
+	}
+
+	/// <summary>The piece ends its camera clip only while it plays: a 2 s effect after its 0.5 s clip leaves the camera
+	/// following the hero, as does an effect stopped during its clip.</summary>
+	[Fact]
+	public void CameraAnimationPieceHandsTheFollowBackOnce()
+	{
+		reset();
+		TCameraController tc = TCameraController.getInstance();
+		var hero = new GameObject("hero");
+		hero.transform.position = new Vector3(2, 0, 3);
+		tc.setTargetLookAt(hero);
+		step(1);
+		FXController fx = CEfxManager.getInstance().createAndPlay("efx_cut", new Vector3(0, 4, -4), Vector3.zero);
+		step(17);
+		Assert.False(fx.IsPlay);
+		for (int i = 0; i < 2; i++)
+		{
+			Vector3 was = cam.position;
+			hero.transform.position += new Vector3(3, 0, 0);
+			step(24);
+			Engine.near(was + new Vector3(3, 0, 0), cam.position);
+			fx = CEfxManager.getInstance().createAndPlay("efx_cam", new Vector3(0, 4, -4), Vector3.zero);
+			step(2);
+			fx.stop();
+			step(16);
+		}
 	}
 
 	[Fact]
@@ -337,6 +397,10 @@ efx_shake
 		Assert.Equal(0, mat.GetColor("_TintColor").a);
 		Assert.False(screen.enabled);
 		Assert.Equal(Color.white, screen.material.GetColor("_Color"));
+		CScreenMasker.getInstance().openStaticViewMask(0.5f, 0);
+		step(7);
+		Assert.False(fx.IsPlay);
+		Assert.True(screen.enabled);
 	}
 
 	[Fact]
@@ -353,8 +417,10 @@ efx_shake
 		to.transform.position = new Vector3(4, 0, 0);
 		arc.setChain(from, to, Vector3.up);
 		fx.play(Vector3.zero, Vector3.zero);
-		step(5);
+		step(1);
 		LineRenderer beam = chain.GetComponent<LineRenderer>(), line = arc.GetComponent<LineRenderer>();
+		Assert.Equal(Vector3.zero, beam.positions[1]);
+		step(4);
 		Engine.near(new Vector3(0, 0, 4), beam.positions[1]);
 		Assert.Equal(new Vector2(2, 1), beam.material.mainTextureScale);
 		Assert.Equal(5, line.positions.Length);

@@ -33,6 +33,22 @@ public class ResourceTests
 		Assert.False(CResourceManager.checkAssetExist("obj", "ava_a.asset"));
 	}
 
+	/// <summary>Only "ava", "sce" and "obj" objects get their materials' shaders looked up again by name.</summary>
+	[Fact]
+	public void LoadKeepsOwnShadersOutsideAvaSceObj()
+	{
+		var rm = reset();
+		Engine.bundle("efx", "efx", "efx_shadex\n  +MeshRenderer materials=mat_x\n");
+		Engine.bundle("ava", "ava_shadex", "ava_shadex\n  +MeshRenderer materials=mat_x\n");
+		foreach (string name in new[] { "efx_shadex", "ava_shadex" })
+		{
+			var own = new Shader { name = "Diffuse" };
+			((GameObject)rm.loadAssetBundle(name, false).Load(name, typeof(GameObject))).GetComponent<Renderer>().sharedMaterials[0].shader = own;
+			Shader got = ((GameObject)rm.load(name)).GetComponent<Renderer>().sharedMaterials[0].shader;
+			Assert.Same(name == "efx_shadex" ? own : Shader.Find("Diffuse"), got);
+		}
+	}
+
 	[Fact]
 	public void MissingBundleGivesTheResourcesPlaceholder()
 	{
