@@ -638,8 +638,9 @@ public class AvatarAnimation
                 pos = -1;//geting all name.
             }
             str = str.Substring(pos + 1);
-            // Throws if two names produce the same tag, for example "a_run" and "b_run".
-            m_dicTagAnimation.Add(str, lstAniamtion[i]);
+            // When two names produce the same tag, for example "a_run" and "b_run", the first keeps it.
+            if (!m_dicTagAnimation.ContainsKey(str))
+                m_dicTagAnimation.Add(str, lstAniamtion[i]);
         }
     }
 
@@ -810,8 +811,9 @@ public class AvatarAnimation
         if (this.m_Animation.GetClipCount() == 0)
         {
             playAsyn(strName);
-            if (m_curAnimation != null)
-                m_curAnimation.activeEvent = activeEvent;
+            // The first queued node is the one that plays next.
+            if (m_playList.Count > 0)
+                m_playList[0].activeEvent = activeEvent;
             m_callBack = eCall;
             return;
         }
@@ -957,6 +959,7 @@ public class AvatarAnimation
         if (check_clip(m_curAnimation.clipName) == false && m_callBack != null)
         {
             m_callBack.Invoke(null);
+            m_callBack = null;
         }
 
         AnimationState clip = this.m_Animation[this.m_curAnimation.clipName];

@@ -58,8 +58,7 @@ public class AvatarCapsule
     }
 
     /// <summary>
-    /// The copy does not carry the base values or the scale, so resizing it uses the defaults
-    /// unless init is called.
+    /// The copy carries the base values and the scale, so it resizes as the original does.
     /// </summary>
     public AvatarCapsule Copy()
     {
@@ -70,6 +69,11 @@ public class AvatarCapsule
             radius = radius,
             height = height,
             boundRadius = boundRadius,
+            m_size = m_size,
+            m_source_radius = m_source_radius,
+            m_source_boundRadius = m_source_boundRadius,
+            m_source_height = m_source_height,
+            m_source_center = m_source_center,
         };
     }
 

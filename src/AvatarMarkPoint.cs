@@ -74,9 +74,9 @@ public class AvatarMarkPoint
             return;
         }
 
-        //父节点路径，如：Bip001/Bip001 Pelvis
-        string parentP = strMarkPoint.Substring(0, strMarkPoint.LastIndexOf('/'));
-        mTran = AvatarObject.transform.Find(parentP);
+        //父节点路径，如：Bip001/Bip001 Pelvis; a name without a path is made under the model itself
+        string parentP = strMarkPoint.Substring(0, Math.Max(strMarkPoint.LastIndexOf('/'), 0));
+        mTran = parentP == string.Empty ? AvatarObject.transform : AvatarObject.transform.Find(parentP);
         if (mTran != null)
         {
             //创建一个GameObject绑定

@@ -227,8 +227,9 @@ public class AvatarMotion
     {
         MOVETYPE = EMOVETYPE.EMOVETYPE_DIRECTION;
         MOTIONTYPE = EMOTIONTYPE.EMOTIONTYPE_RUN;
-        // Replaces any stored callback, even with null, and clears the waypoint queue.
+        // Replaces any stored callback and its parameter, even with null, and clears the waypoint queue.
         m_rpCallback = eCall;
+        m_callbackparam = null;
         m_lstRunDirectionBuffer.Clear();
         updateSetMotionRun(destinaPos);
     }
@@ -480,7 +481,7 @@ public class AvatarMotion
         }
         else
         {
-            m_fRunSlowFactor -= (Time.deltaTime * m_fSpeedDown);
+            m_fRunSlowFactor = Mathf.Max(0, m_fRunSlowFactor - Time.deltaTime * m_fSpeedDown);
             m_bIsSlow = true;
         }
         Move(m_vDirectionMove * Time.deltaTime * m_fRunSlowFactor * m_fSpeedMove);

@@ -111,9 +111,12 @@ public class CAvatarManager
     public void createPlayer(int intID, object tData)
     {
         // Only one pending player is held; a second call before onUpdate replaces the first.
-        m_playerData = new dataCreate();
-        m_playerData.id = intID;
-        m_playerData.data = tData;
+        lock (m_listCreate)
+        {
+            m_playerData = new dataCreate();
+            m_playerData.id = intID;
+            m_playerData.data = tData;
+        }
 
     }
 
@@ -212,7 +215,7 @@ public class CAvatarManager
         // The player is created after the queued avatars of the same frame, and its data is
         // cleared whether or not a handler ran.
         if (m_playerData != null)
-            lock (m_playerData)
+            lock (m_listCreate)
             {
                 if (EventCall_CreatePlayer != null)
                 {

@@ -119,8 +119,8 @@ public class CBattleGrid : MonoBehaviour {
 
     public static CBattleGrid getInstance()
     {
-        // Lazily creates a bare object when none exists, so inspector values are the field
-        // defaults.
+        // Lazily creates a bare object when no grid is in the scene, so inspector values are the
+        // field defaults.
         if (g_instance == null)
         {
             GameObject obj = new GameObject("CBattleGrid");
@@ -130,6 +130,11 @@ public class CBattleGrid : MonoBehaviour {
     }
     // Use this for initialization
     void Awake () {
+        // A grid placed in the scene is the instance, with its configured values.
+        if (g_instance == null)
+        {
+            g_instance = this;
+        }
         if (battleLookAtPoint == null)
         {
             battleLookAtPoint = new GameObject("BattleLookAtPoint");

@@ -55,6 +55,11 @@ public class CMotion : MonoBehaviour
         /// </summary>
         public void onUpdate()
         {
+            // A transform destroyed while it moves ends its motion, without the callback.
+            if (gTransform == null)
+            {
+                isOver = true;
+            }
             if (isOver == false)
             {
                 buf_time += Time.deltaTime;

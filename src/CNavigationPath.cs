@@ -107,16 +107,18 @@ public class CNavigationPath : MonoBehaviour
             {
                 this.m_isReach = true;                
                 m_agent.Stop();
-                if (m_callback != null)
-                {
-                    // Callback and param are cleared after the call, so each arrival fires at most
-                    // once.
-                    m_callback(this.m_param);
-                    m_callback = null;
-                    m_param = null;
-                }
+                // Callback and param are cleared and the agent put away before the call, so each
+                // arrival fires at most once and the callback may start the next move.
+                EVENT_ELEMENT callback = m_callback;
+                object param = m_param;
+                m_callback = null;
+                m_param = null;
                 m_agent.Stop();
                 this.gameObject.SetActive(false);
+                if (callback != null)
+                {
+                    callback(param);
+                }
             }
         }
     }

@@ -62,6 +62,10 @@ public class AvatarTests
 		a.moveMotion.setDestination(new Vector3(0, 0, 2));
 		Engine.run(40);
 		Assert.Equal(new Vector3(0, 0, 2), a.transform.position);
+		AvatarCapsule copy = a.avatarCapsule.Copy();
+		copy.reSize(3);
+		Assert.Equal(6f, copy.height);
+		Assert.Equal(new Vector3(0, 3, 0), copy.center);
 	}
 
 	[Fact]
@@ -103,6 +107,8 @@ public class AvatarTests
 		Assert.Equal("Bip001 Pelvis", sword.transform.parent.parent.name);
 		Assert.Equal(new Vector3(0, 1, 0), sword.transform.position);
 		Assert.Equal(new Vector3(0, 1.5f, 0), a.avatarMarkPoint.getMarkPointPosition("Rune_Mid"));
+		a.avatarMarkPoint.unserialMarkPoint("Rune_Hand");
+		Assert.Same(a.avatar.transform, a.avatarMarkPoint.getMarkPoint("Rune_Hand", false).transform.parent);
 	}
 
 	/// <summary>Issue 21: a model set by setAvatarObject is rendered, marked, faced and resized as Awake's was.</summary>
@@ -304,10 +310,32 @@ public class AvatarTests
 		var anim = new AvatarAnimation();
 		anim.addAnimationNode("idle");
 		anim.addAnimationNode("knight_run");
+		anim.addAnimationNode("imp_run");
+		anim.addAnimationNode("imp_walk");
 		anim.createMapping();
 		Assert.Equal("idle", anim.getAnimation("idle").name);
 		Assert.Equal("knight_run", anim.getAnimation("run").name);
+		Assert.Equal("imp_walk", anim.getAnimation("walk").name);
 		Assert.Null(anim.getAnimation("dle"));
+	}
+
+	/// <summary>Issue 26: on a component without clips the queued node takes activeEvent and the callback comes once.</summary>
+	[Fact]
+	public void E3WithoutClipsTheQueuedNodeTakesTheEventFlagAndCallsBackOnce()
+	{
+		Engine.reset();
+		var go = new GameObject("bare");
+		new GameObject("avatar").AddComponent<Animation>().transform.parent = go.transform;
+		AvatarAnimation anim = nodes(go.AddComponent<CAvatar>());
+		Engine.run(1);
+		anim.play("nosuch");
+		anim.play("run");
+		int ended = 0;
+		anim.play("attack", false, e => ended++);
+		Assert.False(anim.getAnimation("attack").activeEvent);
+		Assert.True(anim.getAnimation("run").activeEvent);
+		Engine.run(5);
+		Assert.Equal(1, ended);
 	}
 
 	[Fact]
@@ -409,10 +437,11 @@ public class AvatarTests
 		var got = new List<object>();
 		CNavigationPath nav = CNavigationPath.getInstance();
 		nav.setSpeed(10);
-		nav.setDestination(Vector3.zero, new Vector3(4, 0, 3), 0.01f, e => got.Add(e), 7);
-		Engine.run(40);
-		Assert.Equal(new object[] { 7 }, got.ToArray());
-		Assert.Equal(new Vector3(4, 0, 3), nav.transform.position);
+		EVENT_ELEMENT next = e => got.Add(e);
+		nav.setDestination(Vector3.zero, new Vector3(4, 0, 3), 0.01f, e => { got.Add(e); nav.setDestination(nav.Destination, new Vector3(4, 0, 0), 0.01f, next, 8); }, 7);
+		Engine.run(60);
+		Assert.Equal(new object[] { 7, 8 }, got.ToArray());
+		Assert.Equal(new Vector3(4, 0, 0), nav.transform.position);
 		Assert.False(nav.gameObject.activeSelf);
 	}
 
@@ -422,9 +451,12 @@ public class AvatarTests
 		Engine.reset();
 		var t = new GameObject("box").transform;
 		var got = new List<object>();
+		var gone = new GameObject("gone").transform;
+		CMotion.getInstance().addScaleMotion(gone, new Vector3(3, 3, 3), 0.5f, e => got.Add(e), "gone");
 		CMotion.getInstance().addPositionMotion(t, new Vector3(4, 0, 0), 1, 2, e => got.Add(e), "moved");
 		CMotion.getInstance().addScaleMotion(t, new Vector3(3, 3, 3), 0.5f, e => got.Add(e), "scaled");
 		Engine.run(22);
+		Object.DestroyImmediate(gone.gameObject);
 		Assert.Equal(2f, t.position.x, 1);
 		Assert.Equal(2f, t.position.y, 1);
 		Engine.run(30);
@@ -491,7 +523,8 @@ public class AvatarTests
 			g.parent = scene.transform;
 			g.position = new Vector3(x, 0, 0);
 		}
-		CBattleGrid grid = CBattleGrid.getInstance();
+		CBattleGrid grid = new GameObject("placed").AddComponent<CBattleGrid>();
+		Assert.Same(grid, CBattleGrid.getInstance());
 		grid.loadGridInScene(scene);
 		grid.moveToLocalGrid(new Vector3(12, 0, 0));
 		Engine.near(new Vector3(8.5f, 0, 1.8f), grid.getAPos(0));
