@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 /// <summary>
 /// Lazily created singleton that drives camera shake and scripted camera clips through
 /// TCameraController.
@@ -76,7 +77,7 @@ public class CCameraMotion : MonoBehaviour
     {
         string[] strParam = CDataTranslator.StringToArray(param, ';');
         if (strParam != null && strParam.Length >= 3)
-        setShakeMotion(float.Parse(strParam[0]),float.Parse( strParam[1]),float.Parse( strParam[2]));
+        setShakeMotion(float.Parse(strParam[0], CultureInfo.InvariantCulture),float.Parse( strParam[1], CultureInfo.InvariantCulture),float.Parse( strParam[2], CultureInfo.InvariantCulture));
     }
 
     public void setShakeMotion(float fRange = 0.2f, float fRate = 0.02f, float fAttenuation = 0.02f)
@@ -119,6 +120,7 @@ public class CCameraMotion : MonoBehaviour
     {
         //重置
         //#cameraMotion
+        m_isCamAnim = false;
         TCameraController.getInstance().smooth = source_smooth;
         if (!m_bIfStay)
         {
@@ -128,10 +130,15 @@ public class CCameraMotion : MonoBehaviour
         }
         else
         {
+            // The camera stays where the clip left it; the caller's callback fires now.
             TCameraController.getInstance().setLockInput(false);
+            if (callback != null)
+            {
+                EVENT_ELEMENT call = callback;
+                callback = null;
+                call(null);
+            }
         }
-        
-        m_isCamAnim = false;
     }
 
     public void playCameraAnimation(string clipName, Vector3 pos, Vector3 euler,float recover ,bool bStay = false ,EVENT_ELEMENT eCall =null)
@@ -226,8 +233,10 @@ public class CCameraMotion : MonoBehaviour
         TCameraController.getInstance().setLockInput(false);
         if (callback != null)
         {
-            callback(null);
+            // Cleared first, so a clip that the callback plays keeps its own callback.
+            EVENT_ELEMENT call = callback;
             callback = null;
+            call(null);
         }
     }
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 
 /// <summary>
@@ -68,6 +69,7 @@ class CDataRead
                 if (objValue == null)
                 {
                     Debug.Log(objValue);
+                    break;
                 }
                 objTarget = (objValue.ToString());  break;
         } // switch
@@ -85,7 +87,7 @@ class CDataRead
 
         try
         {
-            return Convert.ToSingle(objTarget);
+            return Convert.ToSingle(objTarget, CultureInfo.InvariantCulture);
         }
         catch (Exception e)
         {
@@ -103,7 +105,7 @@ class CDataRead
 
         try
         {
-            return Convert.ToDouble(objTarget);
+            return Convert.ToDouble(objTarget, CultureInfo.InvariantCulture);
         }
         catch (Exception e)
         {
@@ -215,7 +217,8 @@ class CDataRead
     {
         Vector2 vec = new Vector2();
         // Parts beyond the ones needed are ignored; fewer parts throw an index error. Each part
-        // goes through Convert.ToSingle with the current culture.
+        // goes through Convert.ToSingle with the invariant culture, so "2.5" reads the same on
+        // every device.
         string[] str = strValue.Split(',');
         vec.x = castFloat(str[0]);
         vec.y = castFloat(str[1]); ;

@@ -266,7 +266,7 @@ public class CEfxManager : MonoBehaviour
     {
         if (lstOrder.Count > 0)
         {
-            for (int i = 0; i < lstOrder.Count; i--, i++)
+            for (int i = 0; i < lstOrder.Count; i++)
             {
                 lstOrder[i].buf_delay += Time.deltaTime;
                 if (lstOrder[i].buf_delay >= lstOrder[i].delay)
@@ -277,10 +277,10 @@ public class CEfxManager : MonoBehaviour
                     {
                         fx.play( lstOrder[i].callback);
                     }
+                    lstOrder[i].callback = null;
+                    lstOrder[i].name = null;
+                    lstOrder.RemoveAt(i--);
                 }
-                lstOrder[i].callback = null;
-                lstOrder[i].name = null;
-                lstOrder.RemoveAt(i);
             }
         }
     }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Global slow-motion controller. It eases Time.timeScale down to a slowed value, holds it, then
@@ -67,7 +68,7 @@ public class CTimeScale : MonoBehaviour
 	public void setScaleMotion( string param ) {
 		string[] sz = CDataTranslator.StringToArray( param , ';' );
 		if( sz == null || sz.Length <3 ) return;
-		setScaleMotion( float.Parse( sz[0] ) , float.Parse( sz[1] ) , float.Parse( sz[2] ) );
+		setScaleMotion( float.Parse( sz[0] , CultureInfo.InvariantCulture ) , float.Parse( sz[1] , CultureInfo.InvariantCulture ) , float.Parse( sz[2] , CultureInfo.InvariantCulture ) );
 	}
 
 	/// <summary>

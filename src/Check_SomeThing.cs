@@ -14,6 +14,7 @@ public class Check_SomeThing : MonoBehaviour
             // materials does.
             foreach (Material material in component.sharedMaterials)
             {
+                if (material == null) continue;
                 UnityEngine.Debug.Log(material.shader.name);
             }
         }

@@ -181,7 +181,7 @@ public class DebugConsole : MonoBehaviour {
     }
     public static void LogMsg(string msg,int channel = 4)
     {
-        Log(msg,1);
+        Log(msg,channel);
     }
     // 打印Java 层的日志打印内容
     public void LogJava(string msg)

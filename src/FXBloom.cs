@@ -86,7 +86,7 @@ public class FXBloom : MonoBehaviour {
 	bool Supported() {
 		// Needs image effects, render textures and a supported shader. Otherwise the component
 		// disables itself.
-		return SystemInfo.supportsImageEffects && SystemInfo.supportsRenderTextures && bloomShader.isSupported;
+		return SystemInfo.supportsImageEffects && SystemInfo.supportsRenderTextures && bloomShader != null && bloomShader.isSupported;
 	}
 	
 	bool CheckSupport() {
@@ -116,6 +116,8 @@ public class FXBloom : MonoBehaviour {
         RenderTexture bt1 = RenderTexture.GetTemporary(source.width / 8, source.height / 8, 0, rtFormat);  
         RenderTexture bt2 = RenderTexture.GetTemporary(source.width / 8, source.height / 8, 0, rtFormat);
         
+        // OnDisable destroyed the material; it is built again after the component is re-enabled.
+        CreateMaterials();
         // The shader takes one minus the intensity, so the default 0.45 sends 0.55.
         apply.SetFloat("_Parameter", 1.0f-intensity); 
         // Passes 1 to 3 downsample and blur through the two buffers, ending in bt1, which pass 0

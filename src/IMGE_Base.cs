@@ -52,7 +52,7 @@ public class IMGE_Base : MonoBehaviour {
 		if( bol ) {
 			if( m_Material == null ) {
 				Shader sh = Shader.Find( shaderName );
-				if( !sh.isSupported ) {
+				if( sh == null || !sh.isSupported ) {
 					enabled = false;
 					return;
 				}
@@ -79,7 +79,7 @@ public class IMGE_Base : MonoBehaviour {
 	}
 
 	protected bool CheckSupport() {
-		if( !SystemInfo.supportsImageEffects && SystemInfo.supportsRenderTextures ) {
+		if( !SystemInfo.supportsImageEffects || !SystemInfo.supportsRenderTextures ) {
 			return false;
 		}
 		// Prefers the cheaper 16-bit format when the device supports it.

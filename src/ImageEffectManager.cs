@@ -36,8 +36,9 @@ public class ImageEffectManager:MonoBehaviour
     public void setShaderLOD(string shaderName, int Lod)
     {
         Shader temp =Shader.Find(shaderName);
-        // Shader.Find returns null for an unknown name, and the next line then throws.
-        temp.maximumLOD = Lod;
+        // Shader.Find returns null for a shader not in the build; there is nothing to set then.
+        if (temp != null)
+            temp.maximumLOD = Lod;
     }
 
     /// <summary>

@@ -85,7 +85,7 @@ public class SoundPlayer : MonoBehaviour {
     {
         m_isPlay = false;
         audioSource.Stop();
-        this.gameObject.SetActive(true);
+        this.gameObject.SetActive(false);
     }
 
     public void resetVolume()

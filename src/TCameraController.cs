@@ -216,8 +216,9 @@ public class TCameraController : MonoBehaviour
 
     EVENT_ELEMENT callback;
     /// <summary>
-    /// The callback fires once when the pose is reached (immediately if smoothSpeed &lt;= 0), then
-    /// is cleared. A new call replaces a pending one without firing it.
+    /// The callback fires once when the pose is reached (immediately if smoothSpeed &lt;= 0); it is
+    /// cleared first, so it may start another move with its own. A new call replaces a pending one
+    /// without firing it.
     /// </summary>
     public void setToTramsform(Vector3 _position, Vector3 _eular, float smoothSpeed, EVENT_ELEMENT cBack = null)
     {
@@ -238,8 +239,9 @@ public class TCameraController : MonoBehaviour
 
             if (callback != null)
             {
-                callback(null);
+                EVENT_ELEMENT call = callback;
                 callback = null;
+                call(null);
             }
 
             return;
@@ -391,8 +393,9 @@ public class TCameraController : MonoBehaviour
 
                 if (callback != null)
                 {
-                    callback(null);
+                    EVENT_ELEMENT call = callback;
                     callback = null;
+                    call(null);
                 }
             }
             else

@@ -108,7 +108,7 @@ public class TargetCamera : MonoBehaviour
     }
 	void UpdateCameraPosition ()
 	{
-		Vector3 position = Camera.mainCamera.transform.position; 
+		Vector3 position = Camera.main.transform.position; 
 		
 		// X and Z share Smooth_X_Axis, and Y has its own value, so height can settle at a
 		// different rate than horizontal motion.

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Previews the caster's clips and their timed events, with an optional cloned dummy as the target.
@@ -411,14 +412,14 @@ public class Tool_AvatarEditor:MonoBehaviour
                 if (avatarDoll != null)
                 {
                     fx.transform.eulerAngles = CMathX.EularAngle(fx.transform.position, avatarDoll.getFocusPoint());
-                    CMotion.getInstance().addPositionMotion(fx.transform, avatarDoll.getFocusPoint(), float.Parse(arrs[0]), float.Parse(arrs[4]), new EVENT_ELEMENT(callback_dip), lstrs);
+                    CMotion.getInstance().addPositionMotion(fx.transform, avatarDoll.getFocusPoint(), float.Parse(arrs[0], CultureInfo.InvariantCulture), float.Parse(arrs[4], CultureInfo.InvariantCulture), new EVENT_ELEMENT(callback_dip), lstrs);
                 }
                 //没受击者
                 else
                 {
                     // Without a dummy the effect flies toward a world point 10 units along the
                     // caster's forward and triggers nothing on arrival.
-                    CMotion.getInstance().addPositionMotion(fx.transform, avatar.avatar.transform.forward * 10 + offset, float.Parse(arrs[0]), float.Parse(arrs[4]), null, null);
+                    CMotion.getInstance().addPositionMotion(fx.transform, avatar.avatar.transform.forward * 10 + offset, float.Parse(arrs[0], CultureInfo.InvariantCulture), float.Parse(arrs[4], CultureInfo.InvariantCulture), null, null);
                 }
             }
         }
@@ -442,14 +443,14 @@ public class Tool_AvatarEditor:MonoBehaviour
                     string[] lstrs = new string[2] { arrs[2], arrs[3] };
                     ///受击者播放受击动作
                     avatarDoll.animationMotion.play("hurt", true);
-                    CMotion.getInstance().addPositionMotion(fx.transform, avatar.getFocusPoint(), float.Parse(arrs[0]), float.Parse(arrs[4]), new EVENT_ELEMENT(callback_dip_op), lstrs);
+                    CMotion.getInstance().addPositionMotion(fx.transform, avatar.getFocusPoint(), float.Parse(arrs[0], CultureInfo.InvariantCulture), float.Parse(arrs[4], CultureInfo.InvariantCulture), new EVENT_ELEMENT(callback_dip_op), lstrs);
                 }
                 else
                 {
                     fx.transform.position = avatar.avatar.transform.forward * 5 + offset;
                     fx.transform.eulerAngles = -avatar.getEulerPoint();
                     fx.play();
-                    CMotion.getInstance().addPositionMotion(fx.transform, avatar.getFocusPoint(), float.Parse(arrs[0]), float.Parse(arrs[4]), null, null);
+                    CMotion.getInstance().addPositionMotion(fx.transform, avatar.getFocusPoint(), float.Parse(arrs[0], CultureInfo.InvariantCulture), float.Parse(arrs[4], CultureInfo.InvariantCulture), null, null);
                 }
             }
         }
@@ -509,7 +510,7 @@ public class Tool_AvatarEditor:MonoBehaviour
                 Vector3 t_pos = this.getActionPosition(avatar, avatarDoll, 1);
                 // Moves to the contact point with the dummy; the start position is passed on so
                 // callback_rush_over can run back to it.
-                CMotion.getInstance().addPositionMotion(avatar.transform, t_pos, float.Parse(params1[0]), float.Parse(params1[1]), new EVENT_ELEMENT(callback_rush_over), avatar.character.transform.position);
+                CMotion.getInstance().addPositionMotion(avatar.transform, t_pos, float.Parse(params1[0], CultureInfo.InvariantCulture), float.Parse(params1[1], CultureInfo.InvariantCulture), new EVENT_ELEMENT(callback_rush_over), avatar.character.transform.position);
             }
         }
         //zbuffer
@@ -537,7 +538,7 @@ public class Tool_AvatarEditor:MonoBehaviour
                 if (points.Length >= 2)
                 {
                     //设置摄像机位置
-                    CCameraMotion.getInstance().playCameraAnimation(points[0], avatar.transform.position, avatar.transform.eulerAngles, float.Parse(points[1]), false);
+                    CCameraMotion.getInstance().playCameraAnimation(points[0], avatar.transform.position, avatar.transform.eulerAngles, float.Parse(points[1], CultureInfo.InvariantCulture), false);
                 }
             }
         }
@@ -550,8 +551,8 @@ public class Tool_AvatarEditor:MonoBehaviour
                 t_direction.Normalize();
                 // Pushes the dummy directly away from the caster by arrs[0]; if both stand on the
                 // same spot the direction is zero and it stays put.
-                Vector3 t_newPos = avatarDoll.transform.position + t_direction * float.Parse(arrs[0]);
-                CMotion.getInstance().addPositionMotion(avatarDoll.transform, t_newPos, float.Parse(arrs[1]), float.Parse(arrs[2]), new EVENT_ELEMENT(callback_hit_back), avatarDoll.transform.position);
+                Vector3 t_newPos = avatarDoll.transform.position + t_direction * float.Parse(arrs[0], CultureInfo.InvariantCulture);
+                CMotion.getInstance().addPositionMotion(avatarDoll.transform, t_newPos, float.Parse(arrs[1], CultureInfo.InvariantCulture), float.Parse(arrs[2], CultureInfo.InvariantCulture), new EVENT_ELEMENT(callback_hit_back), avatarDoll.transform.position);
             }
         }
         //闪烁
@@ -611,7 +612,7 @@ public class Tool_AvatarEditor:MonoBehaviour
                         {
                             end = avatarDoll.getFocusPoint();
                         }
-                        efx.setChain(source, end, arrs[1], float.Parse(arrs[2]));
+                        efx.setChain(source, end, arrs[1], float.Parse(arrs[2], CultureInfo.InvariantCulture));
                         fx.play(avatar.transform.position,avatar.transform.eulerAngles);
                     }
                 }

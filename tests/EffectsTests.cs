@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -74,6 +76,14 @@ efx_shake
 
 	static Transform cam { get { return Camera.main.transform; } }
 
+	/// <summary>Runs the call on a device whose locale writes decimals with a comma.</summary>
+	internal static void commaLocale(System.Action call)
+	{
+		CultureInfo was = Thread.CurrentThread.CurrentCulture;
+		Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+		try { call(); } finally { Thread.CurrentThread.CurrentCulture = was; }
+	}
+
 	[Fact]
 	public void TCameraControllerOrbitsZoomsPitchesGlidesAndFramesTwoPoints()
 	{
@@ -95,7 +105,8 @@ efx_shake
 		Engine.near(Quaternion.Euler(-31.5f, 185, 0) * Vector3.forward * 7, cam.position);
 
 		int reached = 0;
-		tc.setToTramsform(new Vector3(4, 3, -6), new Vector3(20, 30, 0), 0.1f, e => reached++);
+		// A move that the callback starts keeps its own callback.
+		tc.setToTramsform(new Vector3(0, 3, -6), Vector3.zero, 0.1f, e => tc.setToTramsform(new Vector3(4, 3, -6), new Vector3(20, 30, 0), 0.1f, f => reached++));
 		step(1);
 		Assert.Equal(0, reached);
 		Assert.True(Engine.runUntil(() => reached == 1));
@@ -198,7 +209,7 @@ efx_shake
 		CCameraMotion cm = CCameraMotion.getInstance();
 		TCameraController tc = TCameraController.getInstance();
 		tc.setToTramsform(new Vector3(0, 2, -8), Vector3.zero, 0);
-		cm.setShakeMotion("0.2;0.02;0.02");
+		commaLocale(() => cm.setShakeMotion("0.2;0.02;0.02"));
 		Engine.run(1);
 		Engine.near(0.18f, tc.posOffset.y);
 		Engine.near(2.18f, cam.position.y);
@@ -227,6 +238,13 @@ efx_shake
 		Engine.run(1);
 		Input.touches = new Touch[0];
 		Engine.near(Quaternion.Euler(-38, 185, 0) * Vector3.forward * 9, cam.position);
+		// bStay: the camera stays where the clip ends, and the callback fires; a clip that it plays runs in turn.
+		EVENT_ELEMENT again = e => cm.playCameraAnimation("camera_cut", new Vector3(5, 1, 0), new Vector3(0, 90, 0), 0.25f, true, f => back++);
+		cm.playCameraAnimation("camera_cut", new Vector3(0, 1, 5), Vector3.zero, 0.25f, true, again);
+		Assert.True(Engine.runUntil(() => back == 2));
+		Assert.False(cm.IsAnimation);
+		Engine.run(1);
+		Engine.near(new Vector3(5, 1, 0), cam.position);
 	}
 
 	[Fact]
@@ -464,7 +482,7 @@ efx_shake
 	{
 		reset();
 		CTimeScale ts = CTimeScale.getInstance();
-		ts.setScaleMotion("0.5;0.25;0.25");
+		commaLocale(() => ts.setScaleMotion("0.5;0.25;0.25"));
 		float[] seen = new float[6];
 		for (int i = 0; i < 6; i++) { step(1); seen[i] = Time.timeScale; }
 		Assert.Equal(new[] { 0.75f, 0.5f, 0.5f, 0.5f, 0.75f, 1f }, seen);
@@ -563,6 +581,11 @@ efx_shake
 		Graphics.lastMaterial = null;
 		step(1);
 		Assert.Null(Graphics.lastMaterial);
+		fx.enabled = false;
+		fx.enabled = true;
+		fx.IsActice = true;
+		step(1);
+		Assert.Equal("Hidden/MobileBloom", Graphics.lastMaterial.shader.name);
 	}
 
 	[Fact]

@@ -461,11 +461,12 @@ public class ToolsTests
 
 		Type read = Type.GetType("CDataRead, Assembly-CSharp");
 		Func<Type, object, object> one = (t, v) => read.GetMethod("getOneValue").Invoke(null, new[] { t, v });
-		Assert.Equal(new Vector3(1, 2.5f, 3), one(typeof(Vector3), "1,2.5,3"));
+		EffectsTests.commaLocale(() => Assert.Equal(new Vector3(1, 2.5f, 3), one(typeof(Vector3), "1,2.5,3")));
 		Assert.Equal(new Color(1, 0, 0, 0.5f), one(typeof(Color), "0.5,1,0,0"));
 		Assert.Equal(7, one(typeof(int), "7"));
 		Assert.Equal(200, one(typeof(byte), "200"));
-		Assert.Equal(2.25, one(typeof(double), "2.25"));
+		EffectsTests.commaLocale(() => Assert.Equal(2.25, one(typeof(double), "2.25")));
+		Assert.Null(one(typeof(string), null));
 		Assert.Equal(true, one(typeof(bool), "TRUE"));
 		Assert.Equal(TouchPhase.Moved, one(typeof(TouchPhase), "moved"));
 
