@@ -95,8 +95,8 @@ public class CJoySystem : MonoBehaviour
         {
             m_gJoyPoint = new GameObject("point");
             m_gJoyPoint.transform.parent = this.gameObject.transform;
-            // A newly made knob starts at local (1,1,1), not at the centre.
-            m_gJoyPoint.transform.localPosition = Vector3.one;
+            // A newly made knob starts at the centre, where ReSet returns it.
+            m_gJoyPoint.transform.localPosition = Vector3.zero;
             m_gJoyPoint.transform.localScale = Vector3.one;
         }
         else
@@ -199,6 +199,7 @@ public class CJoySystem : MonoBehaviour
                 }
                 else
                 {
+                    m_vecMove = Vector3.zero;
                     if (EventCall_JoyPress!=null)
                     {
                         EventCall_JoyPress(null);
@@ -231,6 +232,7 @@ public class CJoySystem : MonoBehaviour
         tp.to = Vector3.zero;
         tp.ResetToBeginning();
         tp.Play();
+        m_vecMove = Vector3.zero;
         m_isPress = false;
     }
     #endregion

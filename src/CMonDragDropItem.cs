@@ -119,7 +119,7 @@ public class CMonDragDropItem : UIDragDropItem, IUpdateControl
 
     /// <summary>
     /// Sends the own event id and data, plus those of a drop target item if any, then destroys this
-    /// object.
+    /// object, a dragged copy; an item dragged itself (no dropModel) goes back and shows its hidden children.
     /// </summary>
     protected override void OnDragDropRelease(GameObject surface)
     {
@@ -149,6 +149,14 @@ public class CMonDragDropItem : UIDragDropItem, IUpdateControl
 
 
             CMessageTranslator.getInstance().passToNet(m_strEventID, strValue);
+        }
+
+        // The item itself was dragged: it goes back to its place and shows what it hid.
+        if (!dropModel)
+        {
+            resetDragHide();
+            base.OnDragDropRelease(surface);
+            return;
         }
 
         if (model != null)

@@ -302,7 +302,7 @@ public class CMonUIManager : IUIEventTranslator{
 			}
 		}
 		obj.transform.localScale = Vector3.one;
-		obj.transform.localPosition = Vector3.one;
+		obj.transform.localPosition = Vector3.zero;
 		
 		// Views loaded without the view-base flag are placed but never registered, so
 		// findGameObject can only reach them through the root.

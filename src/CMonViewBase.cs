@@ -160,11 +160,11 @@ public class CMonViewBase : MonoBehaviour, ICViewBase
     // 创建一条数据的反射
     public void createOneProperty(string strKey, System.Object objValue, System.Object objTarget)
     {
-        // Presence is judged by m_dicChild alone, so a key already in the data dictionary without
-        // a child entry makes Add throw.
+        // Presence is judged by m_dicChild alone; a key already in the data dictionary without a
+        // child entry (an input's seeded refresh event) takes the new value.
         if (!m_dicChild.ContainsKey(strKey))
         {
-            m_dicDataDic.Add(strKey, objValue);
+            m_dicDataDic[strKey] = objValue;
             m_dicChild.Add(strKey, objTarget);
         }
         else

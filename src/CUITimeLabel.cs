@@ -60,9 +60,11 @@ public class CUITimeLabel : MonoBehaviour, IUpdateControl
 
     public void startTime(int value)
     {
-        // A zero or negative start fires the callback at once and starts no timer.
+        // A zero or negative start stops any running timer, fires the callback at once and starts
+        // no timer.
         if (value <= 0)
         {
+            this.stopTimer();
             this.callLua();
         }
         else
@@ -110,15 +112,16 @@ public class CUITimeLabel : MonoBehaviour, IUpdateControl
     }
 
     /// <summary>
-    /// The label is redrawn from the last computed span, so a new format takes effect before the
-    /// next tick.
+    /// The label is redrawn from the last computed span (or the clock), so a new format takes effect
+    /// before the next tick; without {3} the days are folded into the hours, as updateLabel does.
     /// </summary>
     public void timeFormat(string value)
     {
         this.m_strFormat = value;
         if (this.lblTime != null)
         {
-            this.lblTime.text = string.Format(this.m_strFormat, new object[] { this.changeOneTime(this.timeSpan.Hours), this.changeOneTime(this.timeSpan.Minutes), this.changeOneTime(this.timeSpan.Seconds), this.changeOneTime(this.timeSpan.Days) });
+            this.lblTime.text = this.systemTime ? DateTime.Now.ToString(this.m_strFormat) :
+                string.Format(this.m_strFormat, new object[] { this.changeOneTime(this.m_strFormat.IndexOf("{3}") != -1 ? this.timeSpan.Hours : (this.timeSpan.Days * 0x18) + this.timeSpan.Hours), this.changeOneTime(this.timeSpan.Minutes), this.changeOneTime(this.timeSpan.Seconds), this.changeOneTime(this.timeSpan.Days) });
         }
     }
 

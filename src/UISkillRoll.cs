@@ -106,6 +106,11 @@ public class UISkillRoll : MonoBehaviour
 
         if (markPoint != null)
         {
+            // The old points go; the buttons move onto the new ones below before the destroy runs.
+            for (int i = 0; i < markPoint.Count; i++)
+            {
+                Destroy(markPoint[i]);
+            }
             markPoint.Clear();
         }
         markPoint = new List<GameObject>();

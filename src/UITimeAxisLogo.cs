@@ -131,6 +131,9 @@ public class UITimeAxisLogo : MonoBehaviour {
 	public void setToValue(float value, float duration=1.0f )
 	{
 		
+		// A plain move ends any bounce and its lift.
+		m_isBound = false;
+		m_currentHeight = 0;
 		if(duration == 0)
 		{
 			m_currentValue = value;

@@ -103,7 +103,8 @@ public class UITests : IDisposable
 	{
 		boot();
 		Transform v = view("btns", "  buy\n    +UIButton eventID=BUY param=7 sendType=NET\n  show\n    +UIButton eventID=SHOW param=8 sendType=MAIN\n" +
-			"  help\n    +UIButton eventID=HELP param=9 sendType=BOTH\n  name\n    +UIInput\n    text\n      +UILabel m_strRefreshEvent=NAME\n");
+			"  help\n    +UIButton eventID=HELP param=9 sendType=BOTH\n  name\n    +UIInput\n    text\n      +UILabel m_strRefreshEvent=NAME\n" +
+			"  nick\n    +UIInput m_strLabelKey=NAME\n    text\n      +UILabel\n");
 		get<UIInput>(v, "name").value = "Tom";
 		Assert.Equal("Tom", m_ui.getViewBase("ui_btns").dataDic["NAME"]);
 		foreach (string b in new[] { "buy", "show", "help" }) UICamera.send(v.Find(b).gameObject, "OnClick");
@@ -253,6 +254,10 @@ public class UITests : IDisposable
 		Engine.run(46);
 		Assert.Equal("00:00:01", left.text);
 		seen("main TIME_UP 0", "net TIME_UP 0");
+		get<CUITimeLabel>(v, "left").startTime(2);
+		get<CUITimeLabel>(v, "left").startTime(0);
+		Engine.run(100);
+		Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(Engine.log, "main TIME_UP").Count);
 		get<CUITimeLabel>(v, "now").startTime(1);
 		Assert.Matches(@"^\d\d:\d\d$", get<UILabel>(v, "now").text);
 
@@ -282,7 +287,8 @@ public class UITests : IDisposable
 		UICamera.hoveredObject = null;
 		seen("net HAND HAND,12,SLOT,3");
 		Engine.run(1);
-		Assert.True(hand == null);
+		Assert.True(hand != null && hand.transform.Find("icon").gameObject.activeSelf);
+		Assert.Equal(Vector3.zero, hand.transform.localPosition);
 
 		Camera cam = make("lineup").AddComponent<Camera>();
 		cam.transform.position = new Vector3(100, 0, 0);
@@ -327,9 +333,13 @@ public class UITests : IDisposable
 		touch(TouchPhase.Moved, 400, 100);
 		Assert.True(joy.IsPress);
 		Assert.Equal(UICamera.currentCamera.ScreenToWorldPoint(new Vector3(250, 100, 0)), go.transform.Find("point").position);
+		touch(TouchPhase.Moved, 110, 100);
+		Assert.Equal(Vector3.zero, joy.VectorMove);
+		touch(TouchPhase.Moved, 400, 100);
 		touch();
+		Assert.Equal(Vector3.zero, joy.VectorMove);
 		touch(TouchPhase.Began, 1000, 600);
-		Assert.Equal(new[] { "press", "move " + new Vector3(1, -10, 0), "release", "down " + new Vector3(1000, 600, 0) }, events);
+		Assert.Equal(new[] { "press", "move " + new Vector3(1, -10, 0), "press", "move " + new Vector3(1, -10, 0), "release", "down " + new Vector3(1000, 600, 0) }, events);
 		Assert.False(joy.IsPress);
 	}
 
@@ -392,6 +402,9 @@ public class UITests : IDisposable
 		logo.boundToValue(1, 1);
 		Engine.run(23);
 		Assert.InRange(logo.transform.localPosition.y, 54f, 55.01f);
+		logo.setToValue(0.2f, 0);
+		Engine.run(1);
+		Assert.Equal(new Vector3(20, 5, 0), logo.transform.localPosition);
 
 		GameObject a = make("anim");
 		a.SetActive(false);
