@@ -158,7 +158,6 @@ namespace UnityEngine
 				return s_cameras.Find(c => c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera");
 			}
 		}
-		public static Camera mainCamera { get { return main; } }
 		public static Camera[] allCameras { get { return s_cameras.FindAll(c => !c.m_destroyed && c.enabled && c.gameObject.activeInHierarchy).ToArray(); } }
 
 		public float pixelWidth { get { return rect.width * Screen.width; } }
