@@ -295,8 +295,8 @@ public class CAssetBundleManager : MonoBehaviour
             callBack(ab);
         else
         {
-            // Two async requests for the same uncached bundle both reach the pool Add, and the
-            // second throws.
+            // Two async requests for the same uncached bundle both load it; the second to finish
+            // uses the one the first pooled.
             StartCoroutine(start_Asyn_assetbundle(path, bundle_name, callBack, isStatic));
         }
     }
@@ -310,8 +310,11 @@ public class CAssetBundleManager : MonoBehaviour
         {
             if (callBack != null)
             {
-                AssetBundle ab = (AssetBundle)www.assetBundle;
+                // Another load may have pooled the same bundle during the wait; that one is handed on.
+                AssetBundle ab = loadAssetBundleFormBuffer(bundle_name);
                 if (ab != null)
+                    callBack(ab);
+                else if ((ab = (AssetBundle)www.assetBundle) != null)
                 {
                     if (isStatic)
                         m_dicBundleStaticPool.Add(bundle_name, ab);
@@ -417,9 +420,9 @@ public class CAssetBundleManager : MonoBehaviour
             yield return www;
             if (www.error == null || www.error == string.Empty)
             {
-
-                tmpBundle = (AssetBundle)www.assetBundle;
-                if (tmpBundle != null)
+                // Another load may have pooled the same bundle during the wait; that one is used.
+                tmpBundle = loadAssetBundleFormBuffer(bundle_name);
+                if (tmpBundle == null && (tmpBundle = (AssetBundle)www.assetBundle) != null)
                 {
                     m_dicBundleBufferPool.Add(bundle_name, tmpBundle);
                     m_dicGCTick.Add(bundle_name, new GCPriority(1));
@@ -506,8 +509,7 @@ public class CAssetBundleManager : MonoBehaviour
 
     #endregion
     /// <summary>
-    /// Unloads buffered bundles but leaves them in the pool and tick map, so later lookups return
-    /// unloaded bundles.
+    /// Unloads buffered bundles and empties the pool and tick map, so later loads read them again.
     /// </summary>
     public void unloadBuffer()
     {//remove the cache of all the unitybundle and reload when need.
@@ -518,6 +520,8 @@ public class CAssetBundleManager : MonoBehaviour
                 pair.Value.Unload(false);
 
         }
+        m_dicBundleBufferPool.Clear();
+        m_dicGCTick.Clear();
     }
     /// <summary>
     /// Unload(true) also destroys assets loaded from the bundles, including instances still in use.

@@ -231,12 +231,12 @@ public class CGameFileUpdate : MonoBehaviour
         // Folders are created before files are handled so that added files can be moved into them.
         check_folder(filefolderPath);
         DebugConsole.Log("install_zip -- handling zipfile");
-        handle_zipfile(cachefolderPath, filefolderPath);
+        retcode = handle_zipfile(cachefolderPath, filefolderPath);
         DebugConsole.Log("install_zip -- delete cache folder");
 
         deleteCacheFolder(new DirectoryInfo(cachefolderPath));
         DebugConsole.Log("install_zip -- install game thread end");
-        return 0;
+        return retcode;
     }
 
     int thread_intall_game()
@@ -486,8 +486,12 @@ public class CGameFileUpdate : MonoBehaviour
         }
 
     }
-    void handle_zipfile(string cachefolderPath, string filefolderPath)
+    /// <summary>
+    /// Returns 1 when a file could not be added or patched; the other entries are still handled.
+    /// </summary>
+    int handle_zipfile(string cachefolderPath, string filefolderPath)
     {
+        int retcode = 0;
         int number = 0;
         int index = 0;
         int count = m_dic_files.Count;
@@ -506,10 +510,10 @@ public class CGameFileUpdate : MonoBehaviour
             switch(item.Value)
             {
                 case FILE_TYPE.MODIFY:
-                    handle_file_modify(cachefolderPath + temp, filefolderPath + item.Key);
+                    retcode |= handle_file_modify(cachefolderPath + temp, filefolderPath + item.Key);
                     break;
                 case FILE_TYPE.ADD:
-                    handle_file_add(cachefolderPath + temp, filefolderPath + item.Key);
+                    retcode |= handle_file_add(cachefolderPath + temp, filefolderPath + item.Key);
                     break;
                 case FILE_TYPE.DELETE:
                     handle_file_delete(filefolderPath + item.Key);
@@ -527,6 +531,7 @@ public class CGameFileUpdate : MonoBehaviour
             }
         }
         zip_progress_handle = progress_single = 1f;
+        return retcode;
     }
     bool is_inside_folder(string folderPath, string path)
     {
@@ -582,16 +587,18 @@ public class CGameFileUpdate : MonoBehaviour
         {
             try
             {
-                // Patches in place, writing the result back over the source path. Failures are
-                // only logged and the method still returns 0.
+                // Patches in place, writing the result back over the source path. A failure is
+                // logged and returns 1.
                 if (FYPatchDLL.applypatch(targetFilePath, targetFilePath, cacheFilePath) != 0)
                 {
                     DebugConsole.LogError(FYPatchDLL.geterror_msg_wrap());
+                    return 1;
                 }
             }
             catch (Exception e)
             {
                 DebugConsole.LogError(e.Message);
+                return 1;
             }
         }
         return 0;

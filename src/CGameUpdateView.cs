@@ -252,7 +252,7 @@ public class CGameUpdateView : MonoBehaviour
                 }
 
                 string info = string.Format("{0} ({1})", CGameFileUpdate.info_updtefile_tag,get_web_speed(CGameFileUpdate.Download_Speed));
-                label_info.text = string.Format(info);
+                label_info.text = info;
             }
         }
 	}

@@ -47,9 +47,14 @@ public class CHttpHelper
             string strResult = string.Empty;
             StreamReader sr = new StreamReader(resp.GetResponseStream(), Encoding.UTF8);
             strResult = sr.ReadToEnd();
+            sr.Close();
+            resp.Close();
             if (cb != null)
             {
-                cb(strResult);
+                // Cleared before the call, so the catch block cannot call it a second time if it throws.
+                EVENT_ELEMENT call = cb;
+                cb = null;
+                call(strResult);
             }
         }
         catch (Exception ex)
@@ -117,10 +122,11 @@ public class CHttpHelper
                     strResult = sr.ReadToEnd();
                     if (callback != null)
                     {
-                        callback(strResult);
-                        // Cleared so the catch block cannot call it a second time if a later step
-                        // throws.
+                        // Cleared before the call, so the catch block cannot call it a second time
+                        // if it or a later step throws.
+                        HttpCallback call = callback;
                         callback = null;
+                        call(strResult);
                     }
                 }
             }

@@ -27,7 +27,7 @@ public class CLuaMessageDispatch : IMsgTranslator
 
     /// <summary>
     /// Set under the lock but read without it in onUpdate; the check there is only a cheap pre-test
-    /// before the locked swap.
+    /// before the locked copy.
     /// </summary>
     bool isGetMessage = false;
 
@@ -64,15 +64,16 @@ public class CLuaMessageDispatch : IMsgTranslator
 
     public void onUpdate()
     {
-        // The list is swapped for a new one under the lock, so dispatching runs outside the lock
-        // and handlers may queue new messages without deadlocking.
+        // The messages are copied out and the list, the one object every caller locks, emptied
+        // under the lock, so dispatching runs outside the lock and handlers may queue new
+        // messages without deadlocking.
         if (isGetMessage && (m_lstMsg.Count > 0))
         {
             List<MsgNode> rad;
             lock (m_lstMsg)
             {
-                rad = m_lstMsg;
-                m_lstMsg = new List<MsgNode>();
+                rad = new List<MsgNode>(m_lstMsg);
+                m_lstMsg.Clear();
                 isGetMessage = false;
             }
         

@@ -1,7 +1,7 @@
 using UnityEngine;
 /// <summary>
-/// Single-shot parser that reads a header when no body is pending, or waits with waitingBuffer
-/// until size bytes have arrived.
+/// Parser that reads a header once all of it has arrived and no body is pending, or waits with
+/// waitingBuffer until size bytes have arrived; bytes after a packet are parsed in turn.
 /// </summary>
 public class CProtocolAnalysis
 {
@@ -35,7 +35,10 @@ public class CProtocolAnalysis
 	public static void parseBuffer(CBytesBuffer buffer,CDataPackage dPackage)
 	{
 		if(!dPackage.waitingBuffer){
-			
+			// The header is 20 bytes, 22 when its size byte (the 20th) is 255; a part of it waits.
+			if(buffer.getSize() < 20 || (buffer.getSize() < 22 && buffer.Buffer[19] == 255)){
+				return;
+			}
 			dPackage.magic = CBufferFilter.readuint32(buffer);
 			if(dPackage.magic != MAGIC_NUM){
 				buffer.popBytes(buffer.Length);
@@ -57,20 +60,22 @@ public class CProtocolAnalysis
 				return ;
 			}
 			dPackage.createDataBuffer(buffer);
-			// The whole buffer is cleared, so any bytes after this packet are dropped.
-			buffer.clear();
+			// Only this packet's body is taken; the bytes after it are the next packet.
+			buffer.popBytes((int)dPackage.size);
 			dPackage.waitingBuffer = false;
 			Debug.Log("I Get a datapackage");
 			executeProtocol(dPackage);
+			parseBuffer(buffer, dPackage);
 		}
 		else if(buffer.getSize() >= dPackage.size)
 		{
 			dPackage.createDataBuffer(buffer);
-			buffer.clear();
+			buffer.popBytes((int)dPackage.size);
 			dPackage.waitingBuffer = false;
 		
 			Debug.Log("I Get a datapackage");
 			executeProtocol(dPackage);
+			parseBuffer(buffer, dPackage);
 			return ;
 		}
 	}

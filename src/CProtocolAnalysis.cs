@@ -229,14 +229,14 @@ using System.Net.Sockets;
                     System.Threading.Thread.Sleep(100);
 					timeclick ++;
                 	// The unlocked count check is only a fast path; it is checked again under the
-                	// lock before the swap.
+                	// lock, where the events are copied out of the list callLuaFunc locks and it is emptied.
                 	if (m_lstLuaCall.Count > 0) {
 						lock(m_lstLuaCall)
 						{
 							if (m_lstLuaCall.Count > 0)
 							{
-								_lstLuaCall = m_lstLuaCall;
-								m_lstLuaCall = new System.Collections.ArrayList();
+								_lstLuaCall = (System.Collections.ArrayList)m_lstLuaCall.Clone();
+								m_lstLuaCall.Clear();
 							}
 						}
                     	for (int i = 0; _lstLuaCall != null && i < _lstLuaCall.Count; i++) {

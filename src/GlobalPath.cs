@@ -210,7 +210,7 @@ public class GlobalPath
 	/// </summary>
 	public static void reset_to_settings(MonoBehaviour mbr, EVENT_ELEMENT callback = null)
 	{
-		init_global_path(mbr);
+		init_global_path(mbr, callback);
 	}
 	/// <summary>
 	/// 读取配置文件 

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -194,9 +195,18 @@ public class NetworkTests : IClassFixture<GameServer>
 		data.write(bytes, bytes.Length - 1);
 		CProtocolAnalysis.parseBuffer(data, package);
 		Assert.True(package.waitingBuffer);
+		// Its last byte, two more packets and 10 bytes of a fourth's header come in one read.
 		data.write(new byte[] { bytes[bytes.Length - 1] }, 1);
+		foreach (byte[] p in new[] { packet(0xC0074346, 0x8000000A, "one"), packet(0xC0074346, 0x8000000B, "two") }) data.write(p, p.Length);
+		byte[] last = packet(0xC0074346, 0x8000000C, "abc");
+		data.write(last, 10);
 		CProtocolAnalysis.parseBuffer(data, package);
 		Assert.Contains("HandleDataBuffer 7 abc", Engine.log);
+		Assert.Contains("HandleDataBuffer 10 one", Engine.log);
+		Assert.Contains("HandleDataBuffer 11 two", Engine.log);
+		data.write(last.Skip(10).ToArray(), last.Length - 10);
+		CProtocolAnalysis.parseBuffer(data, package);
+		Assert.Contains("HandleDataBuffer 12 abc", Engine.log);
 		Assert.DoesNotContain("HandleDataBuffer 3", Engine.log);
 
 		// sendMessage: the worker thread of start() handles it; after stop, onUpdate does on this thread.

@@ -110,6 +110,34 @@ public class ResourceTests
 		Assert.Null(abm.loadAssetBundleFormBuffer("obj_buf"));
 		Assert.NotNull(abm.loadAssetBundleFormBuffer("tex_keep"));
 		Assert.True(go);
+		rm.load("obj_buf");
+		abm.unloadBuffer();
+		Assert.Equal("obj_buf", rm.load("obj_buf").name);
+	}
+
+	/// <summary>A bundle load and a queued load of the same bundle in flight at once, either finishing first.</summary>
+	[Fact]
+	public void BundleLoadAndQueuedLoadOfOneBundleBothFinish()
+	{
+		var rm = reset();
+		var abm = CAssetBundleManager.getInstance();
+		Engine.bundle("obj", "obj_two", "obj_two\n");
+		string path = Engine.Persistent + "/AssetBundles/obj/obj_two.asset";
+		var got = new List<string>();
+		abm.loadAssetBundleAsyn(path, b => got.Add("bundle"), false);
+		rm.loadAsyn("obj_two", o => got.Add(((GameObject)((AssetInfo)o).data).name));
+		Assert.True(Engine.runUntil(() => got.Count == 2, 10));
+		abm.unloadBuffer();
+		rm.loadAsyn("obj_two", o => got.Add("queued"));
+		abm.StartCoroutine(nextFrame(() => abm.loadAssetBundleAsyn(path, b => got.Add("bundle"), false)));
+		Assert.True(Engine.runUntil(() => got.Count == 4, 10));
+		Assert.Equal(new[] { "bundle", "obj_two", "queued", "bundle" }, got);
+	}
+
+	static System.Collections.IEnumerator nextFrame(System.Action call)
+	{
+		yield return null;
+		call();
 	}
 
 	[Fact]

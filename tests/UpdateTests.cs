@@ -206,6 +206,9 @@ public class UpdateTests : IClassFixture<UpdateServer>, IDisposable
 		Assert.True(Engine.runUntil(() => called));
 		Assert.Equal("vendor_net", GlobalPath.Network_Selection);
 		Assert.Equal("http://127.0.0.1:9/vendor/", GlobalPath.ASSET_UPGRADE_PATH);
+		called = false;
+		GlobalPath.reset_to_settings(host.GetComponent<CGameVersion>(), e => called = true);
+		Assert.True(Engine.runUntil(() => called));
 
 		GlobalPath.readSettingFile(m_dir + "/sa/settings.ini");
 		Assert.Equal("http://127.0.0.1:9/up/", GlobalPath.ASSET_UPGRADE_PATH);
@@ -244,7 +247,7 @@ public class UpdateTests : IClassFixture<UpdateServer>, IDisposable
 		object failed = null;
 		CGameFileUpdate.getInstance().start_install_game(e => failed = e);
 		Assert.True(Engine.runUntil(() => failed != null));
-		Assert.Equal(false, failed);
+		Assert.Equal(true, failed); // bad.txt's patch failed; the other entries are handled
 		Assert.Equal("made#a.txt", text("made/a.txt"));
 		Assert.False(Directory.Exists(m_dir + "/notmade"));
 		Assert.False(exists("gone.txt"));
