@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Singleton that drives a UI sprite mask (fill or alpha tween) and a camera-attached mesh whose
@@ -225,7 +226,7 @@ public class CScreenMasker : MonoBehaviour
 
     /// <summary>
     /// Expects "target;inCross;duration;outCross"; fewer than four items is ignored, and a
-    /// non-numeric item throws from float.Parse.
+    /// non-numeric item throws from float.Parse, which reads "0.5" the same on every device.
     /// </summary>
     public void playViewMask(string param) {
         if (this.isStaticViewMask) {
@@ -235,7 +236,7 @@ public class CScreenMasker : MonoBehaviour
         string[] items = CDataTranslator.StringToArray(param, ';');
         if (items != null) {
             if (items.Length >= 4) {
-                this.playViewMask(float.Parse(items[0]), float.Parse(items[1]), float.Parse(items[2]), float.Parse(items[3]));
+                this.playViewMask(float.Parse(items[0], CultureInfo.InvariantCulture), float.Parse(items[1], CultureInfo.InvariantCulture), float.Parse(items[2], CultureInfo.InvariantCulture), float.Parse(items[3], CultureInfo.InvariantCulture));
             }
         }
     }

@@ -515,8 +515,8 @@ public class UITests : IDisposable
 		while (screen.enabled && frames < 200) { Engine.run(1); frames++; }
 		Assert.InRange(frames, 89, 93);
 		Assert.Equal(Color.white, screen.material.GetColor("_Color"));
-		// A fade-in of 0 shows the target colour for the whole hold, then fades out as before.
-		masker.playViewMask("0.5;0;1;0.3");
+		// A fade-in of 0 shows the target colour for the whole hold, then fades out as before; any locale reads the dots.
+		EffectsTests.commaLocale(() => masker.playViewMask("0.5;0;1;0.3"));
 		Engine.run(1);
 		float shown = screen.material.GetColor("_Color").r;
 		Engine.run(44);
