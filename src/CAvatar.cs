@@ -193,7 +193,7 @@ public class CAvatar : MonoBehaviour
     }
 
     /// <summary>
-    /// Replaces the current model with gObj. The old avatar object is destroyed, and gObj is
+    /// Replaces the current model with gObj. The old avatar object is destroyed and its mark points dropped, and gObj is
     /// renamed "avatar" so that a later lookup by name finds it. A gObj without an Animation is
     /// still adopted.
     /// </summary>
@@ -225,6 +225,7 @@ public class CAvatar : MonoBehaviour
         avatar.name = "avatar";
         m_trans_avatar = avatar.transform;
         avatarMarkPoint.AvatarObject = avatar;
+        avatarMarkPoint.lstMarkPoint.Clear();
         avatarRender.onAwake(avatar);
 
         moveMotion.avatar = avatar;

@@ -118,6 +118,7 @@ public class AvatarTests
 		Engine.reset();
 		CAvatar a = knight();
 		Engine.run(1);
+		a.avatarMarkPoint.unserialMarkPoint("Rune_Top");
 		var v2 = new GameObject("v2");
 		var cape = new GameObject("cape").AddComponent<SkinnedMeshRenderer>();
 		var fx = new GameObject("fx").AddComponent<ParticleSystem>();
