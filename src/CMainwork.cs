@@ -60,8 +60,8 @@ public class CMainwork : MonoBehaviour
         }
     }
 
-    static bool m_finish_init_mian_lua = false;
-    static bool m_eanble_flag = false;
+    static bool m_finish_init_main_lua = false;
+    static bool m_enableFlag = false;
 	/// <summary>
 	/// The yield returns spread the initialisation across several frames; the checkpoint ids 14 to
 	/// 18 record how far startup got.
@@ -69,7 +69,7 @@ public class CMainwork : MonoBehaviour
 	IEnumerator onStart()
 	{
         GlobalConfigure.init_setting_data();
-        m_eanble_flag = true;
+        m_enableFlag = true;
         CHttpHelper.SendInformationPoint(14, "0", " ");
         DebugConsole.getInstance().active_gc_log(true);
 		
@@ -105,7 +105,7 @@ public class CMainwork : MonoBehaviour
 
         // Waits for the network thread to call init_main_lua; if that callback never fires,
         // startup stops here.
-        while(!m_finish_init_mian_lua)
+        while(!m_finish_init_main_lua)
         {
             yield return null;
         }
@@ -134,7 +134,7 @@ public class CMainwork : MonoBehaviour
     {
         m_luaMain.start();
         CHttpHelper.SendInformationPoint(18, "0", " ");
-        m_finish_init_mian_lua = true;
+        m_finish_init_main_lua = true;
     }
 
     void initModular()
@@ -237,8 +237,8 @@ public class CMainwork : MonoBehaviour
         Resources.UnloadUnusedAssets();
         UnityEngine.Caching.CleanCache();
         // Reset because these flags are static and survive the scene reload.
-        m_finish_init_mian_lua = false;
-        m_eanble_flag = false;
+        m_finish_init_main_lua = false;
+        m_enableFlag = false;
     }
 
     /// <summary>
@@ -260,7 +260,7 @@ public class CMainwork : MonoBehaviour
 
     public void backToStartView()
     {
-        m_eanble_flag = false;
+        m_enableFlag = false;
         StartCoroutine(callback_backToStart());
     }
 
@@ -269,7 +269,7 @@ public class CMainwork : MonoBehaviour
 	{
         // Stays false until onStart begins and during a return to the start view, so no subsystem
         // updates on a half-built or released state.
-        if (!m_eanble_flag) return;
+        if (!m_enableFlag) return;
         if (m_sdkEnter != null)
         {
             m_sdkEnter.onUpdate();
