@@ -250,10 +250,10 @@ public class CMainwork : MonoBehaviour
         if (m_messageTranslator != null)
         {
             string[] param = CDataTranslator.StringToArray(msg, ';');
-            System.Collections.Generic.List<string> tmpx = new System.Collections.Generic.List<string>(param);
-            string CMD = tmpx[0];
-            tmpx.RemoveAt(0);
-            string[] params_msg = tmpx.ToArray();
+            System.Collections.Generic.List<string> fields = new System.Collections.Generic.List<string>(param);
+            string CMD = fields[0];
+            fields.RemoveAt(0);
+            string[] params_msg = fields.ToArray();
             m_messageTranslator.passToNet(CMD, params_msg);
         }
     }
