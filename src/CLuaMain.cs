@@ -12,7 +12,7 @@ using LuaInterface;
 public class CLuaMain{
 	private static CLuaMain g_instance;
 
-	private CLuaBase m_laubase;
+	private CLuaBase m_luaBase;
 
 	private string m_strInit = "Execute_init";
 	private string m_strEventDispatch = "Execute_eventDispatch";
@@ -20,7 +20,7 @@ public class CLuaMain{
 	private string txt_lua_script = string.Empty;
 
 	public CLuaBase luaBase{
-		get{return m_laubase;}
+		get{return m_luaBase;}
 	}
 
 	public static CLuaMain getInstance(){
@@ -47,22 +47,22 @@ public class CLuaMain{
 	/// Only the first start builds the Lua state; later scripts are ignored until release.
 	/// </summary>
 	public void start(string strScript){
-		if(m_laubase == null){
-			m_laubase = new CLuaBase();
-			m_laubase.buildLua(strScript);
-			m_laubase.addFunction(m_strEventDispatch);
+		if(m_luaBase == null){
+			m_luaBase = new CLuaBase();
+			m_luaBase.buildLua(strScript);
+			m_luaBase.addFunction(m_strEventDispatch);
 		}
 	}
 	
 	public void lua_init(){
-		if (m_laubase != null){
-			m_laubase.callFunction(m_strInit, string.Empty, null, false);
+		if (m_luaBase != null){
+			m_luaBase.callFunction(m_strInit, string.Empty, null, false);
 		}
 	}
 	
 	public void release(){
-		if(m_laubase != null){
-			m_laubase.release();
+		if(m_luaBase != null){
+			m_luaBase.release();
 		}
 		g_instance = null;
 	}
@@ -71,8 +71,8 @@ public class CLuaMain{
 	/// Events sent before start are dropped with a log message, not queued.
 	/// </summary>
 	public void callEvnetDispatch(string strFuncID, object tParam){
-		if(m_laubase != null){
-			m_laubase.callFunction(m_strEventDispatch, strFuncID, tParam, false);
+		if(m_luaBase != null){
+			m_luaBase.callFunction(m_strEventDispatch, strFuncID, tParam, false);
 		}
 		else
 			DebugConsole.Log ("you must start the LuaMian first");
