@@ -46,13 +46,13 @@ public class CLuaNet
         dic_Luafunction.Clear();
     }
 
-    public void buildLua(String _lusScript)
+    public void buildLua(String strScript)
     {
         // Rebuilding drops the old state, but cached functions stay in dic_Luafunction until
         // clearLuaFunctionBuffer is called.
         if (m_Luastate != null) m_Luastate.Dispose();
         m_Luastate = new LuaState();
-        m_Luastate.DoString(_lusScript);
+        m_Luastate.DoString(strScript);
         m_bBuild = true;
         // Init runs as soon as the script is loaded, with no arguments.
         callFunction("Init", null);
@@ -110,8 +110,8 @@ public class CLuaNet
 
             for (int i = 0; i < message.Count; i++)                            //处理消息
             {
-                var pakckage = (CDataPackage)message[i];
-                callFunction("HandleDataBuffer", pakckage.servantname - 0x80000000, pakckage.buffer);
+                var package = (CDataPackage)message[i];
+                callFunction("HandleDataBuffer", package.servantname - 0x80000000, package.buffer);
             }
         }
     }
