@@ -35,10 +35,10 @@ public class CLuaMessageDispatch : IMsgTranslator
     {
         lock (m_lstMsg)
         {
-            MsgNode tmp;
-            tmp.id = strID;
-            tmp.msg = param;
-            m_lstMsg.Add(tmp);
+            MsgNode node;
+            node.id = strID;
+            node.msg = param;
+            m_lstMsg.Add(node);
             isGetMessage = true;
         }
     }
@@ -69,18 +69,18 @@ public class CLuaMessageDispatch : IMsgTranslator
         // messages without deadlocking.
         if (isGetMessage && (m_lstMsg.Count > 0))
         {
-            List<MsgNode> rad;
+            List<MsgNode> messages;
             lock (m_lstMsg)
             {
-                rad = new List<MsgNode>(m_lstMsg);
+                messages = new List<MsgNode>(m_lstMsg);
                 m_lstMsg.Clear();
                 isGetMessage = false;
             }
         
-            int nNum = rad.Count;
+            int nNum = messages.Count;
             for (int i = 0; i < nNum; i++)
             {
-                MsgNode node = rad[i];
+                MsgNode node = messages[i];
                 CLuaMain.getInstance().callEvnetDispatch(node.id, node.msg);
             }
         }
