@@ -54,7 +54,7 @@ using System.Net.Sockets;
 
 		}
 
-        private string m_LuaScriptName = string.Empty;
+        private string m_LuaScript = string.Empty;
 		public static CNetworkMonitor getInstance()
 		{
 			if(g_instance == null)
@@ -107,9 +107,9 @@ using System.Net.Sockets;
             m_isInitLua = true;
 		}
 		
-		public void start(string LuaFileName, EVENT_VOID callback = null)
+		public void start(string LuaScript, EVENT_VOID callback = null)
 		{
-            m_LuaScriptName = LuaFileName;
+            m_LuaScript = LuaScript;
 			m_lstLuaCall = new System.Collections.ArrayList();
 			m_lstSockets = new System.Collections.ArrayList();
             m_Thread = new System.Threading.Thread(_thread_run_receivedata);
@@ -202,9 +202,9 @@ using System.Net.Sockets;
 
 		private void _thread_run_receivedata()
 		{
-            if (m_LuaScriptName != string.Empty)
+            if (m_LuaScript != string.Empty)
             {
-                initLuaScript(m_LuaScriptName);
+                initLuaScript(m_LuaScript);
             }
 			
 			byte[] rBuf = new byte[1024];
