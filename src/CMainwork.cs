@@ -206,7 +206,7 @@ public class CMainwork : MonoBehaviour
         }
         if (m_sdkEnter != null)
         {
-            m_sdkEnter.relese();
+            m_sdkEnter.release();
         }
 
         if (m_luaMsgTranslator != null)

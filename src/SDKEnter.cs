@@ -131,7 +131,7 @@ public class SDKEnter {
 		}
 	}
 
-	public void relese()
+	public void release()
 	{
 		lock(lst_callStack)
 		{

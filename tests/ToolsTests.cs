@@ -285,7 +285,7 @@ public class ToolsTests
 		Engine.run(1);
 		DebugConsole.getInstance().setActive("0");
 		DebugConsole.msg_warn = "";
-		SDKEnter.getInstance().relese();
+		SDKEnter.getInstance().release();
 		CHttpHelper.SendInformationPoint(14);
 		Assert.Equal("", DebugConsole.msg_warn);
 		SDKEnter.getInstance().onUpdate();
