@@ -82,13 +82,13 @@ public class SDKEnter {
         }
     }
 
-	public static void staticCall(string methonName, string param){
+	public static void staticCall(string methodName, string param){
 		try
 		{
 			AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 			AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-			DebugConsole.Log("call Android:" + methonName);
-			jo.Call(methonName, param);
+			DebugConsole.Log("call Android:" + methodName);
+			jo.Call(methodName, param);
 			
 			jo.Dispose();
 			jc.Dispose();
