@@ -152,7 +152,7 @@ public class CGameUpdateView : MonoBehaviour
         isStart = true;
     }
 
-    IEnumerator syan_start_update_lgc()
+    IEnumerator asyn_start_update_lgc()
     {
         yield return null;
         start_update_lgc();
@@ -197,7 +197,7 @@ public class CGameUpdateView : MonoBehaviour
             if (firstStartUpdate)
             {
                 firstStartUpdate = false;
-                StartCoroutine(syan_start_update_lgc());
+                StartCoroutine(asyn_start_update_lgc());
 
             }
             else
