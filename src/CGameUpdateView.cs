@@ -164,21 +164,21 @@ public class CGameUpdateView : MonoBehaviour
 	/// </summary>
 	public string get_web_speed(float bPersec)
     {
-        float num = bPersec / 1024.0f;
+        float kbPersec = bPersec / 1024.0f;
 
-        if (num < 1.0f)
+        if (kbPersec < 1.0f)
         {
             return Math.Round(bPersec, 2) + " b/s";
         }
 
-        float num2 = num / 1024.0f;
+        float mbPersec = kbPersec / 1024.0f;
 
-        if(num2 < 1.0f)
+        if(mbPersec < 1.0f)
         {
-            return Math.Round(num, 2) + " Kb/s";
+            return Math.Round(kbPersec, 2) + " Kb/s";
         }
 
-        return Math.Round(num2, 2) + " Mb/s";
+        return Math.Round(mbPersec, 2) + " Mb/s";
     }
 	// Update is called once per frame
 	void Update () 
