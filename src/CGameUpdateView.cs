@@ -85,7 +85,7 @@ public class CGameUpdateView : MonoBehaviour
     {
         // The install may have rewritten the local version file, so it is read again before being
         // displayed.
-        CGameVersion.getInstance().resfresh();
+        CGameVersion.getInstance().refresh();
 
         //刷新版本号
         if(label_version != null)

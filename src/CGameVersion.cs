@@ -98,7 +98,7 @@ public class CGameVersion : MonoBehaviour
         StartCoroutine(check_for_install(callback_check_install, callback_after_install));
     }
 
-    public void resfresh()
+    public void refresh()
     {
         version_current = get_local_version();
     }
