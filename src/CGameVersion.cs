@@ -215,37 +215,37 @@ public class CGameVersion : MonoBehaviour
         StringReader reader = new StringReader(version_file);
 
         string first = reader.ReadLine();
-        string temp = string.Empty;
-        while ((temp = reader.ReadLine()) != null)
+        string line = string.Empty;
+        while ((line = reader.ReadLine()) != null)
         {
-            if (!(temp.Trim() == string.Empty))
+            if (!(line.Trim() == string.Empty))
             {
-                string version = temp.Substring(temp.IndexOf(':') + 1);
+                string version = line.Substring(line.IndexOf(':') + 1);
                 version = version.Substring(0, version.LastIndexOf(".zip"));
                 int size = 0;
-                int.TryParse(temp.Substring(temp.IndexOf(',') + 1), out size);
+                int.TryParse(line.Substring(line.IndexOf(',') + 1), out size);
 
                 update_file_all_lst.Add(Update_File_Info.create(version.Trim(), size));
                 lst.Add(version.Trim());
             }
         }
 
-        bool flag = false;
+        bool found_current = false;
         // Entries are taken in file order, and only those after the line equal to the current
         // version are kept. If no line matches (e.g. local "0"), every entry is returned.
         for (int i = 0; i < update_file_all_lst.Count; i++)
         {
             if (current_version == update_file_all_lst[i].version)
             {
-                flag = true;
+                found_current = true;
             }
-            else if (flag)
+            else if (found_current)
             {
                 lst_ret.Add(update_file_all_lst[i].version);
                 update_file_lst.Add(update_file_all_lst[i]);
             }
         }
-        if (!flag)
+        if (!found_current)
         {
             lst_ret = lst;
             // Replaces the caller's list through the ref parameter.
