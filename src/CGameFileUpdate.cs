@@ -239,7 +239,7 @@ public class CGameFileUpdate : MonoBehaviour
         return retcode;
     }
 
-    int thread_intall_game()
+    int thread_install_game()
     {
         string zippath = GlobalPath.FILE_CACHE_PATH + "/base.zip";
         string cachefolderPath = GlobalPath.FILE_CACHE_PATH;
@@ -270,7 +270,7 @@ public class CGameFileUpdate : MonoBehaviour
     {
         DebugConsole.Log("start_install_game begin");
         CMyThread thread = new CMyThread();
-        thread.start(thread_intall_game);
+        thread.start(thread_install_game);
         yield return StartCoroutine(thread.check_run_end());
 		CHttpHelper.SendInformationPoint (6, "0", " ");
         if (callback != null)
