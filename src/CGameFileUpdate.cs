@@ -17,7 +17,7 @@ public class CGameFileUpdate : MonoBehaviour
     static CGameFileUpdate g_instance;
     //当前下载文件的tag
     static WebDownloader downloader;
-	public static string info_updtefile_tag = string.Empty;		//处理资源包显示的字符串信息
+	public static string info_updatefile_tag = string.Empty;		//处理资源包显示的字符串信息
     Dictionary<string, FILE_TYPE> m_dic_files;
     List<string> m_lst_folders;
 
@@ -213,7 +213,7 @@ public class CGameFileUpdate : MonoBehaviour
             return -3;
         }
 
-        info_updtefile_tag = "正在安装 (此过程不消耗流量)";
+        info_updatefile_tag = "正在安装 (此过程不消耗流量)";
         //解压json包体
         if ((retcode = unzip_file(ZipFilePath, cachefolderPath)) != 0)
         {
@@ -249,7 +249,7 @@ public class CGameFileUpdate : MonoBehaviour
         string pathfolder = String.Empty;
         string platform_dataPath = GlobalPath.PATH_DATA;
         string assetFileName = "assets/base.zip";
-		info_updtefile_tag = "正在初始化资源";
+		info_updatefile_tag = "正在初始化资源";
 		CHttpHelper.SendInformationPoint (4, "0", " ");
         // The base package is extracted from inside the platform data archive; its return code is
         // not checked, and install_zip reports a missing zip as -3.
@@ -330,7 +330,7 @@ public class CGameFileUpdate : MonoBehaviour
             string web_path = webaddress + zipList[i] + ".zip";
             string path_zip = cachefolderPath + zipList[i] + ".zip";
             //下载中：
-            info_updtefile_tag = "正在下载资源" + string.Format("  [{0}/{1}]  ", i + 1, zipList.Count);
+            info_updatefile_tag = "正在下载资源" + string.Format("  [{0}/{1}]  ", i + 1, zipList.Count);
             //检查缓存目录 并创建缓存目录
             checkCacheFolder(cachefolderPath);
             if ( (retcode = download_zip(web_path, cachefolderPath)) != 0)
@@ -347,14 +347,14 @@ public class CGameFileUpdate : MonoBehaviour
 
         if (zipList.Count == 0)
         {
-            info_updtefile_tag = "更新完成";
+            info_updatefile_tag = "更新完成";
         }
         //退出时将进度条归置
         zip_progress_download = 1f;
         zip_progress_total = 1f;
         progress_single = 1f;
         zip_progress_handle = 1f;
-        info_updtefile_tag = "正在初始化";
+        info_updatefile_tag = "正在初始化";
         return 0;
     }
 

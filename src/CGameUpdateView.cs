@@ -247,11 +247,11 @@ public class CGameUpdateView : MonoBehaviour
                 // is displayed.
                 if (CGameFileUpdate.Download_Speed < 0)
                 { 
-                    label_info.text = CGameFileUpdate.info_updtefile_tag;
+                    label_info.text = CGameFileUpdate.info_updatefile_tag;
                     return;
                 }
 
-                string info = string.Format("{0} ({1})", CGameFileUpdate.info_updtefile_tag,get_web_speed(CGameFileUpdate.Download_Speed));
+                string info = string.Format("{0} ({1})", CGameFileUpdate.info_updatefile_tag,get_web_speed(CGameFileUpdate.Download_Speed));
                 label_info.text = info;
             }
         }

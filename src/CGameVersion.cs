@@ -135,7 +135,7 @@ public class CGameVersion : MonoBehaviour
 
     IEnumerator coroutine_start_update(string webfilePath, EVENT_ELEMENT callback)
     {
-        CGameFileUpdate.info_updtefile_tag = "正在检查版本号";
+        CGameFileUpdate.info_updatefile_tag = "正在检查版本号";
 
         version_current = get_local_version();
         DebugConsole.Log("update url:" + webfilePath,1);
