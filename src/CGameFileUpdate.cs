@@ -155,28 +155,28 @@ public class CGameFileUpdate : MonoBehaviour
         StringReader sr_temp = new StringReader(all);
         string data = string.Empty;
         // The first line is read and skipped; each following line is "<A|D|M> <d|f> <path>".
-        string temp = sr_temp.ReadLine(); 
+        string first = sr_temp.ReadLine(); 
         //首行决定解析模式 暂时不用
         while ((data = sr_temp.ReadLine()) != null)
 		{
             if (data != string.Empty)
             {
-                string[] array = data.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] fields = data.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 // Lines with fewer than three fields separated by spaces are ignored.
-                if (array.Length < 3)
+                if (fields.Length < 3)
                     continue;
                 
 
                 // Only folders that are not deleted ("D d") are created.
-                if (array[1] == "d" && array[0] != "D")
+                if (fields[1] == "d" && fields[0] != "D")
                 {
                     //字典项插入
-                    m_lst_folders.Add(array[2]);
+                    m_lst_folders.Add(fields[2]);
                 }
-                else if (array[1] == "f")
+                else if (fields[1] == "f")
                 {
                     // A path listed twice makes Add throw.
-                    m_dic_files.Add(array[2], stringToEnum(array[0]));
+                    m_dic_files.Add(fields[2], stringToEnum(fields[0]));
                 }
 			}
 		}
@@ -498,11 +498,11 @@ public class CGameFileUpdate : MonoBehaviour
         foreach (KeyValuePair<string, FILE_TYPE> item in m_dic_files)
         {
             // The patch name flattens the path, e.g. "ui/a.bin" becomes "ui#a.bin.patch".
-            string temp = item.Key.Replace('/', '#') + ".patch";
+            string patch_name = item.Key.Replace('/', '#') + ".patch";
             
             // Both the target and the patch file must lie inside their folders; otherwise the
             // entry is skipped.
-            if (!is_inside_folder(filefolderPath, filefolderPath + item.Key) || !is_inside_folder(cachefolderPath, cachefolderPath + temp))
+            if (!is_inside_folder(filefolderPath, filefolderPath + item.Key) || !is_inside_folder(cachefolderPath, cachefolderPath + patch_name))
             {
                 DebugConsole.LogWarn(String.Format("handle zipfile :file [{0}] is outside the file folder! ", item.Key), 3);
             }
@@ -510,10 +510,10 @@ public class CGameFileUpdate : MonoBehaviour
             switch(item.Value)
             {
                 case FILE_TYPE.MODIFY:
-                    retcode |= handle_file_modify(cachefolderPath + temp, filefolderPath + item.Key);
+                    retcode |= handle_file_modify(cachefolderPath + patch_name, filefolderPath + item.Key);
                     break;
                 case FILE_TYPE.ADD:
-                    retcode |= handle_file_add(cachefolderPath + temp, filefolderPath + item.Key);
+                    retcode |= handle_file_add(cachefolderPath + patch_name, filefolderPath + item.Key);
                     break;
                 case FILE_TYPE.DELETE:
                     handle_file_delete(filefolderPath + item.Key);
