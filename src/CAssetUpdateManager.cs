@@ -13,7 +13,7 @@ public class CAssetUpdateManager : MonoBehaviour {
 
     private float _time_downLoad_buf;
 
-    private bool m_isDownloadFinsh = true;		                    //是否下载完成
+    private bool m_isDownloadFinish = true;		                    //是否下载完成
     private bool m_isDownloading;			
     private int m_index;						                    //asset索引
     private List<string> m_assetList;	                            //更新的asset列表
@@ -30,7 +30,7 @@ public class CAssetUpdateManager : MonoBehaviour {
 
     public bool IsDownloadFinsh
     {
-        get { return m_isDownloadFinsh; }
+        get { return m_isDownloadFinish; }
     }
 
     public float DownloadProgress_Single
@@ -74,7 +74,7 @@ public class CAssetUpdateManager : MonoBehaviour {
     /// </summary>
     void Start()
     {
-        m_isDownloadFinsh = false;
+        m_isDownloadFinish = false;
         m_isDownloading = false;
     }
 
@@ -152,7 +152,7 @@ public class CAssetUpdateManager : MonoBehaviour {
     /// </summary>
     public void updateAssetFormNetwork()
     {
-        if (m_isDownloadFinsh)
+        if (m_isDownloadFinish)
         {
             return;
         }
@@ -184,7 +184,7 @@ public class CAssetUpdateManager : MonoBehaviour {
         {
             // Nothing to fetch, so the version is marked current and the game starts after the
             // timer.
-            m_isDownloadFinsh = true;
+            m_isDownloadFinish = true;
             m_isDownloading = false;
 			CVersionManager.Instance.table_localAssetVer["version"] = CVersionManager.Instance.table_webAssetVer["version"];
 			CVersionManager.Instance.updateLocalVersion();
@@ -255,7 +255,7 @@ public class CAssetUpdateManager : MonoBehaviour {
                     CVersionManager.Instance.table_localAssetVer["version"] = CVersionManager.Instance.table_webAssetVer["version"];
                     CVersionManager.Instance.updateLocalVersion();
                     //下载结束
-                    m_isDownloadFinsh = true;
+                    m_isDownloadFinish = true;
                     m_isDownloading = false;
 
                     CTimer.getInstance().addTimer(1, new EVENT_ELEMENT(StartGame), true, 1);
