@@ -69,7 +69,7 @@ public class CAssetUpdateManager : MonoBehaviour {
     #region =============== MonoBehaviour interface ===============
 
     /// <summary>
-    /// Start clears the finished flag set by its initialiser, so updateAssetFormNetwork returns at
+    /// Start clears the finished flag set by its initialiser, so updateAssetFromNetwork returns at
     /// once if it runs before Start.
     /// </summary>
     void Start()
@@ -93,7 +93,7 @@ public class CAssetUpdateManager : MonoBehaviour {
     {
         // Downloads are only begun here and run as a coroutine, so the deletions below happen
         // before they finish.
-        updateAssetFormNetwork();
+        updateAssetFromNetwork();
         deleteUselessAsset();
     }
    
@@ -150,7 +150,7 @@ public class CAssetUpdateManager : MonoBehaviour {
     /// <summary>
     /// 下载更新的资源
     /// </summary>
-    public void updateAssetFormNetwork()
+    public void updateAssetFromNetwork()
     {
         if (m_isDownloadFinish)
         {
