@@ -137,10 +137,10 @@ public class CAssetUpdateManager : MonoBehaviour {
             }
             
 
-            FileInfo temp = new FileInfo(GlobalPath.FILE_PATH + "/" + assetName);
-            if (temp.Exists)
+            FileInfo file = new FileInfo(GlobalPath.FILE_PATH + "/" + assetName);
+            if (file.Exists)
             {
-                temp.Delete();
+                file.Delete();
 				if(CVersionManager.Instance.table_localAssetVer[assetName] != null)
 					CVersionManager.Instance.table_localAssetVer.Remove(assetName);
             }
@@ -164,7 +164,7 @@ public class CAssetUpdateManager : MonoBehaviour {
 
         m_index = 0;
         m_isDownloading = true;
-        const string v = "version";
+        const string versionKey = "version";
 
         //加入需要更新的列表
         m_assetList = new List<string>();
@@ -173,7 +173,7 @@ public class CAssetUpdateManager : MonoBehaviour {
             string assetName = elem.Key;
             // The "version" entry is not a file; it is written to the local table only after every
             // file has succeeded.
-            if (assetName != v && isInsideFolder(GlobalPath.FILE_PATH + "/", GlobalPath.FILE_PATH + "/" + assetName))
+            if (assetName != versionKey && isInsideFolder(GlobalPath.FILE_PATH + "/", GlobalPath.FILE_PATH + "/" + assetName))
             {
                 m_assetList.Add(assetName);
             }
