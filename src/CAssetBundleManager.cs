@@ -236,7 +236,7 @@ public class CAssetBundleManager : MonoBehaviour
         bundle_name = bundle_name.Substring(0, bundle_name.LastIndexOf('.'));
         return bundle_name;
     }
-    public AssetBundle loadAssetBundleFormBuffer(string bundle_name)
+    public AssetBundle loadAssetBundleFromBuffer(string bundle_name)
     {
 
 
@@ -261,7 +261,7 @@ public class CAssetBundleManager : MonoBehaviour
 
         string bundle_name = get_bundle_name(strPath);
 
-        AssetBundle ab = loadAssetBundleFormBuffer(bundle_name);
+        AssetBundle ab = loadAssetBundleFromBuffer(bundle_name);
         // The loop body always breaks on its first pass, so this runs at most once.
         while (ab == null)
         {
@@ -290,7 +290,7 @@ public class CAssetBundleManager : MonoBehaviour
     public void loadAssetBundleAsyn(string path, EVENT_ELEMENT callBack, bool isStatic = true)
     {
         string bundle_name = get_bundle_name(path);
-        AssetBundle ab = loadAssetBundleFormBuffer(bundle_name);
+        AssetBundle ab = loadAssetBundleFromBuffer(bundle_name);
         if (ab != null)
             callBack(ab);
         else
@@ -311,7 +311,7 @@ public class CAssetBundleManager : MonoBehaviour
             if (callBack != null)
             {
                 // Another load may have pooled the same bundle during the wait; that one is handed on.
-                AssetBundle ab = loadAssetBundleFormBuffer(bundle_name);
+                AssetBundle ab = loadAssetBundleFromBuffer(bundle_name);
                 if (ab != null)
                     callBack(ab);
                 else if ((ab = (AssetBundle)www.assetBundle) != null)
@@ -412,7 +412,7 @@ public class CAssetBundleManager : MonoBehaviour
         AssetInfo aInfo = m_LstLoaderList[0];
         string bundle_name = get_bundle_name(aInfo.path);
 
-        AssetBundle tmpBundle = loadAssetBundleFormBuffer(bundle_name);
+        AssetBundle tmpBundle = loadAssetBundleFromBuffer(bundle_name);
         if (tmpBundle == null)
         {
             // Kept in the field so getUnitProgress can report this download.
@@ -421,7 +421,7 @@ public class CAssetBundleManager : MonoBehaviour
             if (www.error == null || www.error == string.Empty)
             {
                 // Another load may have pooled the same bundle during the wait; that one is used.
-                tmpBundle = loadAssetBundleFormBuffer(bundle_name);
+                tmpBundle = loadAssetBundleFromBuffer(bundle_name);
                 if (tmpBundle == null && (tmpBundle = (AssetBundle)www.assetBundle) != null)
                 {
                     m_dicBundleBufferPool.Add(bundle_name, tmpBundle);

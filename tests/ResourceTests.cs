@@ -28,7 +28,7 @@ public class ResourceTests
 			Assert.Equal(name, go.name);
 			Assert.True(go.activeSelf);
 		}
-		Assert.NotNull(CAssetBundleManager.getInstance().loadAssetBundleFormBuffer("efx"));
+		Assert.NotNull(CAssetBundleManager.getInstance().loadAssetBundleFromBuffer("efx"));
 		Assert.True(CResourceManager.checkAssetExist("ava", "ava_a.asset"));
 		Assert.False(CResourceManager.checkAssetExist("obj", "ava_a.asset"));
 	}
@@ -103,12 +103,12 @@ public class ResourceTests
 		var go = (GameObject)rm.load("obj_buf");
 		rm.getPackage<TexturePackage>("tex_keep");
 		Engine.run(250);
-		Assert.NotNull(abm.loadAssetBundleFormBuffer("obj_buf"));
+		Assert.NotNull(abm.loadAssetBundleFromBuffer("obj_buf"));
 		Engine.run(400);
 		Assert.True(go);
 		Engine.run(60);
-		Assert.Null(abm.loadAssetBundleFormBuffer("obj_buf"));
-		Assert.NotNull(abm.loadAssetBundleFormBuffer("tex_keep"));
+		Assert.Null(abm.loadAssetBundleFromBuffer("obj_buf"));
+		Assert.NotNull(abm.loadAssetBundleFromBuffer("tex_keep"));
 		Assert.True(go);
 		rm.load("obj_buf");
 		abm.unloadBuffer();
