@@ -129,9 +129,9 @@ public class CAssetBundleManager : MonoBehaviour
     void Start()
     {
         m_tickflag = true;
-        StartCoroutine(start_timer_cg_tick());
+        StartCoroutine(start_timer_gc_tick());
     }
-    IEnumerator start_timer_cg_tick()
+    IEnumerator start_timer_gc_tick()
     {
         // Loop stops once release clears m_tickflag, checked after each wait.
         if (!m_tickflag) yield break;
@@ -404,7 +404,7 @@ public class CAssetBundleManager : MonoBehaviour
     }
     /// <summary>
     /// One queue item per run; m_isUnitLoading stops Update from starting another until
-    /// check_ansy_load_list clears it.
+    /// check_asyn_load_list clears it.
     /// </summary>
     IEnumerator start_Asyn_Load()
     {
@@ -475,9 +475,9 @@ public class CAssetBundleManager : MonoBehaviour
             aInfo.callback(aInfo);
             //eCall回调函数内部回收
         }
-        check_ansy_load_list();
+        check_asyn_load_list();
     }
-    void check_ansy_load_list()
+    void check_asyn_load_list()
     {
         if (m_LstLoaderList.Count > 0)
         {
