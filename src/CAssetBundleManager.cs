@@ -359,19 +359,19 @@ public class CAssetBundleManager : MonoBehaviour
         AssetBundle ab = loadAssetBundle(strPath, false);
         if (ab != null)
         {
-            UnityEngine.Object tmp = ab.Load(assetName, typeof(GameObject));
-            if (tmp != null)
+            UnityEngine.Object asset = ab.Load(assetName, typeof(GameObject));
+            if (asset != null)
             {
                 if (isClone)
                 {
-                    obj = UnityEngine.Object.Instantiate(tmp);
+                    obj = UnityEngine.Object.Instantiate(asset);
 
                     check_render(obj);
                     obj.name = assetName;
                 }
                 else
                 {
-                    obj = tmp;
+                    obj = asset;
                 }
             }
             else
