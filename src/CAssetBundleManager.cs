@@ -61,7 +61,7 @@ public class CAssetBundleManager : MonoBehaviour
     static Dictionary<string, AssetBundle> m_dicBundleStaticPool = new Dictionary<string, AssetBundle>();
     List<AssetInfo> m_LstLoaderList = new List<AssetInfo>();
     int m_loaderListMaxCount;
-    float m_fUintProgress;
+    float m_fUnitProgress;
     float m_fGlobalProgress;
     bool m_isUnitLoading;
     WWW www = null;
