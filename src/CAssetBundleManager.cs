@@ -185,7 +185,7 @@ public class CAssetBundleManager : MonoBehaviour
         {
             // Level 0 entries are collected first because a Dictionary cannot be modified while it
             // is being enumerated.
-            if (pair.Value.curLevel == 0)
+            if (pair.Value.curLevel == GCPriority.EM_Level.LV_DELETE_NOW)
             {
                 freeBundleList.Add(pair.Key);
             }
