@@ -314,7 +314,7 @@ public class CAssetBundleManager : MonoBehaviour
                 AssetBundle ab = loadAssetBundleFromBuffer(bundle_name);
                 if (ab != null)
                     callBack(ab);
-                else if ((ab = (AssetBundle)www.assetBundle) != null)
+                else if ((ab = www.assetBundle) != null)
                 {
                     if (isStatic)
                         m_dicBundleStaticPool.Add(bundle_name, ab);
@@ -422,7 +422,7 @@ public class CAssetBundleManager : MonoBehaviour
             {
                 // Another load may have pooled the same bundle during the wait; that one is used.
                 tmpBundle = loadAssetBundleFromBuffer(bundle_name);
-                if (tmpBundle == null && (tmpBundle = (AssetBundle)www.assetBundle) != null)
+                if (tmpBundle == null && (tmpBundle = www.assetBundle) != null)
                 {
                     m_dicBundleBufferPool.Add(bundle_name, tmpBundle);
                     m_dicGCTick.Add(bundle_name, new GCPriority(1));

@@ -405,8 +405,8 @@ public class CGameFileUpdate : MonoBehaviour
     /// </summary>
     public static void on_unzip_progress(int p1, int p2, string filename)
     {
-        zip_progress_total = (float)p1 / 10000f;
-        zip_progress_single = (float)p2 / 10000f;
+        zip_progress_total = p1 / 10000f;
+        zip_progress_single = p2 / 10000f;
         progress_single = zip_progress_single;
         zip_progress_file = filename;
     }
@@ -422,7 +422,7 @@ public class CGameFileUpdate : MonoBehaviour
             tempdi.Create();
         }
         
-        IntPtr ipzip = FYPatchDLL.fy_unzip_init(zipfilePath, unzipfolderPath, unzip_password, (int)unzip_buffersize);
+        IntPtr ipzip = FYPatchDLL.fy_unzip_init(zipfilePath, unzipfolderPath, unzip_password, unzip_buffersize);
         if(ipzip == System.IntPtr.Zero)
         {
             DebugConsole.Log(string.Format("unzip_file error1 : {0}", FYPatchDLL.fy_unzip_get_errmsg_wrap()));
@@ -471,12 +471,12 @@ public class CGameFileUpdate : MonoBehaviour
         {
             for (int i = 0; i < m_lst_folders.Count; i++)
             {
-                if (!is_inside_folder(headPath, headPath + (string)m_lst_folders[i]))
+                if (!is_inside_folder(headPath, headPath + m_lst_folders[i]))
                 {
                     DebugConsole.LogWarn(String.Format("check folder :folder [{0}] is outside the file folder! ", m_lst_folders[i]), 3);
                     continue;
                 }
-                DirectoryInfo tempdi = new DirectoryInfo(headPath + (string)m_lst_folders[i]);
+                DirectoryInfo tempdi = new DirectoryInfo(headPath + m_lst_folders[i]);
 
                 if (!tempdi.Exists)
                 {

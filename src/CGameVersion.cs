@@ -83,7 +83,7 @@ public class CGameVersion : MonoBehaviour
         // Both versions must be integer strings, or int.Parse throws and the install check stops.
         if (int.Parse(version_current) < int.Parse(version_basepackage))
         {
-            callback_check_install((object)true);
+            callback_check_install(true);
             CGameFileUpdate.getInstance().start_install_game(callback_after_install);
         }
         else
@@ -147,7 +147,7 @@ public class CGameVersion : MonoBehaviour
             DebugConsole.LogError("version error:" + www.error + ">>" + webfilePath, 2, string.Empty, string.Empty);
             if (callback != null)
             {
-                callback((object)false);
+                callback(false);
             }
             yield break;
         }
