@@ -28,11 +28,11 @@ public class CResourceDefault : MonoBehaviour
         if (strName == null || strName == string.Empty)
             return null;
 
-        int temp = strName.IndexOf('_');
-        if (temp > -1)
+        int underscore = strName.IndexOf('_');
+        if (underscore > -1)
         {
-            string check = strName.Substring(0, temp);
-            switch (check)
+            string prefix = strName.Substring(0, underscore);
+            switch (prefix)
             {
                 case "ava":
                     return createAvatar(strName);

@@ -152,10 +152,10 @@ public class CResourceManager
             DebugConsole.LogWarn("CResourceManager.parseName(); param is Invalid",3);
 
         string prefix = string.Empty;
-        int temp = strName.IndexOf('_');
-        if (temp != -1)
+        int underscore = strName.IndexOf('_');
+        if (underscore != -1)
         {
-            prefix = strName.Substring(0, temp);
+            prefix = strName.Substring(0, underscore);
         }
         // Prefix selects the directory; e.g. "ava_x" maps to PATH_AVATAR + "/ava_x" plus the
         // extension.
