@@ -46,7 +46,7 @@ public class CSoundsManager : MonoBehaviour
                 // A null entry marks a load in progress, so repeat calls before the callback
                 // neither reload nor play.
                 tableAudio.Add(_name, null);
-                CResourceManager.getInstance().loadAsyn(_name, this.lAsynCallBack, 0, null, true);
+                CResourceManager.getInstance().loadAsyn(_name, this.loadAsynCallBack, 0, null, true);
             }
         }
     }
@@ -73,7 +73,7 @@ public class CSoundsManager : MonoBehaviour
                 // The volume is kept until the load finishes; a failed load leaves both entries
                 // behind, and the name is then never retried.
                 tblStartVolume.Add(_name, startVolume);
-                CResourceManager.getInstance().loadAsyn(_name, this.lAsynCallBack, 0, null, true);
+                CResourceManager.getInstance().loadAsyn(_name, this.loadAsynCallBack, 0, null, true);
             }
         }
     }
@@ -107,7 +107,7 @@ public class CSoundsManager : MonoBehaviour
         }
     }
 
-    private void lAsynCallBack(object oInfo)
+    private void loadAsynCallBack(object oInfo)
     {
         AssetInfo info = (AssetInfo)oInfo;
 
