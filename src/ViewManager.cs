@@ -20,7 +20,7 @@ public class ViewManager : MonoBehaviour
     }
     private void Update()
     {
-        udpateView();
+        updateView();
     }
     private float m_view_range = 120f;
     private float half_angle_range = 60f;
@@ -168,7 +168,7 @@ public class ViewManager : MonoBehaviour
         }
 	}
 	
-	void udpateView()
+	void updateView()
 	{
         if (isActive && Time.frameCount % m_update_rate == 0)
 		{			
