@@ -223,9 +223,9 @@ public class ViewManager : MonoBehaviour
 					
 		localPos = Vector3.Normalize(localPos);
 				
-		float angle =  Vector3.Dot(forward, localPos);
+		float dot =  Vector3.Dot(forward, localPos);
 				
-		if (angle > max_value)
+		if (dot > max_value)
 		{		
 		    return true;
 		}
