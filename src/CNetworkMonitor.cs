@@ -310,9 +310,9 @@ using System.Net.Sockets;
                     Socket.Select(_lstRSockets, _lstWSockets, _lstESockets, 0);
 
 					{
-                        System.Collections.IEnumerator Esocket = _lstESockets.GetEnumerator();
-                        while (Esocket.MoveNext()) {
-                            CSocket _socket = (CSocket)Esocket.Current;
+                        System.Collections.IEnumerator enumeratorESockets = _lstESockets.GetEnumerator();
+                        while (enumeratorESockets.MoveNext()) {
+                            CSocket _socket = (CSocket)enumeratorESockets.Current;
                             _socket.isConnected();
                             CloseSocket(_socket, _socket.ErrMessage);
                         }
