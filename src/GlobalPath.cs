@@ -171,7 +171,7 @@ public class GlobalPath
 	#endregion
 	#region updaterpath
 	private static string PATH_SETTING_INI			= Application.persistentDataPath + "/settings.ini";
-	private static string PATH_VENDOR_SETTTING_INI	= Application.persistentDataPath + "/vendor_settings.ini";
+	private static string PATH_VENDOR_SETTING_INI	= Application.persistentDataPath + "/vendor_settings.ini";
 	/// <summary>
 	/// 当前package的拓展后缀名
 	/// </summary>
@@ -230,7 +230,7 @@ public class GlobalPath
 		// one, they are read synchronously from persistentDataPath, and the callback is never
 		// invoked.
 		if (mbr != null)
-			mbr.StartCoroutine(init_global_at_StreamAssests(callback));
+			mbr.StartCoroutine(init_global_at_StreamingAssets(callback));
 		else
 			init_global_at_BasePackage();
 	}
@@ -242,7 +242,7 @@ public class GlobalPath
 		
 		// Both paths open settings.ini before vendor_settings.ini.
 		ini_setting.open(PATH_SETTING_INI);
-		ini_setting.open(PATH_VENDOR_SETTTING_INI);
+		ini_setting.open(PATH_VENDOR_SETTING_INI);
 		Network_Selection = ini_setting.getString("network_selections", "default_settings", "debug_network_settings");
 		m_dicSelectionSection = ini_setting.getSection("network_selections");
 	}
@@ -250,7 +250,7 @@ public class GlobalPath
 	/// 从Stream目录读取配置文件
 	/// </summary>
 	/// <returns>The global path at_ stream assests.</returns>
-	private static IEnumerator init_global_at_StreamAssests(EVENT_ELEMENT callback)
+	private static IEnumerator init_global_at_StreamingAssets(EVENT_ELEMENT callback)
 	{
 		// StreamingAssets can sit inside the package on some platforms, so it is read through WWW
 		// rather than file IO.
