@@ -78,8 +78,6 @@ public class CHttpHelper
     {
         try
         {
-            string strResult = string.Empty;
-
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
 
             AsyncCallStruct _async = new AsyncCallStruct();

@@ -183,8 +183,7 @@ public class CSoundsManager : MonoBehaviour
     {
         if (tableAudio.ContainsKey(_name))
         {
-            SoundPlayer sp = tableAudio[_name];
-            return sp;
+            return tableAudio[_name];
         }
         return null;
     }

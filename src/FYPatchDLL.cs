@@ -28,8 +28,7 @@ public class FYPatchDLL
 	public static string geterror_msg_wrap()
 	{
 		IntPtr Str = geterror_msg();
-		string errorMsg = Marshal.PtrToStringAnsi(Str);
-		return errorMsg;
+		return Marshal.PtrToStringAnsi(Str);
 	}
 	
 	/// <summary>
@@ -47,8 +46,7 @@ public class FYPatchDLL
 	public static string fy_unzip_get_errmsg_wrap()
 	{
 		IntPtr Str = fy_unzip_get_errmsg();
-		string errorMsg = Marshal.PtrToStringAnsi(Str);
-		return errorMsg;
+		return Marshal.PtrToStringAnsi(Str);
 	}
 	
 	[DllImport("fypatch", EntryPoint = "fy_unzip_next", CallingConvention = CallingConvention.Cdecl)]
