@@ -36,15 +36,15 @@ public class GCPriority
         public const int LV_DELETE_NOW = 0;
     }
     public int curLevel;
-    public int sorLevel;
+    public int baseLevel;
     public GCPriority(int level)
     {
-        sorLevel = level;
+        baseLevel = level;
         curLevel = level;
     }
     public void reset()
     {
-        curLevel = sorLevel;
+        curLevel = baseLevel;
     }
     public void update()
     {
