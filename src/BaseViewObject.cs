@@ -57,9 +57,7 @@ public class BaseViewObject
 		AssetInfo info = (AssetInfo)param; 
 		if( info.data != null )
 		{
-            GameObject obj = (GameObject)info.data;
-			
-			viewObject = obj;
+			viewObject = (GameObject)info.data;
 					    
 		    if (isResetViewRenderObjectShader)
 		    {
