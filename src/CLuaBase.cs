@@ -5,7 +5,7 @@ public class CLuaBase
 {
     private LuaState m_LuaState;
     private bool m_isBuild;
-    private Dictionary<string, LuaFunction> m_dicFuncionSet = new Dictionary<string, LuaFunction>();
+    private Dictionary<string, LuaFunction> m_dicFunctionSet = new Dictionary<string, LuaFunction>();
 
     private bool assertBuild
     {
@@ -45,12 +45,12 @@ public class CLuaBase
     /// <param name="strName">function name</param>
     public void removeFunction(string strName)
     {
-        if (assertBuild && m_dicFuncionSet.ContainsKey(strName))
+        if (assertBuild && m_dicFunctionSet.ContainsKey(strName))
         {
-            m_dicFuncionSet[strName].Dispose();
+            m_dicFunctionSet[strName].Dispose();
             // Setting null before Remove has no effect beyond the Remove itself.
-            m_dicFuncionSet[strName] = null;
-            m_dicFuncionSet.Remove(strName);
+            m_dicFunctionSet[strName] = null;
+            m_dicFunctionSet.Remove(strName);
         }
     }
 
@@ -65,15 +65,15 @@ public class CLuaBase
         {
             // The set is created at field initialisation and release only clears it, so it is
             // never null here.
-            if (m_dicFuncionSet == null )   m_dicFuncionSet = new Dictionary<string, LuaFunction>();
+            if (m_dicFunctionSet == null )   m_dicFunctionSet = new Dictionary<string, LuaFunction>();
             if (strName != null && strName != string.Empty)
             {
-                if (!m_dicFuncionSet.ContainsKey(strName))
+                if (!m_dicFunctionSet.ContainsKey(strName))
                 {
                     LuaFunction luaFun = m_LuaState.GetFunction(strName);
                     if (luaFun != null)
                     {
-                        m_dicFuncionSet.Add(strName, luaFun);
+                        m_dicFunctionSet.Add(strName, luaFun);
                     }
                     else
                     {
@@ -97,13 +97,13 @@ public class CLuaBase
     {
         if (assertBuild && strName != null )
         {
-            if (m_dicFuncionSet.ContainsKey(strName))
+            if (m_dicFunctionSet.ContainsKey(strName))
             {
                 // A cached function is called only when eventID is non-null; an uncached one is
                 // called even with a null eventID.
                 if (eventID != null)
                 {
-                    m_dicFuncionSet[strName].Call(eventID,param);
+                    m_dicFunctionSet[strName].Call(eventID,param);
                 }
             }
             else
@@ -115,7 +115,7 @@ public class CLuaBase
                     luaFun.Call(eventID, param);
                     //判断是否存入集合中
                     if (addToList)
-                        m_dicFuncionSet.Add(strName, luaFun);
+                        m_dicFunctionSet.Add(strName, luaFun);
                 }
             }
             
@@ -128,12 +128,12 @@ public class CLuaBase
     public void release()
     {
         //遍历集合
-        foreach(KeyValuePair<string,LuaFunction> kvFun in m_dicFuncionSet)
+        foreach(KeyValuePair<string,LuaFunction> kvFun in m_dicFunctionSet)
             {
                 kvFun.Value.Dispose();
             }
 
-        m_dicFuncionSet.Clear();
+        m_dicFunctionSet.Clear();
 
         if (m_LuaState != null)
         {
