@@ -475,7 +475,7 @@ public class AvatarAnimation
 {
     //动画容器：animation动画类根据逻辑应该也存在与实体内。
     private Animation m_Animation;
-    public Animation Aniamtor
+    public Animation Animation
     {
         get
         {

@@ -213,7 +213,7 @@ public class CAvatar : MonoBehaviour
         else
         {
             m_animation = anim;
-            animationMotion.Aniamtor = m_animation;
+            animationMotion.Animation = m_animation;
         }
 
         gObj.transform.parent = character.transform;
@@ -249,7 +249,7 @@ public class CAvatar : MonoBehaviour
             DebugConsole.LogError("CAvatar.onStart();can not find the Animation in avatar", 2, string.Empty, string.Empty);
         }
 
-        animationMotion.Aniamtor = m_animation;
+        animationMotion.Animation = m_animation;
         animationMotion.setEntity(this);
         animationMotion.onAwake();
     }
