@@ -883,7 +883,7 @@ public class AvatarAnimation
         m_callBack = eCall;
 
         //底层的播放器接口。
-        playAniamtionClip();
+        playAnimationClip();
     }
 
     public void setCurrentAnimationCallBack(EVENT_ELEMENT ecall)
@@ -946,7 +946,7 @@ public class AvatarAnimation
     }
 
     //播放单个动画的过程
-    protected void playAniamtionClip()
+    protected void playAnimationClip()
     {
         /////////////////////////此为底层动画渲染器接口/////////////////////////////
         if (this.m_Animation == null)
@@ -1017,7 +1017,7 @@ public class AvatarAnimation
     /// <returns>有新的动画列表中的动画准备播放则返回true，否则返回false</returns>
     private bool checkPlayingList()
     {
-        // Queued items are taken off only after they start. playAniamtionClip returning early
+        // Queued items are taken off only after they start. playAnimationClip returning early
         // still consumes the item.
         if (m_playList.Count > 0)
         {
@@ -1027,7 +1027,7 @@ public class AvatarAnimation
             }
             m_curAnimation = m_playList[0];
             m_curAnimation.reset();
-            playAniamtionClip();
+            playAnimationClip();
             m_playList.RemoveAt(0);
             return true;
         }
