@@ -557,9 +557,9 @@ public class AvatarAnimation
     /// Loads clips only into an Animation component that has none yet. Clips whose names already
     /// exist are skipped.
     /// </summary>
-    public void loadAnimationPackage(string packaName)
+    public void loadAnimationPackage(string packageName)
     {
-        if (m_Animation==null||packaName== string.Empty)
+        if (m_Animation==null||packageName== string.Empty)
         {
             return;
         }
@@ -568,20 +568,20 @@ public class AvatarAnimation
             return;
         }
 
-        UnityEngine.GameObject go = CResourceManager.getInstance().load(packaName, false) as UnityEngine.GameObject;
+        UnityEngine.GameObject go = CResourceManager.getInstance().load(packageName, false) as UnityEngine.GameObject;
 
         if (go != null)
         {
-            Animation _ActionLoad = go.GetComponent<Animation>();
+            Animation packageAnimation = go.GetComponent<Animation>();
             
 
-            if (_ActionLoad != null)
+            if (packageAnimation != null)
             {
-                int count = _ActionLoad.GetClipCount();
+                int count = packageAnimation.GetClipCount();
 
                 if (count > 0)
                 {
-                    foreach (AnimationState state in _ActionLoad)
+                    foreach (AnimationState state in packageAnimation)
                     {
                         if (m_Animation[state.clip.name] == null)
                         {
@@ -592,12 +592,12 @@ public class AvatarAnimation
             }
             else
             {
-                DebugConsole.LogWarn(string.Format("AnimationPackage :{0} not contain Animation Component", packaName), 3);
+                DebugConsole.LogWarn(string.Format("AnimationPackage :{0} not contain Animation Component", packageName), 3);
             }
         }
         else
         {
-            DebugConsole.LogWarn(string.Format("can not find AnimationPackage :{0}", packaName), 3);
+            DebugConsole.LogWarn(string.Format("can not find AnimationPackage :{0}", packageName), 3);
         }
     }
 
