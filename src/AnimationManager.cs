@@ -425,12 +425,12 @@ public class AnimationClipNode
     public void setCrossMode(string mode)
     {
         // Throws if the name does not match a member of the enum.
-        crossMode = (CrossMode)(int)System.Enum.Parse(typeof(CrossMode), mode);
+        crossMode = (CrossMode)System.Enum.Parse(typeof(CrossMode), mode);
     }
 
     public void setWrapMode(string mode)
     {
-        wrapMode = (WrapMode)(int)System.Enum.Parse(typeof(WrapMode), mode);
+        wrapMode = (WrapMode)System.Enum.Parse(typeof(WrapMode), mode);
     }
 
     public AnimationClipNode clone()
