@@ -28,8 +28,8 @@ public class AvatarRender
     //! 模型材质集合
     private List<Material> m_Mats = new List<Material>();
     //! 特效列表
-    ParticleSystem[] prticalSet = null;
-    float[] sourcePrticalSize = null;
+    ParticleSystem[] particleSet = null;
+    float[] sourceParticleSize = null;
     #endregion
 
     #region 模型渲染操作
@@ -43,36 +43,36 @@ public class AvatarRender
         avatarGameObject = gObj;
         m_Renders = gObj.GetComponentsInChildren<SkinnedMeshRenderer>();
 
-        prticalSet = gObj.GetComponentsInChildren<ParticleSystem>();
-        if (prticalSet != null)
+        particleSet = gObj.GetComponentsInChildren<ParticleSystem>();
+        if (particleSet != null)
         {
             // Start sizes are recorded for each new model, and reSizeAvatarEffect always scales
             // from these originals.
-            sourcePrticalSize = new float[prticalSet.Length];
-            for (int i = 0; i < prticalSet.Length; ++i)
+            sourceParticleSize = new float[particleSet.Length];
+            for (int i = 0; i < particleSet.Length; ++i)
             {
-                sourcePrticalSize[i] = prticalSet[i].startSize;
+                sourceParticleSize[i] = particleSet[i].startSize;
             }
         }
     }
     public void reSizeAvatarEffect(float rate)
     {
-        if (prticalSet != null)
+        if (particleSet != null)
         {
-            for (int i = 0; i < prticalSet.Length; ++i)
+            for (int i = 0; i < particleSet.Length; ++i)
             {
                 // Scaling is absolute: rate 2 twice still gives twice the original size.
-                prticalSet[i].startSize = sourcePrticalSize[i] * rate;
+                particleSet[i].startSize = sourceParticleSize[i] * rate;
             }
         }
     }
     public void activeAvatarEffect(bool active)
     {
-        if (prticalSet != null)
+        if (particleSet != null)
         {
-            for (int i = 0; i < prticalSet.Length; ++i)
+            for (int i = 0; i < particleSet.Length; ++i)
             {
-                prticalSet[i].enableEmission = active;
+                particleSet[i].enableEmission = active;
             }
         }
     }
