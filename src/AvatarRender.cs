@@ -84,17 +84,17 @@ public class AvatarRender
         }
 
         Texture tex = null;
-        Texture tex1 = null;
+        Texture alphaTex = null;
         if (m_isMultTexture)
         {
             tex = CResourceManager.getInstance().getPackageTexture(name_texPackage, name_texMap);
-            tex1 = CResourceManager.getInstance().getPackageTexture(name_texPackage, name_texMap + "_alpha");
+            alphaTex = CResourceManager.getInstance().getPackageTexture(name_texPackage, name_texMap + "_alpha");
             // Fallback alpha name uses text up to the first '_', e.g. "hero_red" tries
             // "hero_red_alpha" and then "hero_alpha".
             int underscoreIndex = name_texMap.IndexOf('_');
-            if (tex1 == null && underscoreIndex >= 0)
+            if (alphaTex == null && underscoreIndex >= 0)
             {
-                tex1 = CResourceManager.getInstance().getPackageTexture(name_texPackage, name_texMap.Substring(0, underscoreIndex) + "_alpha");
+                alphaTex = CResourceManager.getInstance().getPackageTexture(name_texPackage, name_texMap.Substring(0, underscoreIndex) + "_alpha");
             }
         }
 
@@ -108,9 +108,9 @@ public class AvatarRender
                     // affect only this avatar.
                     m_Renders[i].material.SetTexture("_MainTex", tex);
                 }
-                if (tex1 != null)
+                if (alphaTex != null)
                 {
-                    m_Renders[i].material.SetTexture("_AlphTex", tex1);
+                    m_Renders[i].material.SetTexture("_AlphTex", alphaTex);
                 }
             }
         }
