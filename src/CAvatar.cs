@@ -283,14 +283,14 @@ public class CAvatar : MonoBehaviour
             }
             else if (avatarCapsule.capsuleType == AvatarCapsule.CapsuleType.TransformCapsule)
             {
-                CapsuleCollider characterController = gameObject.AddComponent<CapsuleCollider>();
-                characterController.height = avatarCapsule.height;
-                characterController.center = avatarCapsule.center;
-                characterController.radius = avatarCapsule.radius;
-                characterController.isTrigger = true;
+                CapsuleCollider capsuleCollider = gameObject.AddComponent<CapsuleCollider>();
+                capsuleCollider.height = avatarCapsule.height;
+                capsuleCollider.center = avatarCapsule.center;
+                capsuleCollider.radius = avatarCapsule.radius;
+                capsuleCollider.isTrigger = true;
 
                 moveMotion.MoveDriveType = AvatarMotion.EDRIVETYPE.EDRIVETYPE_TRANSFORM;
-                m_capsuleController = characterController;
+                m_capsuleController = capsuleCollider;
                 m_capsuleController.enabled = true;
             }
         }
