@@ -19,9 +19,9 @@ public class CMotion : MonoBehaviour
     {
         private float duration;
         private Transform gTransform;
-        private Vector3 sourceDirection;
-        private Vector3 targetDirection;
-        private Vector3 currentDirection;
+        private Vector3 sourceValue;
+        private Vector3 targetValue;
+        private Vector3 currentValue;
         private float rad_height;
         private float current_rad_height;
         private float buf_time;
@@ -34,14 +34,14 @@ public class CMotion : MonoBehaviour
         {
             this.duration = d;
             this.gTransform = t;
-            this.targetDirection = v;
+            this.targetValue = v;
             if (scale)
             {
-                this.sourceDirection = t.localScale;
+                this.sourceValue = t.localScale;
             }
             else
             {
-                this.sourceDirection = t.position;
+                this.sourceValue = t.position;
             }
             this.rad_height = rad;
             this.callBack = c;
@@ -69,11 +69,11 @@ public class CMotion : MonoBehaviour
                 {
                     if (isScale)
                     {
-                        gTransform.localScale = targetDirection;
+                        gTransform.localScale = targetValue;
                     }
                     else
                     {
-                        gTransform.position = targetDirection;
+                        gTransform.position = targetValue;
                     }
 
                     if (callBack != null)
@@ -89,21 +89,21 @@ public class CMotion : MonoBehaviour
                 else
                 {
                     float current_percent = Mathf.Clamp01(buf_time / duration);
-                    currentDirection.x = Mathf.Lerp(sourceDirection.x, targetDirection.x, current_percent);
-                    currentDirection.z = Mathf.Lerp(sourceDirection.z, targetDirection.z, current_percent);
+                    currentValue.x = Mathf.Lerp(sourceValue.x, targetValue.x, current_percent);
+                    currentValue.z = Mathf.Lerp(sourceValue.z, targetValue.z, current_percent);
 
-                    currentDirection.y = Mathf.Lerp(sourceDirection.y, targetDirection.y, current_percent);
+                    currentValue.y = Mathf.Lerp(sourceValue.y, targetValue.y, current_percent);
                     if (isScale)
                     {
-                        gTransform.localScale = currentDirection;
+                        gTransform.localScale = currentValue;
                     }
                     else
                     {
                         // Adds an arc: zero at both ends, full height at the midpoint, e.g. rad 2
                         // at half time lifts y by 2.
                         current_rad_height = rad_height * Mathf.Sin(Mathf.PI * current_percent);
-                        currentDirection.y = currentDirection.y + current_rad_height;
-                        gTransform.position = currentDirection;
+                        currentValue.y = currentValue.y + current_rad_height;
+                        gTransform.position = currentValue;
                     }
 
                 }
