@@ -141,19 +141,19 @@ public class CMotion : MonoBehaviour
     /// <summary>
     /// 增加位移动作
     /// </summary>
-    public void addPositionMotion(Transform t, Vector3 direction, float fDuration, float rad = 0, EVENT_ELEMENT callback = null, object param = null)
+    public void addPositionMotion(Transform t, Vector3 targetPos, float fDuration, float rad = 0, EVENT_ELEMENT callback = null, object param = null)
     {
         if (t != null)
         {
-            m_lstPosMotion.Add(new MotionNode(t, direction, fDuration, callback, param, rad, false));
+            m_lstPosMotion.Add(new MotionNode(t, targetPos, fDuration, callback, param, rad, false));
         }
     }
 
-    public void addScaleMotion(Transform t, Vector3 dt, float fDuration, EVENT_ELEMENT callback = null, object param = null)
+    public void addScaleMotion(Transform t, Vector3 targetScale, float fDuration, EVENT_ELEMENT callback = null, object param = null)
     {
         if (t != null)
         {
-            m_lstPosMotion.Add(new MotionNode(t, dt, fDuration, callback, param, 0, true));
+            m_lstPosMotion.Add(new MotionNode(t, targetScale, fDuration, callback, param, 0, true));
         }
     }
 
