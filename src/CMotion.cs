@@ -30,11 +30,11 @@ public class CMotion : MonoBehaviour
         public bool isOver;
         private bool isScale = false;
 
-        public MotionNode(Transform t, Vector3 v, float d, EVENT_ELEMENT c, object p, float rad, bool scale)
+        public MotionNode(Transform t, Vector3 target, float duration, EVENT_ELEMENT callback, object param, float rad, bool scale)
         {
-            this.duration = d;
+            this.duration = duration;
             this.gTransform = t;
-            this.targetValue = v;
+            this.targetValue = target;
             if (scale)
             {
                 this.sourceValue = t.localScale;
@@ -44,8 +44,8 @@ public class CMotion : MonoBehaviour
                 this.sourceValue = t.position;
             }
             this.rad_height = rad;
-            this.callBack = c;
-            this.param = p;
+            this.callBack = callback;
+            this.param = param;
             this.isScale = scale;
         }
 
