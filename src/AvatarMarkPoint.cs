@@ -84,13 +84,13 @@ public class AvatarMarkPoint
             string markN = strMarkPoint.Substring(strMarkPoint.LastIndexOf('/') + 1);
             // A missing mark point is created as an empty child at the parent's origin with
             // identity rotation and unit scale, so attachments sit exactly on the bone.
-            GameObject markP01 = new GameObject(markN);
-            markP01.transform.parent = mTran;
-            markP01.transform.localScale = Vector3.one;
-            markP01.transform.localPosition = Vector3.zero;
-            markP01.transform.localEulerAngles = Vector3.zero;
+            GameObject newMarkPoint = new GameObject(markN);
+            newMarkPoint.transform.parent = mTran;
+            newMarkPoint.transform.localScale = Vector3.one;
+            newMarkPoint.transform.localPosition = Vector3.zero;
+            newMarkPoint.transform.localEulerAngles = Vector3.zero;
             //将创建的Mark点添加到该类维护的点集合中
-            lstMarkPoint.Add(markP01);
+            lstMarkPoint.Add(newMarkPoint);
         }
     }
 
@@ -160,13 +160,13 @@ public class AvatarMarkPoint
         }
 
         Transform markTransform = markPoint.transform;
-        int mNums = markTransform.childCount;
-        if(mNums==0) {
+        int childCount = markTransform.childCount;
+        if(childCount==0) {
             return;
         }
-        // Always takes child 0, because unparenting shifts the remaining children down; mNums is
+        // Always takes child 0, because unparenting shifts the remaining children down; childCount is
         // read once before the loop for that reason.
-        for (int i = 0; i < mNums; i++) {
+        for (int i = 0; i < childCount; i++) {
             Transform child = markTransform.GetChild(0);
             child.parent = null;
             CResourceManager.getInstance().recoverObject(child.gameObject, false, 1);
