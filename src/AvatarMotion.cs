@@ -582,13 +582,13 @@ public class AvatarMotion
     }
     //角色移动，通过characterController或modified transfzorm
     //尊重characterController中的情况和Transform的情况
-    protected void Move(Vector3 _vecto)
+    protected void Move(Vector3 _vector)
     {
         if (MoveDriveType == EDRIVETYPE.EDRIVETYPE_CHARACTER)
         {
             if (m_characterController != null)
             {
-                m_characterController.Move(_vecto);
+                m_characterController.Move(_vector);
                 // Only a hit on exactly the Above flag alone (an equality test, not a bit test)
                 // switches to SLOW deceleration.
                 if (m_characterController.collisionFlags == CollisionFlags.Above)
@@ -606,7 +606,7 @@ public class AvatarMotion
             if (m_character != null)
             {
                 // Transform mode ignores collisions and moves the parent node directly.
-                m_character.position += _vecto;
+                m_character.position += _vector;
             }
         }
     }
