@@ -17,7 +17,7 @@ public class Tool_AvatarEditor:MonoBehaviour
     private float distance=1.0f;
     private float pre_distance = 1.0f;
     private Vector3 offset = new Vector3(0, 0, 0);
-    private Vector3 soruce_pos = Vector3.zero;
+    private Vector3 source_pos = Vector3.zero;
     private string efx_flash =string.Empty;
 
     private CAvatar avatarDoll;
@@ -246,7 +246,7 @@ public class Tool_AvatarEditor:MonoBehaviour
     void callback_run_to_source_pos(System.Object pos)
     {
 
-        avatar.moveMotion.setRunPoint(soruce_pos, new EVENT_ELEMENT(callback_run_over));
+        avatar.moveMotion.setRunPoint(source_pos, new EVENT_ELEMENT(callback_run_over));
         avatar.animationMotion.play("run", true);
     }
 
@@ -255,7 +255,7 @@ public class Tool_AvatarEditor:MonoBehaviour
     /// </summary>
     void callback_rush_over(System.Object pos)
     {
-        soruce_pos = (Vector3)pos;
+        source_pos = (Vector3)pos;
         // The run back to the start position begins only when the current animation ends.
         avatar.animationMotion.setCurrentAnimationCallBack(new EVENT_ELEMENT(callback_run_to_source_pos));      
     }
