@@ -282,29 +282,29 @@ public class Tool_AvatarEditor:MonoBehaviour
     /// 根据参数转换效果位置
     /// </summary>
     /// <param name="ava"></param>
-    /// <param name="tag"></param>
+    /// <param name="target"></param>
     /// <param name="param"></param>
     /// <returns></returns>
-    Vector3 getEfxPos(CAvatar ava, CAvatar tag, string param)
+    Vector3 getEfxPos(CAvatar ava, CAvatar target, string param)
     {
-        //tag == null 意味着预览动作
+        //target == null 意味着预览动作
         ///本体位置
         if (param == "1")
         {
-            if (tag == null)
+            if (target == null)
             {
                 return ava.character.transform.position + avatar.avatar.transform.forward * 1.5f;
             }
-            return tag.character.transform.position;
+            return target.character.transform.position;
         }
         //本体位置高度
         else if (param == "2")
         {
-            if (tag == null)
+            if (target == null)
             {
                 return ava.getFocusPoint() + avatar.avatar.transform.forward * 1.5f;
             }
-            return tag.getFocusPoint();
+            return target.getFocusPoint();
         }
         //自身位置
         else if (param == "3")
