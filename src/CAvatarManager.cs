@@ -19,7 +19,7 @@ public class CAvatarManager
     private ArrayList m_listRemove;
 
 
-    private Dictionary<int, CAvatar> m_lstAvatar = new Dictionary<int, CAvatar>();
+    private Dictionary<int, CAvatar> m_dicAvatar = new Dictionary<int, CAvatar>();
 
     private dataCreate m_playerData;
     private CAvatar m_playerAvatar;
@@ -50,9 +50,9 @@ public class CAvatarManager
             return;
         }
         // A duplicate ID is logged and rejected; the first registered avatar stays.
-        if (!m_lstAvatar.ContainsKey(nID))
+        if (!m_dicAvatar.ContainsKey(nID))
         {
-            m_lstAvatar.Add(nID, cAvatar);
+            m_dicAvatar.Add(nID, cAvatar);
         }else
         {
             DebugConsole.LogError("CAvatarManager.registerAvatar();Avatar ID :"
@@ -172,12 +172,12 @@ public class CAvatarManager
             for (int i = 0; i < buf_array.Count; i++)
             {
                 tMove = (dataMove)buf_array[i];
-                if (m_lstAvatar.ContainsKey(tMove.id))
+                if (m_dicAvatar.ContainsKey(tMove.id))
                 {
                     // Every queued move uses the same run speed of 3.0.
-                    m_lstAvatar[tMove.id].moveMotion.setRunSpeed(3.0f);
-                    m_lstAvatar[tMove.id].moveMotion.setMotionRun(tMove.pos, AvatarMotion.EMOVETYPE.EMOVETYPE_DIRECTIONBUFFER);                    
-                    m_lstAvatar[tMove.id].animationMotion.play("run", true, null);
+                    m_dicAvatar[tMove.id].moveMotion.setRunSpeed(3.0f);
+                    m_dicAvatar[tMove.id].moveMotion.setMotionRun(tMove.pos, AvatarMotion.EMOVETYPE.EMOVETYPE_DIRECTIONBUFFER);                    
+                    m_dicAvatar[tMove.id].animationMotion.play("run", true, null);
                 }
             }
             buf_array.Clear();
@@ -242,12 +242,12 @@ public class CAvatarManager
                 for (int i = 0; i < m_listRemove.Count; i++)
                 {
                     nID = (int)m_listRemove[i];
-                    if (m_lstAvatar.ContainsKey(nID))
+                    if (m_dicAvatar.ContainsKey(nID))
                     {
-                        GameObject objAvatar = m_lstAvatar[nID].gameObject;
+                        GameObject objAvatar = m_dicAvatar[nID].gameObject;
                         // The avatar leaves the dictionary before its object goes back to the
                         // pool.
-                        m_lstAvatar.Remove(nID);
+                        m_dicAvatar.Remove(nID);
                         CResourcePool.getInstance().recoverObject(objAvatar, false, 1);
                     }
 
