@@ -28,16 +28,16 @@ public class CBattleManager
 
         t = Mathf.Clamp01(t);
 
-        Vector3 comVector3 = tAvatar.character.transform.position - cAvatar.character.transform.position;
+        Vector3 direction = tAvatar.character.transform.position - cAvatar.character.transform.position;
 
-        comVector3 = comVector3.normalized;
+        direction = direction.normalized;
 
-        float floatDistance = Vector3.Distance(tAvatar.character.transform.position, cAvatar.character.transform.position);
+        float distance = Vector3.Distance(tAvatar.character.transform.position, cAvatar.character.transform.position);
 
         // Point on the line toward the target where the two bound radii would touch, scaled by t.
         // Ten units apart with radii 1 and 1: t = 1 gives 8 units out, t = 0.5 gives 4. Radii
         // larger than the distance give a point behind the attacker.
-        Vector3 vAction = (cAvatar.character.transform.position + t * comVector3 * (floatDistance
+        Vector3 vAction = (cAvatar.character.transform.position + t * direction * (distance
                           - cAvatar.avatarCapsule.boundRadius - tAvatar.avatarCapsule.boundRadius));
 
         return vAction;
@@ -62,13 +62,13 @@ public class CBattleManager
             return;
         }
 
-        Vector3 comVector3 = tAvatar.character.transform.position - cAvatar.character.transform.position;
+        Vector3 direction = tAvatar.character.transform.position - cAvatar.character.transform.position;
 
         // Midpoint moved by offset toward the target. Attacker at 0, target at 10 on x, radii 1,
         // offset 0: pos_a is 4, pos_b is 6.
-        Vector3 temp = (tAvatar.character.transform.position + cAvatar.character.transform.position) / 2 + comVector3.normalized * offset;
-        pos_a = -comVector3.normalized * cAvatar.avatarCapsule.boundRadius + temp;
-        pos_b = comVector3.normalized * tAvatar.avatarCapsule.boundRadius + temp;
+        Vector3 meetPoint = (tAvatar.character.transform.position + cAvatar.character.transform.position) / 2 + direction.normalized * offset;
+        pos_a = -direction.normalized * cAvatar.avatarCapsule.boundRadius + meetPoint;
+        pos_b = direction.normalized * tAvatar.avatarCapsule.boundRadius + meetPoint;
     }
 
     float buf_time;
