@@ -283,19 +283,19 @@ public class CBattleGrid : MonoBehaviour {
         // putting columns at -1.5, 0 and 1.5 before spacing tweaks.
         float offset = (m_fieldSize - 1)  * m_unitSize/2;
         m_centerPointA = transform.forward * m_alignpoint_offset + transform.position;
-        Vector3 posBegingA = transform.forward * m_halfDisance + transform.position;
+        Vector3 posBeginA = transform.forward * m_halfDisance + transform.position;
         for (int i = 0; i < m_fieldSize; i++)
         {
             for (int j = 0; j < m_fieldSize; j++)
             {
                 // Side A uses the B_ offset fields and side B the A_ fields; the Gizmos drawing
                 // mirrors this pairing, so both must change together.
-                Vector3 point = posBegingA + transform.right * (m_unitSize+m_B_spacing_offset) * j + transform.forward * i * (m_unitSize + m_B_row_offset) - offset*transform.right +
+                Vector3 point = posBeginA + transform.right * (m_unitSize+m_B_spacing_offset) * j + transform.forward * i * (m_unitSize + m_B_row_offset) - offset*transform.right +
                     transform.right*m_unitSize * i * m_B_line_offset ;
                 m_arrayVecA[i, j] = point;
             }
         }
-        Vector3 posBegingB = -transform.forward * m_halfDisance + transform.position;
+        Vector3 posBeginB = -transform.forward * m_halfDisance + transform.position;
         m_centerPointB = -transform.forward * m_alignpoint_offset + transform.position;
         for (int i = 0; i < m_fieldSize; i++)
         {
@@ -303,7 +303,7 @@ public class CBattleGrid : MonoBehaviour {
             {
                 // Rows run away from the centre along -forward, and the line offset is subtracted,
                 // mirroring side A's skew.
-                Vector3 point =posBegingB +transform.right * (m_unitSize + m_A_spacing_offset) * j - transform.forward * i * (m_unitSize + m_A_row_offset) - offset*transform.right-
+                Vector3 point =posBeginB +transform.right * (m_unitSize + m_A_spacing_offset) * j - transform.forward * i * (m_unitSize + m_A_row_offset) - offset*transform.right-
                     transform.right * m_unitSize * i * m_A_line_offset;
                 m_arrayVecB[i,j] = point;
             }
@@ -322,7 +322,7 @@ public class CBattleGrid : MonoBehaviour {
         Gizmos.color = Color.red;
         float offset = (m_fieldSize - 1) * m_unitSize / 2;
         Vector3 centerPoint = transform.forward * m_alignpoint_offset + transform.position;
-        Vector3 posBegingA = transform.forward * m_halfDisance + transform.position;
+        Vector3 posBeginA = transform.forward * m_halfDisance + transform.position;
         Gizmos.DrawSphere(centerPoint, 0.25f);
         for (int i = 0; i < m_fieldSize; i++)
         {
@@ -336,11 +336,11 @@ public class CBattleGrid : MonoBehaviour {
                 else {
                     Gizmos.color = Color.green;
                 }
-                Vector3 point = posBegingA + transform.right * (m_unitSize+m_B_spacing_offset) * j + transform.forward * i * (m_unitSize+m_B_row_offset) - offset*transform.right + transform.right * m_unitSize * i * m_B_line_offset;
+                Vector3 point = posBeginA + transform.right * (m_unitSize+m_B_spacing_offset) * j + transform.forward * i * (m_unitSize+m_B_row_offset) - offset*transform.right + transform.right * m_unitSize * i * m_B_line_offset;
                 Gizmos.DrawWireSphere(point, 0.15f);
             }
         }
-        Vector3 posBegingB = -transform.forward * m_halfDisance + transform.position;
+        Vector3 posBeginB = -transform.forward * m_halfDisance + transform.position;
         Gizmos.color = Color.green;
         Vector3 centerPoint2 = -transform.forward * m_alignpoint_offset + transform.position;
         Gizmos.DrawSphere(centerPoint2, 0.25f);
@@ -355,7 +355,7 @@ public class CBattleGrid : MonoBehaviour {
                 else {
                     Gizmos.color = Color.red;
                 }
-                Vector3 point = posBegingB + transform.right * (m_unitSize+ m_A_spacing_offset) * j - transform.forward * i * (m_unitSize + m_A_row_offset) - offset*transform.right - transform.right * m_unitSize * i * m_A_line_offset;
+                Vector3 point = posBeginB + transform.right * (m_unitSize+ m_A_spacing_offset) * j - transform.forward * i * (m_unitSize + m_A_row_offset) - offset*transform.right - transform.right * m_unitSize * i * m_A_line_offset;
                 Gizmos.DrawWireSphere(point, 0.15f);
             }
         }
