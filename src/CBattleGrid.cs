@@ -240,16 +240,16 @@ public class CBattleGrid : MonoBehaviour {
         else if (m_lstGrid.Count > 0)
         {
             float disMin = Vector3.Distance(m_lstGrid[0].transform.position, from);
-            float temp = 0f;
+            float distance = 0f;
             GameObject minGrid = m_lstGrid[0];
             for (int i = 1; i < m_lstGrid.Count; i++)
             {
-                temp = Vector3.Distance(m_lstGrid[i].transform.position, from);
+                distance = Vector3.Distance(m_lstGrid[i].transform.position, from);
                 // Strict less-than keeps the earliest anchor when distances tie.
-                if (temp < disMin)
+                if (distance < disMin)
                 {
                     minGrid = m_lstGrid[i];
-                    disMin = temp;
+                    disMin = distance;
                 }
             }
             this.gameObject.transform.position = minGrid.transform.position;
