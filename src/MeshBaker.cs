@@ -29,8 +29,8 @@ public class MeshBaker
     {
         GameObject goRender = new GameObject(objName);
 
-        MeshFilter filer = goRender.AddComponent<MeshFilter>();
-        filer.mesh = mesh;
+        MeshFilter filter = goRender.AddComponent<MeshFilter>();
+        filter.mesh = mesh;
 
         MeshRenderer render = goRender.AddComponent<MeshRenderer>();
         render.material = mat;
