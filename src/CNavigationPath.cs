@@ -90,7 +90,7 @@ public class CNavigationPath : MonoBehaviour
         // The object is placed at source before the destination is set, so the path is planned
         // from there.
         this.transform.position = source;
-        m_agent.destination = new Vector3(dest.x,dest.y,dest.z);
+        m_agent.destination = dest;
         m_destination = m_agent.destination;
         this.m_callback = eCall;
         this.m_param = param;
