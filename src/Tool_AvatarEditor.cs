@@ -110,8 +110,8 @@ public class Tool_AvatarEditor:MonoBehaviour
             else
             {
                 
-            GameObject e = (GameObject)GameObject.Instantiate(avatar.gameObject);
-            avatarDoll = e.GetComponent<CAvatar>();
+            GameObject dollObject = (GameObject)GameObject.Instantiate(avatar.gameObject);
+            avatarDoll = dollObject.GetComponent<CAvatar>();
             avatarDoll.transform.position += Vector3.zero;
             // The dummy is a clone of the caster turned to face it.
             avatarDoll.moveMotion.setTurn(-avatar.avatar.transform.forward, 0.15f);
