@@ -159,18 +159,18 @@ public class Tool_AvatarEditor:MonoBehaviour
         {
             string[] arrs = (string[])param;
 
-            FXController fx1 = loadEfx(arrs[0]);
+            FXController fx = loadEfx(arrs[0]);
             if (avatarDoll != null)
             {
-                if (fx1 != null)
+                if (fx != null)
                 {
                     if (arrs[1] == "1")
                     {
-                        fx1.play(avatarDoll.getPosPoint());
+                        fx.play(avatarDoll.getPosPoint());
                     }
                     else if (arrs[1] == "2")
                     {
-                        fx1.play(avatarDoll.getFocusPoint());
+                        fx.play(avatarDoll.getFocusPoint());
                     }
                 }
                 CCameraMotion.getInstance().setShakeMotion(0.2f, 0.02f, 0.02f);
@@ -190,16 +190,16 @@ public class Tool_AvatarEditor:MonoBehaviour
         {
             string[] arrs = (string[])param;
 
-            FXController fx1 = loadEfx(arrs[0]);
-            if (avatarDoll != null&&fx1!=null)
+            FXController fx = loadEfx(arrs[0]);
+            if (avatarDoll != null&&fx!=null)
             {
                 if (arrs[1] == "1")
                 {
-                    fx1.play(avatar.getPosPoint());
+                    fx.play(avatar.getPosPoint());
                 }
                 else if (arrs[1] == "2")
                 {
-                    fx1.play(avatar.getFocusPoint());
+                    fx.play(avatar.getFocusPoint());
                 }
             }
         }
