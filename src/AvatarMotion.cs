@@ -105,7 +105,7 @@ public class AvatarMotion
     //减速系数时长
     protected float m_fRunSlowFactor = 1.0f;
     //减速时长
-    protected float m_fSlideSlowFactor = 1.0f;
+    protected float m_fSlideSlowTime = 1.0f;
 
     //行进方向
     protected Vector3 m_vDirectionSlide = Vector3.zero;
@@ -291,7 +291,7 @@ public class AvatarMotion
         //滑行速度
         m_fSpeedSlide = _speed;
         //滑行减速系数
-        m_fSlideSlowFactor = _timeSlow;
+        m_fSlideSlowTime = _timeSlow;
 
         //时间计数
         m_fTimeBuf_slideSlow = 0.0f;
@@ -401,7 +401,7 @@ public class AvatarMotion
     protected void updateSlide()
     {
         //匀速 匀减速 加减速等
-        if (m_fTimeBuf_slideSlow < m_fSlideSlowFactor)
+        if (m_fTimeBuf_slideSlow < m_fSlideSlowTime)
         {
             // Time is added before the rate is computed, so the first frame already uses a rate
             // above 0 for accelerating types.
@@ -418,32 +418,32 @@ public class AvatarMotion
                     {
                         // Rate is elapsed/duration in 0..1, e.g. 0.25s of 0.5s gives 0.5, squared
                         // 0.25, cubed 0.125. The OP types use 1 minus that value.
-                        rate = m_fTimeBuf_slideSlow / m_fSlideSlowFactor;
+                        rate = m_fTimeBuf_slideSlow / m_fSlideSlowTime;
                     }
                     break;
                 case ESLIDETYPE.ESLIDETYPE_SQUARE:
                     {
-                        rate = m_fTimeBuf_slideSlow / m_fSlideSlowFactor;
+                        rate = m_fTimeBuf_slideSlow / m_fSlideSlowTime;
                         rate *= rate;
                     }
                     break;
                 case ESLIDETYPE.ESLIDETYPE_CUBIC:
                     {
-                        rate = m_fTimeBuf_slideSlow / m_fSlideSlowFactor;
+                        rate = m_fTimeBuf_slideSlow / m_fSlideSlowTime;
                         rate = rate * rate * rate;
                     }
                     break;
                 case ESLIDETYPE.ESLIDETYPE_LINEROP:
                     {
-                        rate = 1 - m_fTimeBuf_slideSlow / m_fSlideSlowFactor;
+                        rate = 1 - m_fTimeBuf_slideSlow / m_fSlideSlowTime;
                     }
                     break;
                 case ESLIDETYPE.ESLIDETYPE_SQUAREOP:
-                    rate = 1 - m_fTimeBuf_slideSlow / m_fSlideSlowFactor;
+                    rate = 1 - m_fTimeBuf_slideSlow / m_fSlideSlowTime;
                     rate *= rate;
                     break;
                 case ESLIDETYPE.ESLIDETYPE_CUBICOP:
-                    rate = 1 - m_fTimeBuf_slideSlow / m_fSlideSlowFactor;
+                    rate = 1 - m_fTimeBuf_slideSlow / m_fSlideSlowTime;
                     rate = rate * rate * rate;
                     break;
             }
