@@ -425,12 +425,12 @@ public class AnimationClipNode
     public void setCrossMode(string mode)
     {
         // Throws if the name does not match a member of the enum.
-        crossMode = (CrossMode)(int)System.Enum.Parse(typeof(CrossMode), mode);
+        crossMode = (CrossMode)System.Enum.Parse(typeof(CrossMode), mode);
     }
 
     public void setWrapMode(string mode)
     {
-        wrapMode = (WrapMode)(int)System.Enum.Parse(typeof(WrapMode), mode);
+        wrapMode = (WrapMode)System.Enum.Parse(typeof(WrapMode), mode);
     }
 
     public AnimationClipNode clone()
@@ -475,7 +475,7 @@ public class AvatarAnimation
 {
     //动画容器：animation动画类根据逻辑应该也存在与实体内。
     private Animation m_Animation;
-    public Animation Aniamtor
+    public Animation Animation
     {
         get
         {
@@ -557,9 +557,9 @@ public class AvatarAnimation
     /// Loads clips only into an Animation component that has none yet. Clips whose names already
     /// exist are skipped.
     /// </summary>
-    public void loadAnimationPackage(string packaName)
+    public void loadAnimationPackage(string packageName)
     {
-        if (m_Animation==null||packaName== string.Empty)
+        if (m_Animation==null||packageName== string.Empty)
         {
             return;
         }
@@ -568,20 +568,20 @@ public class AvatarAnimation
             return;
         }
 
-        UnityEngine.GameObject go = CResourceManager.getInstance().load(packaName, false) as UnityEngine.GameObject;
+        UnityEngine.GameObject go = CResourceManager.getInstance().load(packageName, false) as UnityEngine.GameObject;
 
         if (go != null)
         {
-            Animation _ActionLoad = go.GetComponent<Animation>();
+            Animation packageAnimation = go.GetComponent<Animation>();
             
 
-            if (_ActionLoad != null)
+            if (packageAnimation != null)
             {
-                int count = _ActionLoad.GetClipCount();
+                int count = packageAnimation.GetClipCount();
 
                 if (count > 0)
                 {
-                    foreach (AnimationState state in _ActionLoad)
+                    foreach (AnimationState state in packageAnimation)
                     {
                         if (m_Animation[state.clip.name] == null)
                         {
@@ -592,12 +592,12 @@ public class AvatarAnimation
             }
             else
             {
-                DebugConsole.LogWarn(string.Format("AnimationPackage :{0} not contain Animation Component", packaName), 3);
+                DebugConsole.LogWarn(string.Format("AnimationPackage :{0} not contain Animation Component", packageName), 3);
             }
         }
         else
         {
-            DebugConsole.LogWarn(string.Format("can not find AnimationPackage :{0}", packaName), 3);
+            DebugConsole.LogWarn(string.Format("can not find AnimationPackage :{0}", packageName), 3);
         }
     }
 
@@ -883,7 +883,7 @@ public class AvatarAnimation
         m_callBack = eCall;
 
         //底层的播放器接口。
-        playAniamtionClip();
+        playAnimationClip();
     }
 
     public void setCurrentAnimationCallBack(EVENT_ELEMENT ecall)
@@ -946,7 +946,7 @@ public class AvatarAnimation
     }
 
     //播放单个动画的过程
-    protected void playAniamtionClip()
+    protected void playAnimationClip()
     {
         /////////////////////////此为底层动画渲染器接口/////////////////////////////
         if (this.m_Animation == null)
@@ -1017,7 +1017,7 @@ public class AvatarAnimation
     /// <returns>有新的动画列表中的动画准备播放则返回true，否则返回false</returns>
     private bool checkPlayingList()
     {
-        // Queued items are taken off only after they start. playAniamtionClip returning early
+        // Queued items are taken off only after they start. playAnimationClip returning early
         // still consumes the item.
         if (m_playList.Count > 0)
         {
@@ -1027,7 +1027,7 @@ public class AvatarAnimation
             }
             m_curAnimation = m_playList[0];
             m_curAnimation.reset();
-            playAniamtionClip();
+            playAnimationClip();
             m_playList.RemoveAt(0);
             return true;
         }

@@ -213,7 +213,7 @@ public class CAvatar : MonoBehaviour
         else
         {
             m_animation = anim;
-            animationMotion.Aniamtor = m_animation;
+            animationMotion.Animation = m_animation;
         }
 
         gObj.transform.parent = character.transform;
@@ -249,7 +249,7 @@ public class CAvatar : MonoBehaviour
             DebugConsole.LogError("CAvatar.onStart();can not find the Animation in avatar", 2, string.Empty, string.Empty);
         }
 
-        animationMotion.Aniamtor = m_animation;
+        animationMotion.Animation = m_animation;
         animationMotion.setEntity(this);
         animationMotion.onAwake();
     }
@@ -283,14 +283,14 @@ public class CAvatar : MonoBehaviour
             }
             else if (avatarCapsule.capsuleType == AvatarCapsule.CapsuleType.TransformCapsule)
             {
-                CapsuleCollider characterController = gameObject.AddComponent<CapsuleCollider>();
-                characterController.height = avatarCapsule.height;
-                characterController.center = avatarCapsule.center;
-                characterController.radius = avatarCapsule.radius;
-                characterController.isTrigger = true;
+                CapsuleCollider capsuleCollider = gameObject.AddComponent<CapsuleCollider>();
+                capsuleCollider.height = avatarCapsule.height;
+                capsuleCollider.center = avatarCapsule.center;
+                capsuleCollider.radius = avatarCapsule.radius;
+                capsuleCollider.isTrigger = true;
 
                 moveMotion.MoveDriveType = AvatarMotion.EDRIVETYPE.EDRIVETYPE_TRANSFORM;
-                m_capsuleController = characterController;
+                m_capsuleController = capsuleCollider;
                 m_capsuleController.enabled = true;
             }
         }

@@ -17,7 +17,7 @@ public class Tool_AvatarEditor:MonoBehaviour
     private float distance=1.0f;
     private float pre_distance = 1.0f;
     private Vector3 offset = new Vector3(0, 0, 0);
-    private Vector3 soruce_pos = Vector3.zero;
+    private Vector3 source_pos = Vector3.zero;
     private string efx_flash =string.Empty;
 
     private CAvatar avatarDoll;
@@ -110,8 +110,8 @@ public class Tool_AvatarEditor:MonoBehaviour
             else
             {
                 
-            GameObject e = (GameObject)GameObject.Instantiate(avatar.gameObject);
-            avatarDoll = e.GetComponent<CAvatar>();
+            GameObject dollObject = (GameObject)GameObject.Instantiate(avatar.gameObject);
+            avatarDoll = dollObject.GetComponent<CAvatar>();
             avatarDoll.transform.position += Vector3.zero;
             // The dummy is a clone of the caster turned to face it.
             avatarDoll.moveMotion.setTurn(-avatar.avatar.transform.forward, 0.15f);
@@ -159,18 +159,18 @@ public class Tool_AvatarEditor:MonoBehaviour
         {
             string[] arrs = (string[])param;
 
-            FXController fx1 = loadEfx(arrs[0]);
+            FXController fx = loadEfx(arrs[0]);
             if (avatarDoll != null)
             {
-                if (fx1 != null)
+                if (fx != null)
                 {
                     if (arrs[1] == "1")
                     {
-                        fx1.play(avatarDoll.getPosPoint());
+                        fx.play(avatarDoll.getPosPoint());
                     }
                     else if (arrs[1] == "2")
                     {
-                        fx1.play(avatarDoll.getFocusPoint());
+                        fx.play(avatarDoll.getFocusPoint());
                     }
                 }
                 CCameraMotion.getInstance().setShakeMotion(0.2f, 0.02f, 0.02f);
@@ -190,16 +190,16 @@ public class Tool_AvatarEditor:MonoBehaviour
         {
             string[] arrs = (string[])param;
 
-            FXController fx1 = loadEfx(arrs[0]);
-            if (avatarDoll != null&&fx1!=null)
+            FXController fx = loadEfx(arrs[0]);
+            if (avatarDoll != null&&fx!=null)
             {
                 if (arrs[1] == "1")
                 {
-                    fx1.play(avatar.getPosPoint());
+                    fx.play(avatar.getPosPoint());
                 }
                 else if (arrs[1] == "2")
                 {
-                    fx1.play(avatar.getFocusPoint());
+                    fx.play(avatar.getFocusPoint());
                 }
             }
         }
@@ -246,7 +246,7 @@ public class Tool_AvatarEditor:MonoBehaviour
     void callback_run_to_source_pos(System.Object pos)
     {
 
-        avatar.moveMotion.setRunPoint(soruce_pos, new EVENT_ELEMENT(callback_run_over));
+        avatar.moveMotion.setRunPoint(source_pos, new EVENT_ELEMENT(callback_run_over));
         avatar.animationMotion.play("run", true);
     }
 
@@ -255,7 +255,7 @@ public class Tool_AvatarEditor:MonoBehaviour
     /// </summary>
     void callback_rush_over(System.Object pos)
     {
-        soruce_pos = (Vector3)pos;
+        source_pos = (Vector3)pos;
         // The run back to the start position begins only when the current animation ends.
         avatar.animationMotion.setCurrentAnimationCallBack(new EVENT_ELEMENT(callback_run_to_source_pos));      
     }
@@ -282,29 +282,29 @@ public class Tool_AvatarEditor:MonoBehaviour
     /// 根据参数转换效果位置
     /// </summary>
     /// <param name="ava"></param>
-    /// <param name="tag"></param>
+    /// <param name="target"></param>
     /// <param name="param"></param>
     /// <returns></returns>
-    Vector3 getEfxPos(CAvatar ava, CAvatar tag, string param)
+    Vector3 getEfxPos(CAvatar ava, CAvatar target, string param)
     {
-        //tag == null 意味着预览动作
+        //target == null 意味着预览动作
         ///本体位置
         if (param == "1")
         {
-            if (tag == null)
+            if (target == null)
             {
                 return ava.character.transform.position + avatar.avatar.transform.forward * 1.5f;
             }
-            return tag.character.transform.position;
+            return target.character.transform.position;
         }
         //本体位置高度
         else if (param == "2")
         {
-            if (tag == null)
+            if (target == null)
             {
                 return ava.getFocusPoint() + avatar.avatar.transform.forward * 1.5f;
             }
-            return tag.getFocusPoint();
+            return target.getFocusPoint();
         }
         //自身位置
         else if (param == "3")
