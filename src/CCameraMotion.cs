@@ -126,7 +126,7 @@ public class CCameraMotion : MonoBehaviour
         {
             // Unless bStay is set, the camera eases back to its saved pose over m_fRecover
             // seconds. The recovery callback then restores the target.
-            TCameraController.getInstance().setToTramsform(m_source_pos, m_source_euler, m_fRecover, camAniamtionRecovery);
+            TCameraController.getInstance().setToTramsform(m_source_pos, m_source_euler, m_fRecover, camAnimationRecovery);
         }
         else
         {
@@ -221,7 +221,7 @@ public class CCameraMotion : MonoBehaviour
         }
     }
     //#camera Animation
-    private void camAniamtionRecovery(object e)
+    private void camAnimationRecovery(object e)
     {
         if (m_source_target != null)
         {
