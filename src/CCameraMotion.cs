@@ -14,7 +14,7 @@ public class CCameraMotion : MonoBehaviour
     private float m_shakeRange = 0.2f;	//振幅
     private float m_shakeRate = 0.02f;	//幅度
     private float m_attenuation = 0.02f;	//衰减率
-    private float m_padd = -1;
+    private float m_shakeSign = -1;
     private float buf_shakeRange;
     private float m_bufduration = 0f;
     private float m_bufRate = 0;
@@ -209,9 +209,9 @@ public class CCameraMotion : MonoBehaviour
                 {
                     buf_shakeRange -= m_attenuation;
                     buf_shakeRange = Mathf.Clamp(buf_shakeRange, 0, m_shakeRange);
-                    m_padd = -m_padd;
+                    m_shakeSign = -m_shakeSign;
                     // Shakes only vertically.
-                    m_shakeVector.y = m_padd* buf_shakeRange;
+                    m_shakeVector.y = m_shakeSign* buf_shakeRange;
                     //shake
                     TCameraController.getInstance().posOffset = m_shakeVector;
                     //reset

@@ -12,7 +12,7 @@ public class Efx_ScreenShake : BaseEffect
     private float buf_timeShakeRate = 0.0f;
     private Vector3 buf_vectorShake = Vector3.zero;
     private float buf_shakeRange = 0;
-    private float m_padd = -1.0f;
+    private float m_shakeSign = -1.0f;
 
     public override void play()
     {
@@ -36,8 +36,8 @@ public class Efx_ScreenShake : BaseEffect
         {
             buf_shakeRange -= this.attenuation;
             buf_shakeRange = Mathf.Clamp(buf_shakeRange, 0.0f, this.shakeRange);
-            m_padd = -m_padd;
-            buf_vectorShake.y = m_padd * buf_shakeRange;
+            m_shakeSign = -m_shakeSign;
+            buf_vectorShake.y = m_shakeSign * buf_shakeRange;
             TCameraController.getInstance().posOffset.y = buf_vectorShake.y;
             buf_timeShakeRate = 0;
         }
