@@ -81,14 +81,14 @@ public class TargetCamera : MonoBehaviour
 			preOccludedDistance = desiredDistance;
 			distanceSmooth = Distance_Smooth; 
 		} 
-		desiredPositon = CalculateDistance (mouse_Y, mouse_X, Distance_FormTarget);  
+		desiredPositon = CalculatePosition (mouse_Y, mouse_X, Distance_FormTarget);  
 	}
 
 	/// <summary>
 	/// Places the camera at the given distance behind the target, rotated by pitch then yaw. For
 	/// example, pitch 0, yaw 0 and distance 4 gives target + (0, 0, -4).
 	/// </summary>
-	Vector3 CalculateDistance (float rotationX, float rotationY, float distance)
+	Vector3 CalculatePosition (float rotationX, float rotationY, float distance)
     {
 
 		Vector3 desiredPosition = new Vector3 (0, 0, -distance);
