@@ -30,7 +30,7 @@ public class CEfxManager : MonoBehaviour
 
 
     //预读的缓存队列,以名称和顺序存储所有需要开始创建的特效,这个队列的主要存在是来判读是否有新的同类特效需要产生,而不是创造新的Order让UPDATE去处理他
-    private List<FXController> m_lstEfxBffer = new List<FXController>();
+    private List<FXController> m_lstEfxBuffer = new List<FXController>();
     /// <summary>
     /// When the active list reaches this count, every waiting effect is stopped and the list is
     /// dropped before the new one is added.
@@ -152,14 +152,14 @@ public class CEfxManager : MonoBehaviour
         if (strName == null || strName == string.Empty) {
 			strName="efx_null";
 		}
-        for (int i = 0; i < m_lstEfxBffer.Count;i++)
+        for (int i = 0; i < m_lstEfxBuffer.Count;i++)
         {
-            if (m_lstEfxBffer[i] == null) continue;
+            if (m_lstEfxBuffer[i] == null) continue;
             // Reuses the first buffered instance of that name that is not playing. An AlwaysDone
             // controller always reports IsPlay false, so it can be handed out again while it runs.
-            if (strName == m_lstEfxBffer[i].name && m_lstEfxBffer[i].IsPlay == false)
+            if (strName == m_lstEfxBuffer[i].name && m_lstEfxBuffer[i].IsPlay == false)
             { 
-                return m_lstEfxBffer[i];
+                return m_lstEfxBuffer[i];
             }
         }
         //读取的资源
@@ -174,7 +174,7 @@ public class CEfxManager : MonoBehaviour
         {
                 // Every newly created controller joins the pool; a result without an FXController
                 // is returned as null.
-                m_lstEfxBffer.Add(control);
+                m_lstEfxBuffer.Add(control);
         }
 
         return control;
@@ -240,15 +240,15 @@ public class CEfxManager : MonoBehaviour
     /// </summary>
     public void freeEfxBuffer()
     {
-        for (int i = 0; i < m_lstEfxBffer.Count;i++)
+        for (int i = 0; i < m_lstEfxBuffer.Count;i++)
         {
-            if (m_lstEfxBffer[i] == null) continue;
-            m_lstEfxBffer[i].stop();
+            if (m_lstEfxBuffer[i] == null) continue;
+            m_lstEfxBuffer[i].stop();
 
-			GameObject obj =  m_lstEfxBffer[i].gameObject;
+			GameObject obj =  m_lstEfxBuffer[i].gameObject;
 			CResourcePool.getInstance().recoverObject(obj,false,1);
         }
-        m_lstEfxBffer.Clear();
+        m_lstEfxBuffer.Clear();
     }
     #endregion
     //延时生成的管理
