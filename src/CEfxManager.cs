@@ -246,7 +246,7 @@ public class CEfxManager : MonoBehaviour
             m_lstEfxBuffer[i].stop();
 
 			GameObject obj =  m_lstEfxBuffer[i].gameObject;
-			CResourcePool.getInstance().recoverObject(obj,false,1);
+			CResourcePool.getInstance().recoverObject(obj,false,CRecyleType.Original);
         }
         m_lstEfxBuffer.Clear();
     }
