@@ -86,9 +86,9 @@ public class Efx_ChainLine : BaseEffect {
 		return distance;
 	}
 
-	private void fillPointList( int tSession ) {
-		if( tSession <= 1 ) tSession = 2;
-		point_set = new Vector3[ tSession ];
+	private void fillPointList( int tCount ) {
+		if( tCount <= 1 ) tCount = 2;
+		point_set = new Vector3[ tCount ];
 		for( int i = 0 ;i < point_set.Length ; i++ ) {
 			point_set[ i ] = Vector3.zero;
 		}
