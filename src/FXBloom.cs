@@ -33,12 +33,12 @@ public class FXBloom : MonoBehaviour {
 
 	}
 
-	public void SetFXActive(bool _boolean)
+	public void SetFXActive(bool active)
 	{
 			// The setter creates the instance on the main camera but sets the flag on this object.
 			if(_instance==null)
 		_instance=Camera.main.gameObject.AddComponent<FXBloom>();
-		if(_boolean)
+		if(active)
 		{
 
 			_isActive = true;

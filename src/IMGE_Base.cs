@@ -34,7 +34,7 @@ public class IMGE_Base : MonoBehaviour {
 	/// Any failed check turns the component off. Deactivating destroys the material, so the next
 	/// activation builds a new one.
 	/// </summary>
-	public void setActive( bool bol ) {
+	public void setActive( bool active ) {
 		
 		if( !CheckSupport() ) {
 			enabled = false;
@@ -49,7 +49,7 @@ public class IMGE_Base : MonoBehaviour {
 			return;
 		}
 		
-		if( bol ) {
+		if( active ) {
 			if( m_Material == null ) {
 				Shader sh = Shader.Find( shaderName );
 				if( sh == null || !sh.isSupported ) {

@@ -35,10 +35,10 @@ public class ImageEffectManager:MonoBehaviour
     //改变shader版本
     public void setShaderLOD(string shaderName, int Lod)
     {
-        Shader temp =Shader.Find(shaderName);
+        Shader shader =Shader.Find(shaderName);
         // Shader.Find returns null for a shader not in the build; there is nothing to set then.
-        if (temp != null)
-            temp.maximumLOD = Lod;
+        if (shader != null)
+            shader.maximumLOD = Lod;
     }
 
     /// <summary>
