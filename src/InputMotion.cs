@@ -3,7 +3,7 @@ using UnityEngine;
 public class InputMotion
 {
     /// <summary>
-    /// Not read anywhere in this class; the pinch threshold in use is deadzoom_double_buffer below.
+    /// Not read anywhere in this class.
     /// </summary>
     public static float deadZoom = 0.1f;
     public static Vector2 pos_screenTouch = Vector2.zero;
@@ -12,7 +12,7 @@ public class InputMotion
     /// Seconds allowed between the two taps of a double tap; after 0.3 s the pending first tap is
     /// dropped.
     /// </summary>
-    static float deadzoom_double_buffer = 0.3f;
+    static float double_tap_interval = 0.3f;
     /// <summary>
     /// Shared by both double-tap detectors, so calling both in one frame advances the timer twice.
     /// </summary>
@@ -95,7 +95,7 @@ public class InputMotion
             time_buffer += Time.deltaTime;
             // Window expired with only one tap: clear all state so the next tap counts as the
             // first again.
-            if (time_buffer > deadzoom_double_buffer)
+            if (time_buffer > double_tap_interval)
             {
                 time_buffer = 0;
                 click_time = 0;
@@ -129,7 +129,7 @@ public class InputMotion
         if(ifClicked)
         {
             time_buffer += Time.deltaTime;
-            if(time_buffer > deadzoom_double_buffer)
+            if(time_buffer > double_tap_interval)
             {
                 time_buffer = 0;
                 click_time = 0;
