@@ -18,7 +18,7 @@ public class InputMotion
     /// </summary>
     static float time_buffer = 0;//计时
     static bool ifClicked = false;
-    static int click_time = 0;//点击单位时间多少次
+    static int click_count = 0;//点击单位时间多少次
     static Vector2 source_device_pos = Vector2.zero;
 
     //摄像机移动增量
@@ -86,7 +86,7 @@ public class InputMotion
 
         if (DeviceInputDown(_index))
         {
-            click_time++;
+            click_count++;
             ifClicked = true;
         }
 
@@ -98,15 +98,15 @@ public class InputMotion
             if (time_buffer > double_tap_interval)
             {
                 time_buffer = 0;
-                click_time = 0;
+                click_count = 0;
                 ifClicked = false;
                 return false;
             }
         }
-        if (click_time > 1)
+        if (click_count > 1)
         {
             time_buffer = 0;
-            click_time = 0;
+            click_count = 0;
             ifClicked = false;
             return true;
         }
@@ -121,7 +121,7 @@ public class InputMotion
             return false;
         if(TouchInputDown())
         {
-            click_time++;
+            click_count++;
             if (!ifClicked)
                 ifClicked = true;
         }
@@ -132,14 +132,14 @@ public class InputMotion
             if(time_buffer > double_tap_interval)
             {
                 time_buffer = 0;
-                click_time = 0;
+                click_count = 0;
                 ifClicked = false;
                 return false;
             }
-            if(click_time > 1)
+            if(click_count > 1)
             {
                 time_buffer = 0;
-                click_time = 0;
+                click_count = 0;
                 ifClicked = false;
                 return true;
             }
