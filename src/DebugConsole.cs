@@ -15,7 +15,7 @@ public class UDPMsgSender
     {
 
     }
-    public void setUPDClient(string ip, int port)
+    public void setUDPClient(string ip, int port)
     {
         try
         {
@@ -29,16 +29,16 @@ public class UDPMsgSender
             socket = null;
         }
     }
-    public void sendTo(string msg,int channal)
+    public void sendTo(string msg,int channel)
     {
         if (socket != null && msg != null && msg != string.Empty && ipep != null)
         {
             //实现把字符发送给服务端       
             byte[] data = System.Text.Encoding.UTF8.GetBytes(msg);
-            byte[] lenghtBytes = BitConverter.GetBytes(data.Length);
+            byte[] lengthBytes = BitConverter.GetBytes(data.Length);
             byte[] send_bytes = new byte[data.Length + 5];
-            send_bytes[0] = (byte)channal;
-            Array.Copy(lenghtBytes, 0, send_bytes, 1, 4);
+            send_bytes[0] = (byte)channel;
+            Array.Copy(lengthBytes, 0, send_bytes, 1, 4);
             Array.Copy(data, 0, send_bytes, 5, data.Length);
             socket.SendTo(send_bytes, ipep);
         }
@@ -282,10 +282,10 @@ public class DebugConsole : MonoBehaviour {
     {
         m_enable_gc_log = b;
     }
-    public static void LogNet(string msg,int channal = 1)
+    public static void LogNet(string msg,int channel = 1)
     {
         if (IsLogNet)
-            udpSender.sendTo(msg + "\n", channal);
+            udpSender.sendTo(msg + "\n", channel);
     }
     private void show_finger_point_efx()
     {
@@ -415,7 +415,7 @@ public class DebugConsole : MonoBehaviour {
                 GUILayout.EndArea();
 
                 GUILayout.BeginArea(new Rect(Screen.width * 0.26f, 0, Screen.width * 0.25f, Screen.height));
-                darw_setting_board();
+                draw_setting_board();
                 GUILayout.EndArea();
 
                 GUILayout.BeginArea(new Rect(Screen.width * 0.52f, 0, Screen.width * 0.48f, Screen.height));
@@ -436,7 +436,7 @@ public class DebugConsole : MonoBehaviour {
     private string c_port = string.Empty;
     private string c_quick_port = string.Empty;
     private string c_asset_update_path = string.Empty;
-    void darw_setting_board()
+    void draw_setting_board()
     {
         GUILayout.BeginHorizontal();
         GUILayout.Label("Session");
@@ -469,7 +469,7 @@ public class DebugConsole : MonoBehaviour {
                 {
                     udpSender = new UDPMsgSender();
                 }
-                udpSender.setUPDClient(net_log_ip, 8001);
+                udpSender.setUDPClient(net_log_ip, 8001);
                 tag_log_net = "关闭NetLog";
             }
             else
