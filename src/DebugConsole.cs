@@ -297,7 +297,7 @@ public class DebugConsole : MonoBehaviour {
             GameObject ef = (GameObject)GameObject.Instantiate(go_finger, new Vector3(p.x, p.y, 0), Quaternion.identity);
         }
     }
-    private void check_press(ref bool is_press, ref bool is_check, int ajust_type, float interval = 0)
+    private void check_press(ref bool is_press, ref bool is_check, int corner, float interval = 0)
     {
         bool is_area = false;
         if (InputMotion.DeviceInputDown(0, true))
@@ -308,19 +308,19 @@ public class DebugConsole : MonoBehaviour {
                 return;
             }
 
-            if (ajust_type == 0)
+            if (corner == 0)
             {
                 is_area = InputMotion.DevicePosition.x < Screen.width / 2 && InputMotion.DevicePosition.y > Screen.height / 2;
             }
-            else if (ajust_type == 1)
+            else if (corner == 1)
             {
                 is_area = InputMotion.DevicePosition.x > Screen.width / 2 && InputMotion.DevicePosition.y < Screen.height / 2;
             }
-            else if (ajust_type == 2)
+            else if (corner == 2)
             {
                 is_area = InputMotion.DevicePosition.x < Screen.width / 2 && InputMotion.DevicePosition.y < Screen.height / 2;
             }
-            else if (ajust_type == 3)
+            else if (corner == 3)
             {
                 is_area = InputMotion.DevicePosition.x > Screen.width / 2 && InputMotion.DevicePosition.y > Screen.height / 2;
             }
