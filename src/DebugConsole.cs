@@ -294,7 +294,7 @@ public class DebugConsole : MonoBehaviour {
         if (go_finger != null)
         {
 
-            GameObject ef = (GameObject)GameObject.Instantiate(go_finger, new Vector3(p.x, p.y, 0), Quaternion.identity);
+            GameObject.Instantiate(go_finger, new Vector3(p.x, p.y, 0), Quaternion.identity);
         }
     }
     private void check_press(ref bool is_press, ref bool is_check, int corner, float interval = 0)
