@@ -98,8 +98,8 @@ public class DebugConsole : MonoBehaviour {
         }
         IsActive = false;
     }
-    public void setActive(string bol) {
-        if (bol == "0")
+    public void setActive(string state) {
+        if (state == "0")
         {
             IsActive = true;
         }
