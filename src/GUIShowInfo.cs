@@ -17,24 +17,24 @@ public class GUIShowInfo : MonoBehaviour {
 	
     public Vector3 offset=Vector3.zero;
 	private Vector3 _pos=Vector3.zero;
-	private Vector3 _pos_screem;
+	private Vector3 _pos_screen;
 	
-	private Rect rect_lable_info;
+	private Rect rect_label_info;
 	
 	void Start() {	
 		// The label rect is sized once from the screen size; a later resolution change keeps the
 		// old width and height.
-		rect_lable_info = new Rect(0, 0, Screen.width*size_weight_fit+1, Screen.height*size_height_fit+1);		
+		rect_label_info = new Rect(0, 0, Screen.width*size_weight_fit+1, Screen.height*size_height_fit+1);		
 	}	
 	void Update () {	
 		if (IsActive)
         {
-            _pos_screem = Camera.main.WorldToScreenPoint(_pos + this.gameObject.transform.position + offset);
+            _pos_screen = Camera.main.WorldToScreenPoint(_pos + this.gameObject.transform.position + offset);
 
-            rect_lable_info.x = _pos_screem.x;
+            rect_label_info.x = _pos_screen.x;
             // GUI rects measure y from the top while screen points measure it from the bottom, so
             // y is flipped.
-            rect_lable_info.y = Screen.height - _pos_screem.y;
+            rect_label_info.y = Screen.height - _pos_screen.y;
         }
 	}//End Update()
 	
@@ -47,7 +47,7 @@ public class GUIShowInfo : MonoBehaviour {
             }
             // Rich-text size tag, so size is in points and info must not contain unbalanced
             // markup.
-            GUI.Label(rect_lable_info, "<size=" + size + ">" + info + "</size>");
+            GUI.Label(rect_label_info, "<size=" + size + ">" + info + "</size>");
 
 
 		}
