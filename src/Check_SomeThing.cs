@@ -7,12 +7,12 @@ public class Check_SomeThing : MonoBehaviour
     {
         // This is a ContextMenu action run from the inspector, and a missing Renderer logs
         // nothing.
-        Renderer component = base.GetComponent<Renderer>();
-        if (component != null)
+        Renderer render = base.GetComponent<Renderer>();
+        if (render != null)
         {
             // Reading sharedMaterials does not create per-instance material copies the way reading
             // materials does.
-            foreach (Material material in component.sharedMaterials)
+            foreach (Material material in render.sharedMaterials)
             {
                 if (material == null) continue;
                 UnityEngine.Debug.Log(material.shader.name);
