@@ -5,7 +5,7 @@ using LuaInterface;
 public class CFreeObjectTranslator
 {
     public static CFreeObjectTranslator g_instance;
-    private List<OBjTrans> m_lstObjTran;
+    private List<ObjTrans> m_lstObjTran;
 
     public CFreeObjectTranslator() { }
 
@@ -14,7 +14,7 @@ public class CFreeObjectTranslator
         if (g_instance == null)
         {
             g_instance = new CFreeObjectTranslator();
-            g_instance.m_lstObjTran = new List<OBjTrans>();
+            g_instance.m_lstObjTran = new List<ObjTrans>();
             return g_instance;
         }
         return g_instance;
@@ -25,11 +25,11 @@ public class CFreeObjectTranslator
     {
         lock (m_lstObjTran)
         {
-            OBjTrans ObjTrans = new OBjTrans();
-            ObjTrans.m_nKey = nKey;
-            ObjTrans.m_Object = oObject;
-            ObjTrans.m_Translator = oObjectTranslator;
-            m_lstObjTran.Add(ObjTrans);
+            ObjTrans objTrans = new ObjTrans();
+            objTrans.m_nKey = nKey;
+            objTrans.m_Object = oObject;
+            objTrans.m_Translator = oObjectTranslator;
+            m_lstObjTran.Add(objTrans);
         }
     }
 
@@ -55,7 +55,7 @@ public class CFreeObjectTranslator
         }
     }
 
-    private class OBjTrans
+    private class ObjTrans
     {
         public int m_nKey;
         public object m_Object;
