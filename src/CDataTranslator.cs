@@ -7,8 +7,7 @@ public class CDataTranslator
 		if(param == null)
 			return null;
 		// Empty parts are dropped, so "a;;b;" gives ["a","b"]. Null input returns null.
-		string[] _pkArray = param.Split(new char[] { split },System.StringSplitOptions.RemoveEmptyEntries);
-		return _pkArray;
+		return param.Split(new char[] { split },System.StringSplitOptions.RemoveEmptyEntries);
 	}
 	
 	/// <summary>
@@ -65,7 +64,6 @@ public class CDataTranslator
 			array_out[i*2] = t_char[0];
 			array_out[i*2+1] = array_str[i];
 		}
-		string t_outStr = new string(array_out);
-		return t_outStr;
+		return new string(array_out);
 	}
 }
