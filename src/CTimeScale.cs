@@ -66,9 +66,9 @@ public class CTimeScale : MonoBehaviour
 	/// throws from float.Parse.
 	/// </summary>
 	public void setScaleMotion( string param ) {
-		string[] sz = CDataTranslator.StringToArray( param , ';' );
-		if( sz == null || sz.Length <3 ) return;
-		setScaleMotion( float.Parse( sz[0] , CultureInfo.InvariantCulture ) , float.Parse( sz[1] , CultureInfo.InvariantCulture ) , float.Parse( sz[2] , CultureInfo.InvariantCulture ) );
+		string[] strParam = CDataTranslator.StringToArray( param , ';' );
+		if( strParam == null || strParam.Length <3 ) return;
+		setScaleMotion( float.Parse( strParam[0] , CultureInfo.InvariantCulture ) , float.Parse( strParam[1] , CultureInfo.InvariantCulture ) , float.Parse( strParam[2] , CultureInfo.InvariantCulture ) );
 	}
 
 	/// <summary>
