@@ -19,10 +19,10 @@ public class Efx_Chain : BaseEffect {
 	/// </summary>
 	private float getDistance { get { return Vector3.Distance( source_pos , current_pos ); } }
 
-	public void setChain( Vector3 from , Vector3 to  , string headPoint , float dur ) {
+	public void setChain( Vector3 from , Vector3 to  , string headEfx , float dur ) {
 		target_pos = to;
 		source_pos = from;
-		head_efx = headPoint;
+		head_efx = headEfx;
 
 		duration = dur;
 		current_pos = source_pos;
