@@ -98,9 +98,9 @@ public class TCameraController : MonoBehaviour
     }
 
     bool lockInput = false;
-    public void setLockInput(bool bl)
+    public void setLockInput(bool bLock)
     {
-        lockInput = bl;
+        lockInput = bLock;
     }
 
     public void setFOV(float Value)
