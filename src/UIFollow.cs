@@ -23,18 +23,18 @@ public class UIFollow : MonoBehaviour
             // m_bFirstSet is never set to true, so every frame takes this path and repositions.
             if (m_bFirstSet == false)
             {
-                updaePlace();
+                updatePlace();
                 return;
             }
             if (m_posLast.x != posNew.x || m_posLast.y != posNew.y || m_posLast.z != posNew.z)
-                updaePlace();
-            updaePlace();
+                updatePlace();
+            updatePlace();
         }
         else
             this.gameObject.SetActive(false);
     }
 
-    private void updaePlace() {
+    private void updatePlace() {
         if (this.m_camera != null && this.m_goTarget != null) {
             Vector3 worldPos = this.m_goTarget.transform.position + this.Offset;
 
@@ -54,7 +54,7 @@ public class UIFollow : MonoBehaviour
     }
 
     /// <summary>
-    /// Must be called before setTarget; updaePlace does nothing until a camera is set.
+    /// Must be called before setTarget; updatePlace does nothing until a camera is set.
     /// </summary>
     public void setUICamera(UICamera uiCamera)
     {
@@ -66,7 +66,7 @@ public class UIFollow : MonoBehaviour
     {
         this.m_bFirstSet = false;
         this.m_goTarget = go;
-        this.updaePlace();
+        this.updatePlace();
     }
 
     public void release()
@@ -85,7 +85,7 @@ public class UIFollow : MonoBehaviour
         {
             this.m_bFirstSet = false;
             this.m_goTarget = value;
-            this.updaePlace();
+            this.updatePlace();
         }
     }
 
