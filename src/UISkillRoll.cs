@@ -227,7 +227,7 @@ public class UISkillRoll : MonoBehaviour
                         }
                         else
                         {
-							 update_round_redius(1);
+							 update_round_reduce(1);
                         }
                         updateSelectChanged();
 
@@ -328,7 +328,7 @@ public class UISkillRoll : MonoBehaviour
     /// Mirror of update_round_add in the other direction, moving the end button when the selection
     /// reaches it.
     /// </summary>
-    void update_round_redius(int num)
+    void update_round_reduce(int num)
     {
         if (num < 0)
         {
