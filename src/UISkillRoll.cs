@@ -24,13 +24,13 @@ public class UISkillRoll : MonoBehaviour
         return g_instance;
     }
 
-    private bool _isActice = true;
+    private bool _isActive = true;
     public bool IsActive
     {
-        get { return _isActice; }
+        get { return _isActive; }
     }
 
-    private Transform rollAixes;
+    private Transform rollAxis;
 
     private UISkillButton _selected;
     public UISkillButton Selected
@@ -82,12 +82,12 @@ public class UISkillRoll : MonoBehaviour
     private Vector3 _start_pos = new Vector3(Screen.width, 0, 0);
     void Awake()
     {
-        rollAixes = gameObject.transform.FindChild("aixes");
-        if (rollAixes == null)
+        rollAxis = gameObject.transform.FindChild("aixes");
+        if (rollAxis == null)
         {
             GameObject go = new GameObject("aixes");
-            rollAixes = go.transform;
-            rollAixes.parent = this.transform;
+            rollAxis = go.transform;
+            rollAxis.parent = this.transform;
         }
     }
 
@@ -124,7 +124,7 @@ public class UISkillRoll : MonoBehaviour
             // starting at the angle offset.
             float x = distanceroll * Mathf.Cos(2 * Mathf.PI * i / countroll + _angleOffset);
             float y = distanceroll * Mathf.Sin(2 * Mathf.PI * i / countroll + _angleOffset);
-            go.transform.parent = rollAixes.transform;
+            go.transform.parent = rollAxis.transform;
             go.transform.localScale = sourceScale;
             go.transform.localPosition = new Vector3(x, y, 0);
         }
@@ -195,7 +195,7 @@ public class UISkillRoll : MonoBehaviour
                 if (Vector3.Distance(InputMotion.TouchPosition0, _start_pos) < (Screen.width / 4))
                 {
                     sourcePos = InputMotion.TouchPosition0;
-                    _source_angle = rollAixes.transform.localEulerAngles.z;
+                    _source_angle = rollAxis.transform.localEulerAngles.z;
                     m_isPress = true;
                 }
             }
@@ -243,7 +243,7 @@ public class UISkillRoll : MonoBehaviour
 
 
         // Eases toward the step count times the step angle so the wheel snaps to whole slots.
-        rollAixes.transform.localEulerAngles = new Vector3(0, 0, Mathf.SmoothDampAngle(rollAixes.transform.localEulerAngles.z, _rcount * deadzoom, ref _vel, 0.2f));
+        rollAxis.transform.localEulerAngles = new Vector3(0, 0, Mathf.SmoothDampAngle(rollAxis.transform.localEulerAngles.z, _rcount * deadzoom, ref _vel, 0.2f));
 
         for (int i = 0; i < skillButton.Count; i++)
         {
