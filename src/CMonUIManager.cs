@@ -417,13 +417,13 @@ public class CMonUIManager : IUIEventTranslator{
 
 	public void setValue(string strViewTag, string strObj, string strCom, string strPro, object objValue){
 		lock(m_lstUpdateData){
-			TOnePropertyData ttt = new TOnePropertyData();
-			ttt.m_sTargetName = strViewTag;
-			ttt.m_sObj = strObj;
-			ttt.m_sCom = strCom;
-			ttt.m_sPro = strPro;
-			ttt.m_oValue = objValue;
-			m_lstUpdateData.Add(ttt);
+			TOnePropertyData propertyData = new TOnePropertyData();
+			propertyData.m_sTargetName = strViewTag;
+			propertyData.m_sObj = strObj;
+			propertyData.m_sCom = strCom;
+			propertyData.m_sPro = strPro;
+			propertyData.m_oValue = objValue;
+			m_lstUpdateData.Add(propertyData);
 		}
 	}
 	
@@ -444,25 +444,25 @@ public class CMonUIManager : IUIEventTranslator{
 		// While m_bCanUpdate is false, property updates keep piling up in the queue rather than
 		// being lost.
 		if (m_lstUpdateData.Count > 0 && m_bCanUpdate){
-			ArrayList lstVlues = null;
+			ArrayList lstValues = null;
 			lock(m_lstUpdateData){
-				lstVlues = (ArrayList)m_lstUpdateData.Clone();
+				lstValues = (ArrayList)m_lstUpdateData.Clone();
 				m_lstUpdateData.Clear();
 			}
-			updatePropertys(lstVlues);
+			updatePropertys(lstValues);
 		}
 		
 		if (m_lstUpdateView.Count > 0){
-			ArrayList lstAndroid = null;
+			ArrayList lstUpdate = null;
 			lock(m_lstUpdateView){
-				lstAndroid = (ArrayList)m_lstUpdateView.Clone();
+				lstUpdate = (ArrayList)m_lstUpdateView.Clone();
 				m_lstUpdateView.Clear();
 			}
 			
-			int nCount = lstAndroid.Count;
+			int nCount = lstUpdate.Count;
 			TUpdateData data;
 			for(int i=0; i < nCount; i++){
-				data = (TUpdateData)lstAndroid[i];
+				data = (TUpdateData)lstUpdate[i];
 				CLuaMain.getInstance().callEvnetDispatch(data.m_strEventID, data.m_obj);
 			}
 		}
