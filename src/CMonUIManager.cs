@@ -30,7 +30,7 @@ public class CMonUIManager : IUIEventTranslator{
 	struct TOneRefreshData{
 		public string m_sView;
 		public string m_sEvent;
-		public object[] dicData;
+		public object[] m_arrData;
 	}
 
 	struct TOptViewData{
@@ -260,7 +260,7 @@ public class CMonUIManager : IUIEventTranslator{
 		
 		foreach(TOneRefreshData one in lstValue){
 			if (m_dicViewBase.ContainsKey(one.m_sView) && m_dicViewBase[one.m_sView].cRefreshView != null){
-				m_dicViewBase[one.m_sView].cRefreshView.refresh(one.m_sEvent, one.dicData);
+				m_dicViewBase[one.m_sView].cRefreshView.refresh(one.m_sEvent, one.m_arrData);
 			}
 		}
 	}
@@ -410,7 +410,7 @@ public class CMonUIManager : IUIEventTranslator{
 			TOneRefreshData one = new TOneRefreshData();
 			one.m_sView = strViewTag;
 			one.m_sEvent = strEvent;
-			one.dicData = arrData;
+			one.m_arrData = arrData;
 			m_lstRefreshData.Add(one);
 		}
 	}
