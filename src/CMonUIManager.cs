@@ -602,24 +602,24 @@ public class CMonUIManager : IUIEventTranslator{
 	/// </summary>
 	public Vector3 GetShowPlace(Vector3 targetScreenPosition, Vector2 targetSize, Vector2 distance){
 		Vector3 position = ScreenPointToPositionPoint (targetScreenPosition);
-		Vector2 ttps = new Vector2 (targetSize.x / NGUITools.ScreenHeightScale, 
+		Vector2 scaledSize = new Vector2 (targetSize.x / NGUITools.ScreenHeightScale, 
 		                            targetSize.y / NGUITools.ScreenHeightScale);
 
-		Vector2 ads = new Vector2 (distance.x / NGUITools.ScreenHeightScale, 
+		Vector2 scaledDistance = new Vector2 (distance.x / NGUITools.ScreenHeightScale, 
 		                           distance.y / NGUITools.ScreenHeightScale);
 		
 		Vector3 s = Vector3.zero;
 
-		if (targetScreenPosition.x + ttps.x + ads.x > ScreenWidth) {
-			s.x = targetScreenPosition.x - ttps.x - ads.x;
+		if (targetScreenPosition.x + scaledSize.x + scaledDistance.x > ScreenWidth) {
+			s.x = targetScreenPosition.x - scaledSize.x - scaledDistance.x;
 		} else {
-			s.x = targetScreenPosition.x + ads.x;
+			s.x = targetScreenPosition.x + scaledDistance.x;
 		}
 		
-		if (targetScreenPosition.y - ttps.y - ads.y < 0) {
-			s.y = targetScreenPosition.y + ads.y + ttps.y;
+		if (targetScreenPosition.y - scaledSize.y - scaledDistance.y < 0) {
+			s.y = targetScreenPosition.y + scaledDistance.y + scaledSize.y;
 		} else {
-			s.y = targetScreenPosition.y - ads.y;
+			s.y = targetScreenPosition.y - scaledDistance.y;
 		}
 		s = ScreenPointToPositionPoint (s);
 		return s;
