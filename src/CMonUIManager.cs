@@ -601,7 +601,6 @@ public class CMonUIManager : IUIEventTranslator{
 	/// the left; below unless it would pass the bottom edge, then above.
 	/// </summary>
 	public Vector3 GetShowPlace(Vector3 targetScreenPosition, Vector2 targetSize, Vector2 distance){
-		Vector3 position = ScreenPointToPositionPoint (targetScreenPosition);
 		Vector2 scaledSize = new Vector2 (targetSize.x / NGUITools.ScreenHeightScale, 
 		                            targetSize.y / NGUITools.ScreenHeightScale);
 
