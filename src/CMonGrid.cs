@@ -122,10 +122,10 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 	{
 		resetSize ();
 		//格子回弹组件
-		UICenterOnChild _cmd=GetComponent<UICenterOnChild>();
-		if(_cmd!=null)
+		UICenterOnChild centerOnChild=GetComponent<UICenterOnChild>();
+		if(centerOnChild!=null)
 		{
-			_cmd.onCenter=onCenter;
+			centerOnChild.onCenter=onCenter;
 		}
 	}
 
@@ -784,10 +784,10 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 	    // Only an upper bound is checked; callers pass 0-based indices.
 	    if(m_lstItems.Count>index)
 	    {
-            UICenterOnChild _cmd = GetComponent<UICenterOnChild>();
-            if (_cmd != null)
+            UICenterOnChild centerOnChild = GetComponent<UICenterOnChild>();
+            if (centerOnChild != null)
             {
-                _cmd.CenterOn(m_lstItems[index].transform,true);
+                centerOnChild.CenterOn(m_lstItems[index].transform,true);
             }
 	    }
 	}
