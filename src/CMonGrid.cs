@@ -251,15 +251,15 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 
 			// The list grows by one slot first so setItemPlace can write index i+1 for the last
 			// shifted item without going out of range.
-			int num=m_lstItems.Count;
+			int oldCount=m_lstItems.Count;
 			
 			m_lstItems.Add(null);
 
 
 			// Shifts items at index and after up one cell, from the last down so each item moves
-			// before its predecessor overwrites its slot; num is the old count, so the new slot
+			// before its predecessor overwrites its slot; the loop starts below oldCount, so the new slot
 			// is only filled by these moves or by the target.
-			for(int i = num - 1; i >= index ; --i)
+			for(int i = oldCount - 1; i >= index ; --i)
 			{
 				if (m_lstItems[i]!=null)
 				{
@@ -392,8 +392,8 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 	{
 			lock (m_lstItems) {
 				resetSize ();
-				int num = m_lstItems.Count;
-				for (int i=0; i< num; i++) {
+				int nCount = m_lstItems.Count;
+				for (int i=0; i< nCount; i++) {
 					setItemPlace (m_lstItems [i], i);
 				}
 				m_bUpdateAll = false;
