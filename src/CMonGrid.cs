@@ -327,14 +327,13 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 		}
 		return _target;
 	}
-	private void setItemPlace ( GameObject ogTar,int index)
+	private void setItemPlace ( GameObject goItem,int index)
 	{
-		GameObject ogRes = ogTar;
-		if (ogRes != null)
+		if (goItem != null)
 		{
 			// Also stores the object at this index, so this method is what actually fills list
 			// slots.
-			m_lstItems[index]=ogRes;
+			m_lstItems[index]=goItem;
 				
 			int row;
 			int column;
@@ -372,15 +371,15 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 			{
 				vec3Pos.x = m_nBaseX - (column * (m_nItemWidth*m_nScale + m_nSpaceRow));
 			}
-			ogRes.transform.localPosition = vec3Pos;
-			ogRes.transform.localScale = new Vector3(m_nScale,m_nScale,1.0f);
-			UIButton[] _arrUIButtons = ogRes.GetComponentsInChildren<UIButton>(true);
+			goItem.transform.localPosition = vec3Pos;
+			goItem.transform.localScale = new Vector3(m_nScale,m_nScale,1.0f);
+			UIButton[] _arrUIButtons = goItem.GetComponentsInChildren<UIButton>(true);
 			for(int i = 0; i < _arrUIButtons.Length; ++i)
 			{
 				_arrUIButtons[i].setViewName(m_strViewName);
 				_arrUIButtons[i].pos = index + 1;
 			}
-			CMonGrid[] _arrCUIGrid = ogRes.GetComponentsInChildren<CMonGrid>(true);
+			CMonGrid[] _arrCUIGrid = goItem.GetComponentsInChildren<CMonGrid>(true);
 			for(int i=0;i<_arrCUIGrid.Length;++i)
 			{
 				_arrCUIGrid[i].setViewName(m_strViewName);
