@@ -679,30 +679,30 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 	#region 居中
 	private Vector2 getNowRowAndColumn()
 	{
-		Vector2 vec1=new Vector2(1,1);
+		Vector2 rowAndColumn=new Vector2(1,1);
 		if (m_eExtendType==EExtendType.ExtendType_Row)
 		{
-			vec1.x=Mathf.Min(m_nLineCount, lstItems.Count);
+			rowAndColumn.x=Mathf.Min(m_nLineCount, lstItems.Count);
 			// x is the columns used (at most lineCount) and y the rows needed, e.g. 12 items in 5
 			// columns give 5 by 3.
-			vec1.y=Mathf.CeilToInt((float)lstItems.Count/m_nSizeColumn);
+			rowAndColumn.y=Mathf.CeilToInt((float)lstItems.Count/m_nSizeColumn);
 		}
 		else 
 		{
-			vec1.x=Mathf.Min(m_nLineCount, lstItems.Count);
-			vec1.y=Mathf.CeilToInt((float)lstItems.Count/m_nSizeColumn);
+			rowAndColumn.x=Mathf.Min(m_nLineCount, lstItems.Count);
+			rowAndColumn.y=Mathf.CeilToInt((float)lstItems.Count/m_nSizeColumn);
 		}
-		return vec1;
+		return rowAndColumn;
 	}
 
 	public void center()
 	{
 		if(isCenter&&gameObject!=null)
 		{
-			Vector2 vec2=getNowRowAndColumn();
+			Vector2 rowAndColumn=getNowRowAndColumn();
 			// Offsets the grid left and down by half its span, with the gaps setItemPlace uses.
-			float xpos=(float)(centerPlace.x-0.5*(vec2.x)*(spaceRow+m_nItemWidth));
-			float ypos=(float)(centerPlace.y-0.5*(vec2.y)*(spaceColumn+m_nItemHeight));
+			float xpos=(float)(centerPlace.x-0.5*(rowAndColumn.x)*(spaceRow+m_nItemWidth));
+			float ypos=(float)(centerPlace.y-0.5*(rowAndColumn.y)*(spaceColumn+m_nItemHeight));
 			gameObject.transform.localPosition=new Vector3(xpos,ypos,gameObject.transform.localPosition.z);
 		}
 	}
@@ -713,11 +713,11 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 		if(widgetBack!=null&&widgetBack.gameObject!=null&&gameObject!=null)
 		{
 
-			Vector2 vec2=getNowRowAndColumn();
+			Vector2 rowAndColumn=getNowRowAndColumn();
 			// Span is n cells plus n-1 gaps plus a margin each side; 5 columns of 100 with gap 10
 			// and margin 0 give width 540.
-			int width=(int)(vec2.x*(spaceRow+m_nItemWidth)-spaceRow+(2*backDistance.x));
-			int height=(int)(vec2.y*(spaceColumn+m_nItemHeight)-spaceColumn+(2*backDistance.y));
+			int width=(int)(rowAndColumn.x*(spaceRow+m_nItemWidth)-spaceRow+(2*backDistance.x));
+			int height=(int)(rowAndColumn.y*(spaceColumn+m_nItemHeight)-spaceColumn+(2*backDistance.y));
 			widgetBack.width=width;
 			widgetBack.height=height;
 			// Item origins are taken as their centres, so the background's corner sits half an
