@@ -34,8 +34,8 @@ public class CJoySystem : MonoBehaviour
     Vector3 m_targetPos = Vector3.zero;
     Vector3 m_vel = Vector3.zero;
     Vector3 m_vecMove = Vector3.zero;
-    TweenAlpha ta;
-    TweenPosition tp;
+    TweenAlpha tweenAlpha;
+    TweenPosition tweenPosition;
     RaycastHit m_hit;
     bool m_isActive = true;
     bool m_isPress = false;
@@ -104,19 +104,19 @@ public class CJoySystem : MonoBehaviour
             m_gJoyPoint = trans.gameObject;
         }
         //获取tweenAlpha
-        ta = m_gJoy.gameObject.GetComponent<TweenAlpha>();
-        if (ta==null)
+        tweenAlpha = m_gJoy.gameObject.GetComponent<TweenAlpha>();
+        if (tweenAlpha==null)
         {
-            ta = m_gJoy.gameObject.AddComponent<TweenAlpha>();
+            tweenAlpha = m_gJoy.gameObject.AddComponent<TweenAlpha>();
         }
         // Starts the fade tween forward at startup; a press plays it in reverse and ReSet plays it
         // forward again.
-        ta.Play(true);
+        tweenAlpha.Play(true);
         //获取TweenPosition
-        tp = m_gJoyPoint.gameObject.GetComponent<TweenPosition>();
-        if (tp==null)
+        tweenPosition = m_gJoyPoint.gameObject.GetComponent<TweenPosition>();
+        if (tweenPosition==null)
         {
-            tp = m_gJoyPoint.gameObject.AddComponent<TweenPosition>();
+            tweenPosition = m_gJoyPoint.gameObject.AddComponent<TweenPosition>();
             
         }
     }
@@ -154,7 +154,7 @@ public class CJoySystem : MonoBehaviour
             {
                 if (!m_isPress)
                 {
-                    ta.Play(false);
+                    tweenAlpha.Play(false);
                     m_sourcePos = InputMotion.DevicePosition;
                     m_gJoy.gameObject.transform.position = UICamera.currentCamera.ScreenToWorldPoint(m_sourcePos);
                 }
@@ -226,12 +226,12 @@ public class CJoySystem : MonoBehaviour
     /// </summary>
     void ReSet()
     {
-        ta.Play(true);
+        tweenAlpha.Play(true);
         // Springs the knob from wherever it sits back to the centre.
-        tp.from = m_gJoyPoint.gameObject.transform.localPosition;
-        tp.to = Vector3.zero;
-        tp.ResetToBeginning();
-        tp.Play();
+        tweenPosition.from = m_gJoyPoint.gameObject.transform.localPosition;
+        tweenPosition.to = Vector3.zero;
+        tweenPosition.ResetToBeginning();
+        tweenPosition.Play();
         m_vecMove = Vector3.zero;
         m_isPress = false;
     }
