@@ -186,7 +186,6 @@ public class CJoySystem : MonoBehaviour
                 //虚拟点更新
                 m_gJoyPoint.gameObject.transform.position = UICamera.currentCamera.ScreenToWorldPoint(m_targetPos);
                 //按钮死区 静止区域
-                float a = 0f;
                 Vector3 dir = CMathX.Direction(m_sourcePos, m_targetPos);
                 if (offset > deadZoom)
                 {
