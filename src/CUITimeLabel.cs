@@ -121,7 +121,7 @@ public class CUITimeLabel : MonoBehaviour, IUpdateControl
         if (this.lblTime != null)
         {
             this.lblTime.text = this.systemTime ? DateTime.Now.ToString(this.m_strFormat) :
-                string.Format(this.m_strFormat, new object[] { this.changeOneTime(this.m_strFormat.IndexOf("{3}") != -1 ? this.timeSpan.Hours : (this.timeSpan.Days * 0x18) + this.timeSpan.Hours), this.changeOneTime(this.timeSpan.Minutes), this.changeOneTime(this.timeSpan.Seconds), this.changeOneTime(this.timeSpan.Days) });
+                string.Format(this.m_strFormat, new object[] { this.changeOneTime(this.m_strFormat.IndexOf("{3}") != -1 ? this.timeSpan.Hours : (this.timeSpan.Days * 24) + this.timeSpan.Hours), this.changeOneTime(this.timeSpan.Minutes), this.changeOneTime(this.timeSpan.Seconds), this.changeOneTime(this.timeSpan.Days) });
         }
     }
 
@@ -155,7 +155,7 @@ public class CUITimeLabel : MonoBehaviour, IUpdateControl
                     // Days are folded back into the first field, so the hours can exceed 23: for
                     // 90061 seconds, Days=1, Hours=1, Minutes=1, Seconds=1, and "{0}:{1}:{2}"
                     // shows "25:01:01".
-                    this.lblTime.text = string.Format(this.m_strFormat, this.changeOneTime((this.timeSpan.Days * 0x18) + this.timeSpan.Hours), this.changeOneTime(this.timeSpan.Minutes), this.changeOneTime(this.timeSpan.Seconds));
+                    this.lblTime.text = string.Format(this.m_strFormat, this.changeOneTime((this.timeSpan.Days * 24) + this.timeSpan.Hours), this.changeOneTime(this.timeSpan.Minutes), this.changeOneTime(this.timeSpan.Seconds));
                 }
             }
             else if (this.timeID != 0)
