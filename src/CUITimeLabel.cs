@@ -140,7 +140,7 @@ public class CUITimeLabel : MonoBehaviour, IUpdateControl
                 // of 0 throws DivideByZeroException here.
                 if (this.useTimeClick && ((this.m_Time % this.timeClickRate) == 0))
                 {
-                    int time = (int) (this.m_Time / this.timeClickRate);
+                    int time = this.m_Time / this.timeClickRate;
                     CMessageTranslator.getInstance().passToNet(this.callBackEvent, time);
                 }
                 this.timeSpan = new TimeSpan(0, 0, this.m_Time);
