@@ -150,7 +150,7 @@ public class CFaceManager
         int startPos = 0;
         for (int i = 0; i < lenSum; i++)
         {
-            startPos = 48 + oneFaceLen * i;
+            startPos = startAscii + oneFaceLen * i;
             frame = new int[oneFaceLen];
             for (int j = 0; j < oneFaceLen; j++)
             {
