@@ -107,7 +107,6 @@ public class CDeploymentGrid : MonoBehaviour,IUIEvent,IUpdateControl {
         // Slots are added in child order, not sorted by name; index lookups assume node_0 to
         // node_9 are the first children in that order.
         m_lstNode.Clear();
-        int nMax = 0;
         for (int i = 0; i < this.transform.childCount; i++)
         {
             GameObject child = this.transform.GetChild(i).gameObject;
