@@ -12,7 +12,6 @@ public class CRefreshView : CBaseRefresh
 
 	public void addUpdateInfo (string strEvent, string strPro, object data)
 	{
-		CRefreshView refreshView = gameObject.GetComponent <CRefreshView>();
 		lock(dicUpdateInfo)
 		{
 			Dictionary <string, object> dicTmpUpdate = null;
