@@ -55,15 +55,15 @@ public class CMonViewBase : MonoBehaviour, ICViewBase
     {
         if (this.gameObject.transform.parent != null)
         {
-            UIPanel comFartherPanel = this.gameObject.transform.parent.GetComponent<UIPanel>();
-            if (comFartherPanel != null)
+            UIPanel comParentPanel = this.gameObject.transform.parent.GetComponent<UIPanel>();
+            if (comParentPanel != null)
             {
                 UIPanel[] lstChildPanel = this.gameObject.transform.GetComponentsInChildren<UIPanel>(true);
                 for (int i = 0, nCnt = lstChildPanel.Length; i < nCnt; i++)
                 {
                     // Raises each panel to the parent's depth plus its own plus one: parent 10,
                     // child 2 becomes 13. The search includes this object and inactive children.
-                    lstChildPanel[i].depth = comFartherPanel.depth + lstChildPanel[i].depth + 1;
+                    lstChildPanel[i].depth = comParentPanel.depth + lstChildPanel[i].depth + 1;
                 }
 
             }
