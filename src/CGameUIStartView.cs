@@ -39,15 +39,15 @@ public class CGameUIStartView : MonoBehaviour
         DestroyImmediate(gameObject);
     }
 
-    IEnumerator panel_alpha_falloff(float hf)
+    IEnumerator panel_alpha_falloff(float duration)
     {
-        float curret = 0;
-        // Unscaled time keeps the fade running while the time scale is 0. Example: with hf = 2 and
+        float elapsed = 0;
+        // Unscaled time keeps the fade running while the time scale is 0. Example: with duration = 2 and
         // 1 second gone, alpha is 0.5.
-        while (curret < hf)
+        while (elapsed < duration)
         {
-            curret  += Time.unscaledDeltaTime;
-            panel.alpha = 1 - curret / hf;
+            elapsed  += Time.unscaledDeltaTime;
+            panel.alpha = 1 - elapsed / duration;
             yield return null;
         }
         DestroyImmediate(gameObject);
