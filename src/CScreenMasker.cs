@@ -201,9 +201,9 @@ public class CScreenMasker : MonoBehaviour
     /// <summary>
     /// set static screen mask
     /// </summary>
-    /// <param name="bValue"></param>
+    /// <param name="targetColor"></param>
     /// <param name="inCross"></param>
-    public void openStaticViewMask(float bValue, float inCross) {
+    public void openStaticViewMask(float targetColor, float inCross) {
         if (this.isStaticViewMask) {
             return;
         }
@@ -211,7 +211,7 @@ public class CScreenMasker : MonoBehaviour
         this.isStaticViewMask = true;
 
         // setting playing
-        this.setViewMask(bValue, inCross, float.MaxValue, inCross);
+        this.setViewMask(targetColor, inCross, float.MaxValue, inCross);
     }
 
     public void closeStaticViewMask(float outCross = 0.2f) {
@@ -241,18 +241,18 @@ public class CScreenMasker : MonoBehaviour
         }
     }
 
-    public void playViewMask(float bValue, float inCross, float fDuration, float outCross)
+    public void playViewMask(float targetColor, float inCross, float fDuration, float outCross)
     {
         if (this.isStaticViewMask) {
             return;
         }
-        this.setViewMask(bValue, inCross, fDuration, outCross);
+        this.setViewMask(targetColor, inCross, fDuration, outCross);
     }
 
-    private void setViewMask(float bValue, float inCross, float fDuration, float outCross)
+    private void setViewMask(float targetColor, float inCross, float fDuration, float outCross)
     {
 
-        this.m_targetColor = bValue;
+        this.m_targetColor = targetColor;
         this.m_duration = fDuration;
         this.m_crossIn = inCross;
         this.m_crossOut = outCross;
