@@ -13,13 +13,13 @@ public class CScreenLimit  {
     /// </summary>
     /// <param name="point"></param>
     /// <returns></returns>
-    public static bool InRange(Vector3 point, float x, float y, float width, float heigth)
+    public static bool InRange(Vector3 point, float x, float y, float width, float height)
     {
         // Flips y so the rectangle is measured from the top of the screen while the input point is
         // from the bottom.
         point.y = Screen.height - point.y;
         // Edges are exclusive: a point exactly on the border is outside.
-        if (point.x > x && point.x < x + width && point.y > y && point.y < y + heigth)
+        if (point.x > x && point.x < x + width && point.y > y && point.y < y + height)
         {
             return true;
         }
