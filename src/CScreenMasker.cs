@@ -20,7 +20,7 @@ public class CScreenMasker : MonoBehaviour
     private float m_bufTime = 0;
     private EVENT_ELEMENT m_callBack = null;
 
-    private MeshRenderer m_matEfxScreen = null;                     // screen mat material render
+    private MeshRenderer m_efxScreen = null;                     // screen mat material render
 
     #region ScreenVeiw Effect
 
@@ -136,7 +136,7 @@ public class CScreenMasker : MonoBehaviour
 
     #region screen view mask image
     public MeshRenderer getEfxScreen() {
-        return m_matEfxScreen;
+        return m_efxScreen;
     }
 
     /// <summary>
@@ -144,15 +144,15 @@ public class CScreenMasker : MonoBehaviour
     /// </summary>
     /// <param name="active"></param>
     public void setEfxScreenActive(bool active) {
-        // Throws if createScreenMask has not run, since m_matEfxScreen is only assigned there.
-        m_matEfxScreen.enabled = active;
+        // Throws if createScreenMask has not run, since m_efxScreen is only assigned there.
+        m_efxScreen.enabled = active;
     }
 
     /// <summary>
     /// update screen
     /// </summary>
     private void updateViewMask() {
-        if (m_isViewMask && m_matEfxScreen != null) {
+        if (m_isViewMask && m_efxScreen != null) {
             if (m_bufDuration >= m_duration) {
                 // The fade-out advances by the frame time once per frame.
                 m_bufCrossOut += Time.deltaTime;
@@ -161,9 +161,9 @@ public class CScreenMasker : MonoBehaviour
                     m_currentViewColor.g = m_sourceColor;
                     m_currentViewColor.b = m_sourceColor;
                     m_currentViewColor.a = m_sourceColor;
-                    m_matEfxScreen.material.SetColor(nameColor, m_currentViewColor);
+                    m_efxScreen.material.SetColor(nameColor, m_currentViewColor);
 
-                    m_matEfxScreen.enabled = false;
+                    m_efxScreen.enabled = false;
                     m_isViewMask = false;
                 }
                 else {
@@ -174,7 +174,7 @@ public class CScreenMasker : MonoBehaviour
                     m_currentViewColor.g = curColor;
                     m_currentViewColor.b = curColor;
                     m_currentViewColor.a = curColor;
-                    m_matEfxScreen.material.SetColor(nameColor, m_currentViewColor);
+                    m_efxScreen.material.SetColor(nameColor, m_currentViewColor);
                 }
             }
             else {
@@ -192,7 +192,7 @@ public class CScreenMasker : MonoBehaviour
                     m_currentViewColor.g = curColor;
                     m_currentViewColor.b = curColor;
                     m_currentViewColor.a = curColor;
-                    m_matEfxScreen.material.SetColor(nameColor, m_currentViewColor);
+                    m_efxScreen.material.SetColor(nameColor, m_currentViewColor);
                 }
             }
         }
@@ -262,7 +262,7 @@ public class CScreenMasker : MonoBehaviour
 
         this.m_isViewMask = true;
 
-        m_matEfxScreen.enabled = true;
+        m_efxScreen.enabled = true;
     }
 
 
@@ -309,8 +309,8 @@ public class CScreenMasker : MonoBehaviour
 
         mr.material = new Material(Shader.Find("Custom/ScreenMask_Efx"));
 
-        m_matEfxScreen = mr;
-        m_matEfxScreen.enabled = false;
+        m_efxScreen = mr;
+        m_efxScreen.enabled = false;
     }
 
 
