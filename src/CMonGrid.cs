@@ -305,10 +305,10 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 			// onCenter use.
 			_arrUIButtons[i].pos = index + 1;
 		}
-		CMonGrid[] _arrCUIGrid = _target.GetComponentsInChildren<CMonGrid>(true);
-		for(int i = 0; i < _arrCUIGrid.Length; ++i)
+		CMonGrid[] _arrMonGrid = _target.GetComponentsInChildren<CMonGrid>(true);
+		for(int i = 0; i < _arrMonGrid.Length; ++i)
 		{
-			_arrCUIGrid[i].setViewName(m_strViewName);
+			_arrMonGrid[i].setViewName(m_strViewName);
 		}
 
 		UIPanel panel=NGUITools.FindInParents<UIPanel>(transform.parent.gameObject);
@@ -379,10 +379,10 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 				_arrUIButtons[i].setViewName(m_strViewName);
 				_arrUIButtons[i].pos = index + 1;
 			}
-			CMonGrid[] _arrCUIGrid = goItem.GetComponentsInChildren<CMonGrid>(true);
-			for(int i=0;i<_arrCUIGrid.Length;++i)
+			CMonGrid[] _arrMonGrid = goItem.GetComponentsInChildren<CMonGrid>(true);
+			for(int i=0;i<_arrMonGrid.Length;++i)
 			{
-				_arrCUIGrid[i].setViewName(m_strViewName);
+				_arrMonGrid[i].setViewName(m_strViewName);
 			}
 		}
 	}
