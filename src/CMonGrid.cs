@@ -122,10 +122,10 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 	{
 		resetSize ();
 		//格子回弹组件
-		UICenterOnChild _cmd=GetComponent<UICenterOnChild>();
-		if(_cmd!=null)
+		UICenterOnChild centerOnChild=GetComponent<UICenterOnChild>();
+		if(centerOnChild!=null)
 		{
-			_cmd.onCenter=onCenter;
+			centerOnChild.onCenter=onCenter;
 		}
 	}
 
@@ -251,15 +251,15 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 
 			// The list grows by one slot first so setItemPlace can write index i+1 for the last
 			// shifted item without going out of range.
-			int num=m_lstItems.Count;
+			int oldCount=m_lstItems.Count;
 			
 			m_lstItems.Add(null);
 
 
 			// Shifts items at index and after up one cell, from the last down so each item moves
-			// before its predecessor overwrites its slot; num is the old count, so the new slot
+			// before its predecessor overwrites its slot; the loop starts below oldCount, so the new slot
 			// is only filled by these moves or by the target.
-			for(int i = num - 1; i >= index ; --i)
+			for(int i = oldCount - 1; i >= index ; --i)
 			{
 				if (m_lstItems[i]!=null)
 				{
@@ -305,10 +305,10 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 			// onCenter use.
 			_arrUIButtons[i].pos = index + 1;
 		}
-		CMonGrid[] _arrCUIGrid = _target.GetComponentsInChildren<CMonGrid>(true);
-		for(int i = 0; i < _arrCUIGrid.Length; ++i)
+		CMonGrid[] _arrMonGrid = _target.GetComponentsInChildren<CMonGrid>(true);
+		for(int i = 0; i < _arrMonGrid.Length; ++i)
 		{
-			_arrCUIGrid[i].setViewName(m_strViewName);
+			_arrMonGrid[i].setViewName(m_strViewName);
 		}
 
 		UIPanel panel=NGUITools.FindInParents<UIPanel>(transform.parent.gameObject);
@@ -327,14 +327,13 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 		}
 		return _target;
 	}
-	private void setItemPlace ( GameObject ogTar,int index)
+	private void setItemPlace ( GameObject goItem,int index)
 	{
-		GameObject ogRes = ogTar;
-		if (ogRes != null)
+		if (goItem != null)
 		{
 			// Also stores the object at this index, so this method is what actually fills list
 			// slots.
-			m_lstItems[index]=ogRes;
+			m_lstItems[index]=goItem;
 				
 			int row;
 			int column;
@@ -372,18 +371,18 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 			{
 				vec3Pos.x = m_nBaseX - (column * (m_nItemWidth*m_nScale + m_nSpaceRow));
 			}
-			ogRes.transform.localPosition = vec3Pos;
-			ogRes.transform.localScale = new Vector3(m_nScale,m_nScale,1.0f);
-			UIButton[] _arrUIButtons = ogRes.GetComponentsInChildren<UIButton>(true);
+			goItem.transform.localPosition = vec3Pos;
+			goItem.transform.localScale = new Vector3(m_nScale,m_nScale,1.0f);
+			UIButton[] _arrUIButtons = goItem.GetComponentsInChildren<UIButton>(true);
 			for(int i = 0; i < _arrUIButtons.Length; ++i)
 			{
 				_arrUIButtons[i].setViewName(m_strViewName);
 				_arrUIButtons[i].pos = index + 1;
 			}
-			CMonGrid[] _arrCUIGrid = ogRes.GetComponentsInChildren<CMonGrid>(true);
-			for(int i=0;i<_arrCUIGrid.Length;++i)
+			CMonGrid[] _arrMonGrid = goItem.GetComponentsInChildren<CMonGrid>(true);
+			for(int i=0;i<_arrMonGrid.Length;++i)
 			{
-				_arrCUIGrid[i].setViewName(m_strViewName);
+				_arrMonGrid[i].setViewName(m_strViewName);
 			}
 		}
 	}
@@ -392,8 +391,8 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 	{
 			lock (m_lstItems) {
 				resetSize ();
-				int num = m_lstItems.Count;
-				for (int i=0; i< num; i++) {
+				int nCount = m_lstItems.Count;
+				for (int i=0; i< nCount; i++) {
 					setItemPlace (m_lstItems [i], i);
 				}
 				m_bUpdateAll = false;
@@ -680,30 +679,30 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 	#region 居中
 	private Vector2 getNowRowAndColumn()
 	{
-		Vector2 vec1=new Vector2(1,1);
+		Vector2 rowAndColumn=new Vector2(1,1);
 		if (m_eExtendType==EExtendType.ExtendType_Row)
 		{
-			vec1.x=Mathf.Min(m_nLineCount, lstItems.Count);
+			rowAndColumn.x=Mathf.Min(m_nLineCount, lstItems.Count);
 			// x is the columns used (at most lineCount) and y the rows needed, e.g. 12 items in 5
 			// columns give 5 by 3.
-			vec1.y=Mathf.CeilToInt((float)lstItems.Count/m_nSizeColumn);
+			rowAndColumn.y=Mathf.CeilToInt((float)lstItems.Count/m_nSizeColumn);
 		}
 		else 
 		{
-			vec1.x=Mathf.Min(m_nLineCount, lstItems.Count);
-			vec1.y=Mathf.CeilToInt((float)lstItems.Count/m_nSizeColumn);
+			rowAndColumn.x=Mathf.Min(m_nLineCount, lstItems.Count);
+			rowAndColumn.y=Mathf.CeilToInt((float)lstItems.Count/m_nSizeColumn);
 		}
-		return vec1;
+		return rowAndColumn;
 	}
 
 	public void center()
 	{
 		if(isCenter&&gameObject!=null)
 		{
-			Vector2 vec2=getNowRowAndColumn();
+			Vector2 rowAndColumn=getNowRowAndColumn();
 			// Offsets the grid left and down by half its span, with the gaps setItemPlace uses.
-			float xpos=(float)(centerPlace.x-0.5*(vec2.x)*(spaceRow+m_nItemWidth));
-			float ypos=(float)(centerPlace.y-0.5*(vec2.y)*(spaceColumn+m_nItemHeight));
+			float xpos=(float)(centerPlace.x-0.5*(rowAndColumn.x)*(spaceRow+m_nItemWidth));
+			float ypos=(float)(centerPlace.y-0.5*(rowAndColumn.y)*(spaceColumn+m_nItemHeight));
 			gameObject.transform.localPosition=new Vector3(xpos,ypos,gameObject.transform.localPosition.z);
 		}
 	}
@@ -714,11 +713,11 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 		if(widgetBack!=null&&widgetBack.gameObject!=null&&gameObject!=null)
 		{
 
-			Vector2 vec2=getNowRowAndColumn();
+			Vector2 rowAndColumn=getNowRowAndColumn();
 			// Span is n cells plus n-1 gaps plus a margin each side; 5 columns of 100 with gap 10
 			// and margin 0 give width 540.
-			int width=(int)(vec2.x*(spaceRow+m_nItemWidth)-spaceRow+(2*backDistance.x));
-			int height=(int)(vec2.y*(spaceColumn+m_nItemHeight)-spaceColumn+(2*backDistance.y));
+			int width=(int)(rowAndColumn.x*(spaceRow+m_nItemWidth)-spaceRow+(2*backDistance.x));
+			int height=(int)(rowAndColumn.y*(spaceColumn+m_nItemHeight)-spaceColumn+(2*backDistance.y));
 			widgetBack.width=width;
 			widgetBack.height=height;
 			// Item origins are taken as their centres, so the background's corner sits half an
@@ -784,10 +783,10 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 	    // Only an upper bound is checked; callers pass 0-based indices.
 	    if(m_lstItems.Count>index)
 	    {
-            UICenterOnChild _cmd = GetComponent<UICenterOnChild>();
-            if (_cmd != null)
+            UICenterOnChild centerOnChild = GetComponent<UICenterOnChild>();
+            if (centerOnChild != null)
             {
-                _cmd.CenterOn(m_lstItems[index].transform,true);
+                centerOnChild.CenterOn(m_lstItems[index].transform,true);
             }
 	    }
 	}

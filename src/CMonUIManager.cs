@@ -30,7 +30,7 @@ public class CMonUIManager : IUIEventTranslator{
 	struct TOneRefreshData{
 		public string m_sView;
 		public string m_sEvent;
-		public object[] dicData;
+		public object[] m_arrData;
 	}
 
 	struct TOptViewData{
@@ -260,7 +260,7 @@ public class CMonUIManager : IUIEventTranslator{
 		
 		foreach(TOneRefreshData one in lstValue){
 			if (m_dicViewBase.ContainsKey(one.m_sView) && m_dicViewBase[one.m_sView].cRefreshView != null){
-				m_dicViewBase[one.m_sView].cRefreshView.refresh(one.m_sEvent, one.dicData);
+				m_dicViewBase[one.m_sView].cRefreshView.refresh(one.m_sEvent, one.m_arrData);
 			}
 		}
 	}
@@ -410,20 +410,20 @@ public class CMonUIManager : IUIEventTranslator{
 			TOneRefreshData one = new TOneRefreshData();
 			one.m_sView = strViewTag;
 			one.m_sEvent = strEvent;
-			one.dicData = arrData;
+			one.m_arrData = arrData;
 			m_lstRefreshData.Add(one);
 		}
 	}
 
 	public void setValue(string strViewTag, string strObj, string strCom, string strPro, object objValue){
 		lock(m_lstUpdateData){
-			TOnePropertyData ttt = new TOnePropertyData();
-			ttt.m_sTargetName = strViewTag;
-			ttt.m_sObj = strObj;
-			ttt.m_sCom = strCom;
-			ttt.m_sPro = strPro;
-			ttt.m_oValue = objValue;
-			m_lstUpdateData.Add(ttt);
+			TOnePropertyData propertyData = new TOnePropertyData();
+			propertyData.m_sTargetName = strViewTag;
+			propertyData.m_sObj = strObj;
+			propertyData.m_sCom = strCom;
+			propertyData.m_sPro = strPro;
+			propertyData.m_oValue = objValue;
+			m_lstUpdateData.Add(propertyData);
 		}
 	}
 	
@@ -444,25 +444,25 @@ public class CMonUIManager : IUIEventTranslator{
 		// While m_bCanUpdate is false, property updates keep piling up in the queue rather than
 		// being lost.
 		if (m_lstUpdateData.Count > 0 && m_bCanUpdate){
-			ArrayList lstVlues = null;
+			ArrayList lstValues = null;
 			lock(m_lstUpdateData){
-				lstVlues = (ArrayList)m_lstUpdateData.Clone();
+				lstValues = (ArrayList)m_lstUpdateData.Clone();
 				m_lstUpdateData.Clear();
 			}
-			updatePropertys(lstVlues);
+			updatePropertys(lstValues);
 		}
 		
 		if (m_lstUpdateView.Count > 0){
-			ArrayList lstAndroid = null;
+			ArrayList lstUpdate = null;
 			lock(m_lstUpdateView){
-				lstAndroid = (ArrayList)m_lstUpdateView.Clone();
+				lstUpdate = (ArrayList)m_lstUpdateView.Clone();
 				m_lstUpdateView.Clear();
 			}
 			
-			int nCount = lstAndroid.Count;
+			int nCount = lstUpdate.Count;
 			TUpdateData data;
 			for(int i=0; i < nCount; i++){
-				data = (TUpdateData)lstAndroid[i];
+				data = (TUpdateData)lstUpdate[i];
 				CLuaMain.getInstance().callEvnetDispatch(data.m_strEventID, data.m_obj);
 			}
 		}
@@ -601,25 +601,24 @@ public class CMonUIManager : IUIEventTranslator{
 	/// the left; below unless it would pass the bottom edge, then above.
 	/// </summary>
 	public Vector3 GetShowPlace(Vector3 targetScreenPosition, Vector2 targetSize, Vector2 distance){
-		Vector3 position = ScreenPointToPositionPoint (targetScreenPosition);
-		Vector2 ttps = new Vector2 (targetSize.x / NGUITools.ScreenHeightScale, 
+		Vector2 scaledSize = new Vector2 (targetSize.x / NGUITools.ScreenHeightScale, 
 		                            targetSize.y / NGUITools.ScreenHeightScale);
 
-		Vector2 ads = new Vector2 (distance.x / NGUITools.ScreenHeightScale, 
+		Vector2 scaledDistance = new Vector2 (distance.x / NGUITools.ScreenHeightScale, 
 		                           distance.y / NGUITools.ScreenHeightScale);
 		
 		Vector3 s = Vector3.zero;
 
-		if (targetScreenPosition.x + ttps.x + ads.x > ScreenWidth) {
-			s.x = targetScreenPosition.x - ttps.x - ads.x;
+		if (targetScreenPosition.x + scaledSize.x + scaledDistance.x > ScreenWidth) {
+			s.x = targetScreenPosition.x - scaledSize.x - scaledDistance.x;
 		} else {
-			s.x = targetScreenPosition.x + ads.x;
+			s.x = targetScreenPosition.x + scaledDistance.x;
 		}
 		
-		if (targetScreenPosition.y - ttps.y - ads.y < 0) {
-			s.y = targetScreenPosition.y + ads.y + ttps.y;
+		if (targetScreenPosition.y - scaledSize.y - scaledDistance.y < 0) {
+			s.y = targetScreenPosition.y + scaledDistance.y + scaledSize.y;
 		} else {
-			s.y = targetScreenPosition.y - ads.y;
+			s.y = targetScreenPosition.y - scaledDistance.y;
 		}
 		s = ScreenPointToPositionPoint (s);
 		return s;

@@ -20,7 +20,7 @@ public class CScreenMasker : MonoBehaviour
     private float m_bufTime = 0;
     private EVENT_ELEMENT m_callBack = null;
 
-    private MeshRenderer m_matEfxScreen = null;                     // screen mat material render
+    private MeshRenderer m_efxScreen = null;                     // screen mat material render
 
     #region ScreenVeiw Effect
 
@@ -136,7 +136,7 @@ public class CScreenMasker : MonoBehaviour
 
     #region screen view mask image
     public MeshRenderer getEfxScreen() {
-        return m_matEfxScreen;
+        return m_efxScreen;
     }
 
     /// <summary>
@@ -144,15 +144,15 @@ public class CScreenMasker : MonoBehaviour
     /// </summary>
     /// <param name="active"></param>
     public void setEfxScreenActive(bool active) {
-        // Throws if createScreenMask has not run, since m_matEfxScreen is only assigned there.
-        m_matEfxScreen.enabled = active;
+        // Throws if createScreenMask has not run, since m_efxScreen is only assigned there.
+        m_efxScreen.enabled = active;
     }
 
     /// <summary>
     /// update screen
     /// </summary>
     private void updateViewMask() {
-        if (m_isViewMask && m_matEfxScreen != null) {
+        if (m_isViewMask && m_efxScreen != null) {
             if (m_bufDuration >= m_duration) {
                 // The fade-out advances by the frame time once per frame.
                 m_bufCrossOut += Time.deltaTime;
@@ -161,9 +161,9 @@ public class CScreenMasker : MonoBehaviour
                     m_currentViewColor.g = m_sourceColor;
                     m_currentViewColor.b = m_sourceColor;
                     m_currentViewColor.a = m_sourceColor;
-                    m_matEfxScreen.material.SetColor(nameColor, m_currentViewColor);
+                    m_efxScreen.material.SetColor(nameColor, m_currentViewColor);
 
-                    m_matEfxScreen.enabled = false;
+                    m_efxScreen.enabled = false;
                     m_isViewMask = false;
                 }
                 else {
@@ -174,7 +174,7 @@ public class CScreenMasker : MonoBehaviour
                     m_currentViewColor.g = curColor;
                     m_currentViewColor.b = curColor;
                     m_currentViewColor.a = curColor;
-                    m_matEfxScreen.material.SetColor(nameColor, m_currentViewColor);
+                    m_efxScreen.material.SetColor(nameColor, m_currentViewColor);
                 }
             }
             else {
@@ -192,7 +192,7 @@ public class CScreenMasker : MonoBehaviour
                     m_currentViewColor.g = curColor;
                     m_currentViewColor.b = curColor;
                     m_currentViewColor.a = curColor;
-                    m_matEfxScreen.material.SetColor(nameColor, m_currentViewColor);
+                    m_efxScreen.material.SetColor(nameColor, m_currentViewColor);
                 }
             }
         }
@@ -201,9 +201,9 @@ public class CScreenMasker : MonoBehaviour
     /// <summary>
     /// set static screen mask
     /// </summary>
-    /// <param name="bValue"></param>
+    /// <param name="targetColor"></param>
     /// <param name="inCross"></param>
-    public void openStaticViewMask(float bValue, float inCross) {
+    public void openStaticViewMask(float targetColor, float inCross) {
         if (this.isStaticViewMask) {
             return;
         }
@@ -211,7 +211,7 @@ public class CScreenMasker : MonoBehaviour
         this.isStaticViewMask = true;
 
         // setting playing
-        this.setViewMask(bValue, inCross, float.MaxValue, inCross);
+        this.setViewMask(targetColor, inCross, float.MaxValue, inCross);
     }
 
     public void closeStaticViewMask(float outCross = 0.2f) {
@@ -241,18 +241,18 @@ public class CScreenMasker : MonoBehaviour
         }
     }
 
-    public void playViewMask(float bValue, float inCross, float fDuration, float outCross)
+    public void playViewMask(float targetColor, float inCross, float fDuration, float outCross)
     {
         if (this.isStaticViewMask) {
             return;
         }
-        this.setViewMask(bValue, inCross, fDuration, outCross);
+        this.setViewMask(targetColor, inCross, fDuration, outCross);
     }
 
-    private void setViewMask(float bValue, float inCross, float fDuration, float outCross)
+    private void setViewMask(float targetColor, float inCross, float fDuration, float outCross)
     {
 
-        this.m_targetColor = bValue;
+        this.m_targetColor = targetColor;
         this.m_duration = fDuration;
         this.m_crossIn = inCross;
         this.m_crossOut = outCross;
@@ -262,7 +262,7 @@ public class CScreenMasker : MonoBehaviour
 
         this.m_isViewMask = true;
 
-        m_matEfxScreen.enabled = true;
+        m_efxScreen.enabled = true;
     }
 
 
@@ -309,8 +309,8 @@ public class CScreenMasker : MonoBehaviour
 
         mr.material = new Material(Shader.Find("Custom/ScreenMask_Efx"));
 
-        m_matEfxScreen = mr;
-        m_matEfxScreen.enabled = false;
+        m_efxScreen = mr;
+        m_efxScreen.enabled = false;
     }
 
 
