@@ -70,7 +70,7 @@ public class CLuaMain{
 	/// <summary>
 	/// Events sent before start are dropped with a log message, not queued.
 	/// </summary>
-	public void callEvnetDispatch(string strFuncID, object tParam){
+	public void callEventDispatch(string strFuncID, object tParam){
 		if(m_luaBase != null){
 			m_luaBase.callFunction(m_strEventDispatch, strFuncID, tParam, false);
 		}

@@ -45,7 +45,7 @@ public class CLuaMessageDispatch : IMsgTranslator
     public void passToMainDirect(string strID, System.Object param)
     {
         // Dispatches at once on the caller's thread, bypassing the queue.
-        CLuaMain.getInstance().callEvnetDispatch(strID, param);
+        CLuaMain.getInstance().callEventDispatch(strID, param);
     }
 
     public void passToNet(string strID, System.Object param)
@@ -81,7 +81,7 @@ public class CLuaMessageDispatch : IMsgTranslator
             for (int i = 0; i < nNum; i++)
             {
                 MsgNode node = messages[i];
-                CLuaMain.getInstance().callEvnetDispatch(node.id, node.msg);
+                CLuaMain.getInstance().callEventDispatch(node.id, node.msg);
             }
         }
        

@@ -463,7 +463,7 @@ public class CMonUIManager : IUIEventTranslator{
 			TUpdateData data;
 			for(int i=0; i < nCount; i++){
 				data = (TUpdateData)lstUpdate[i];
-				CLuaMain.getInstance().callEvnetDispatch(data.m_strEventID, data.m_obj);
+				CLuaMain.getInstance().callEventDispatch(data.m_strEventID, data.m_obj);
 			}
 		}
 		

@@ -133,7 +133,7 @@ public class CMonViewBase : MonoBehaviour, ICViewBase
         if (sendType == UIButtonColor.SEND_TYPE.BOTH.ToString() || sendType == UIButtonColor.SEND_TYPE.NET.ToString())
             CNetworkMonitor.getInstance().callLuaFunc(strEventID, data);
         if (sendType == UIButtonColor.SEND_TYPE.BOTH.ToString() || sendType == UIButtonColor.SEND_TYPE.MAIN.ToString())
-            CLuaMain.getInstance().callEvnetDispatch(strEventID, data);
+            CLuaMain.getInstance().callEventDispatch(strEventID, data);
     }
 
     //------------------------------------------------------------------------------------

@@ -9,6 +9,6 @@ public class Efx_EventCall : BaseEffect {
 	
 	protected override void onEffectPlay ()
 	{		
-		CLuaMain.getInstance().callEvnetDispatch( eventID , param );		
+		CLuaMain.getInstance().callEventDispatch( eventID , param );		
 	}
 }
