@@ -222,7 +222,7 @@ public class DebugConsole : MonoBehaviour {
             {
                 try
                 {
-                    string path = GlobalPath.PATH_PERSISIONTENTDATA + "/" + kv.Key + ".txt";
+                    string path = GlobalPath.PATH_PERSISTENTDATA + "/" + kv.Key + ".txt";
                     FileInfo fi = new FileInfo(path);
                     if (!fi.Exists)
                     {

@@ -177,7 +177,7 @@ public class GlobalPath
 	/// </summary>
 	public static string	Extension				= ".asset";
 
-	public static string PATH_PERSISIONTENTDATA		= Application.persistentDataPath;
+	public static string PATH_PERSISTENTDATA		= Application.persistentDataPath;
 
 	public static string PATH_STREAMINGASSETS		= Application.streamingAssetsPath;
 

@@ -274,7 +274,7 @@ public class ToolsTests
 		DebugConsole.logIO("first", "io_test");
 		DebugConsole.logIO("second", "io_test");
 		console.gameObject.SendMessage("OnApplicationPause", true);
-		Assert.Equal("first\nsecond\n", File.ReadAllText(Path.Combine(GlobalPath.PATH_PERSISIONTENTDATA, "io_test.txt")).Replace("\r", ""));
+		Assert.Equal("first\nsecond\n", File.ReadAllText(Path.Combine(GlobalPath.PATH_PERSISTENTDATA, "io_test.txt")).Replace("\r", ""));
 	}
 
 	[Fact]
