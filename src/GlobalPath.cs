@@ -267,7 +267,7 @@ public class GlobalPath
 			// still fires.
 			if (www_setting_stream.error != null)
 			{
-				DebugConsole.LogWarn(string.Format("www stream error({0})", www_setting_stream.error), (int)LogLeval.Leval_Warning);
+				DebugConsole.LogWarn(string.Format("www stream error({0})", www_setting_stream.error), (int)LogLevel.LOG_LEVEL_WARNING);
 			}
 			else
 			{
@@ -279,7 +279,7 @@ public class GlobalPath
 				}
 				catch (System.Exception e)
 				{
-					DebugConsole.LogWarn(string.Format("www stream ini file({0}) open failed:{1}", setting_subSet[i], e.Message), (int)LogLeval.Leval_Warning);
+					DebugConsole.LogWarn(string.Format("www stream ini file({0}) open failed:{1}", setting_subSet[i], e.Message), (int)LogLevel.LOG_LEVEL_WARNING);
 				}
 			}
 		}
