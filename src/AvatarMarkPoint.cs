@@ -143,7 +143,7 @@ public class AvatarMarkPoint
         if (objTran != null)
         {
             objTran.parent = null;
-            CResourceManager.getInstance().recoverObject(objTran.gameObject, false, 1);
+            CResourceManager.getInstance().recoverObject(objTran.gameObject, false, CRecyleType.Original);
         }
     }
 
@@ -169,7 +169,7 @@ public class AvatarMarkPoint
         for (int i = 0; i < childCount; i++) {
             Transform child = markTransform.GetChild(0);
             child.parent = null;
-            CResourceManager.getInstance().recoverObject(child.gameObject, false, 1);
+            CResourceManager.getInstance().recoverObject(child.gameObject, false, CRecyleType.Original);
         }
     }
 

@@ -131,7 +131,7 @@ public class BaseViewObject
 		
 		if (viewObject != null)
 		{			
-			CResourceManager.getInstance().recoverObject(viewObject, false, 1);
+			CResourceManager.getInstance().recoverObject(viewObject, false, CRecyleType.Original);
 		}
 		
 		viewObject = null;

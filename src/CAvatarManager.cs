@@ -248,7 +248,7 @@ public class CAvatarManager
                         // The avatar leaves the dictionary before its object goes back to the
                         // pool.
                         m_dicAvatar.Remove(nID);
-                        CResourcePool.getInstance().recoverObject(objAvatar, false, 1);
+                        CResourcePool.getInstance().recoverObject(objAvatar, false, CRecyleType.Original);
                     }
 
                 }

@@ -293,7 +293,7 @@ public class CDeploymentGrid : MonoBehaviour,IUIEvent,IUpdateControl {
             grab.transform.parent = null;
             // Scale is reset before pooling so reuse does not inherit slot scaling.
             grab.transform.localScale = Vector3.one;
-            CResourcePool.getInstance().recoverObject(grab, false, 1);
+            CResourcePool.getInstance().recoverObject(grab, false, CRecyleType.Original);
         }
     }
     // Update is called once per frame

@@ -162,7 +162,7 @@ public class CMonDragDropItem : UIDragDropItem, IUpdateControl
         if (model != null)
         {
             model.transform.parent = null;
-            CResourceManager.getInstance().recoverObject(model, false, 1);
+            CResourceManager.getInstance().recoverObject(model, false, CRecyleType.Original);
         }
         model = null;
 
@@ -180,7 +180,7 @@ public class CMonDragDropItem : UIDragDropItem, IUpdateControl
         if (model != null)
         {
             model.transform.parent = null;
-            CResourceManager.getInstance().recoverObject(model, false, 1);
+            CResourceManager.getInstance().recoverObject(model, false, CRecyleType.Original);
         }
         model = value;
     }

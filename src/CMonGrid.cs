@@ -222,7 +222,7 @@ public class CMonGrid : MonoBehaviour,IRefresh,IUIEvent,IUpdateControl
 				// The name is reset to the template key before returning to the pool, since
 				// getGameObject renames items to the grid name plus index.
 				_target.name="ui_"+itemFileName;
-				CResourcePool.getInstance().recoverObject(_target,false,1);
+				CResourcePool.getInstance().recoverObject(_target,false,CRecyleType.Original);
 				lstItems.RemoveAt(index);
 				// Later items are placed again one cell back, which also gives their buttons their new pos.
 				for(int i = index; i < m_lstItems.Count; ++i)

@@ -1,6 +1,5 @@
 /// <summary>
-/// Priority levels for CResourcePool.recoverObject; Original is the level 1 that every other
-/// caller passes.
+/// Priority levels for CResourcePool.recoverObject; Original (1) is the one every caller passes.
 /// </summary>
 public static class CRecyleType
 {

@@ -99,7 +99,7 @@ public class CResourceManager
 
         return go;
     }
-    public void recoverObject(GameObject Obj, bool uninstallMonoBehaviour = false, int priorityLevel = 1)
+    public void recoverObject(GameObject Obj, bool uninstallMonoBehaviour = false, int priorityLevel = CRecyleType.Original)
     {
         CResourcePool.getInstance().recoverObject(Obj, uninstallMonoBehaviour, priorityLevel);
     }

@@ -261,7 +261,7 @@ public class CResourcePool : MonoBehaviour
     /// <summary>
     /// 对象回收
     /// </summary>
-    public void recoverObject(GameObject gObject, bool uninstallMonoBehaviour = false, int priorityLevel = 1)
+    public void recoverObject(GameObject gObject, bool uninstallMonoBehaviour = false, int priorityLevel = CRecyleType.Original)
     {
         if (gObject == null)
         {
@@ -293,7 +293,7 @@ public class CResourcePool : MonoBehaviour
     /// The object is deactivated before it is stored, so pooled objects are always inactive.
     /// priorityLevel is used only when the name's pool is first created.
     /// </summary>
-    private void addToPool(GameObject gObject, int priorityLevel = 1)
+    private void addToPool(GameObject gObject, int priorityLevel = CRecyleType.Original)
     {
         gObject.SetActive(false);
 
